@@ -1,0 +1,458 @@
+using System.Diagnostics;
+using System.Text.Json;
+using GarreZa.Models;
+using Strings = Localized.Strings;
+
+namespace GarreZa.Services;
+
+/// <summary>
+/// Renders every scene to its own MP4 segment in a temporary folder, joins the segments in scene
+/// order, then moves the result onto the destination.
+/// </summary>
+public static class VideoExporter
+{
+    public const string Notice = "360° 视频可在支持的播放器中转头观看，但不能点击热点、数字人或网页。视频和数字人从头自动循环播放，场景结束即截断。按场景顺序直接切换，不包含自动漫游或行走过渡。数字人按初始视角及编辑预览比例固定在球面上。热点仅显示图标；网页、3D 模型、天气、遮罩与沙盘暂不合成。";
+    private sealed record ProbedStream(string Type, int Width, int Height, double Duration);
+    /// <summary>
+    /// Formats with invariant culture, so filter values always use '.' as the decimal separator.
+    /// </summary>
+    private static string F(double value) => value.ToString(Strings.JI(), System.Globalization.CultureInfo.InvariantCulture);
+    /// <summary>
+    /// Page elements come first, then hotspots. Web pages, input prompts and models are never
+    /// supported; a hotspot is supported only with no polygon and HasIcon false.
+    /// </summary>
+    public static VideoElementChoice[] Choices(TourScene scene) =>
+        scene.PageElements.Select(element => new VideoElementChoice(element.Id, element.Name,
+            element.Kind is not (PageElementKind.Web or PageElementKind.InteractiveInput) && !element.IsModel,
+            element.Kind == PageElementKind.InteractiveInput ? "输入提示" : element.Kind == PageElementKind.Web || element.IsModel ? "网页/模型" : "")).Concat(
+        scene.Elements.Select(element => new VideoElementChoice(element.Id, element.Name + "（热点）", element.Polygon.Count == 0 && !VideoExporter.HasIcon(element),
+            element.Polygon.Count > 0 ? "无图标" : VideoExporter.HasIcon(element) ? "图标缺失" : "并入图标"))).ToArray();
+    /// <summary>
+    /// The default language comes first; Distinct keeps first-seen order.
+    /// </summary>
+    public static string[] Languages(TourProject project)
+        => new[] { project.DefaultLanguage }.Concat(project.Scenes.SelectMany(scene => scene.PageElements.SelectMany(element => element.Languages)
+            .Concat(scene.Elements.SelectMany(element => element.Languages))).Select(item => item.Language))
+            .Distinct().ToArray();
+    /// <summary>
+    /// True when an icon path is set but no file exists at it.
+    /// </summary>
+    private static bool HasIcon(SceneElement element) => !string.IsNullOrWhiteSpace(element.IconPath) && !File.Exists(element.IconPath);
+    public static async Task<VideoDurationDefaults> ReadDefaultDurationsAsync(TourProject project, string? encoderPath = null, CancellationToken token = default)
+    {
+        var encoder = string.IsNullOrWhiteSpace(encoderPath) ? FindEncoder() : encoderPath!;
+        // ffprobe is expected in the same folder as the encoder.
+        var ffprobe = Path.Combine(Path.GetDirectoryName(encoder) ?? "", OperatingSystem.IsWindows() ? "ffprobe.exe" : "ffprobe");
+        var durations = new Dictionary<string, double>();
+        var warnings = new List<string>();
+        var anyRuntime = false;
+        // Keyed by source path, so a file used by several elements is probed only once per call.
+        var ffprobeCache = new Dictionary<string, double>();
+        foreach (var scene in project.Scenes)
+        {
+            var sceneDuration = 0d;
+            foreach (var element in scene.PageElements.Where(item => item.IsVideo || item.IsGif))
+            {
+                try
+                {
+                    // Both checks throw inside the try, so a missing probe tool or source file
+                    // becomes one warning per element instead of failing the read.
+                    if (!File.Exists(ffprobe)) throw new IOException("缺少 ffprobe，无法检测视频或数字人时长。"); if (!File.Exists(element.Source)) throw new IOException("源文件不存在。");
+                    if (!ffprobeCache.TryGetValue(element.Source, out var elementDuration))
+                    {
+                        using var probe = JsonDocument.Parse(await RunAsync(ffprobe, new[] { "-v", Strings.kR(), "-print_format", "json", "-show_format", "-show_streams", element.Source }, token));
+                        // Takes the longest video stream. The container duration is used only when
+                        // no video stream reports a positive length.
+                        elementDuration = probe.RootElement.GetProperty("streams").EnumerateArray()
+                            .Where(stream => stream.TryGetProperty("codec_type", out var item) && item.GetString() == "video")
+                            .Select(ReadDurationProperty).DefaultIfEmpty(0d).Max();
+                        if (elementDuration <= 0 && probe.RootElement.TryGetProperty("format", out var format))
+                            elementDuration = ReadDurationProperty(format);
+                        if (elementDuration <= 0) throw new IOException("媒体未提供有效时长。");
+                        ffprobeCache[element.Source] = elementDuration;
+                    }
+                    sceneDuration = Math.Max(sceneDuration, elementDuration);
+                }
+                catch (Exception ex) when (ex is IOException or InvalidOperationException or JsonException or System.ComponentModel.Win32Exception) { warnings.Add($"{scene.Name}{Strings.JR()}{element.Name}：{ex.Message}"); }
+            }
+            if (sceneDuration > 0) anyRuntime = true;
+            if (sceneDuration > 3600) warnings.Add(scene.Name + Strings.nA());
+            // Rounds up to whole milliseconds and clamps to the range Validate accepts: 12.3451
+            // becomes 12.346, and 5000 becomes 3600 with a warning. A scene with no readable video
+            // or GIF defaults to 10 s.
+            durations[scene.Id] = sceneDuration > 0 ? Math.Clamp(Math.Ceiling(sceneDuration * 1000) / 1000, .1, 3600) : 10;
+        }
+        return new VideoDurationDefaults(durations, anyRuntime, warnings.ToArray());
+    }
+    public static string FindEncoder()
+    {
+        var name = OperatingSystem.IsWindows() ? "ffmpeg.exe" : "ffmpeg";
+        // Tried in this order, then each PATH entry with surrounding quotes removed. The first
+        // candidate passing IsReady wins; the result is empty if none does.
+        return new[] { FfmpegInstaller.InstallDirectory, Path.Combine(AppContext.BaseDirectory, "video"), Path.Combine(AppContext.BaseDirectory, "Resources", "video"), Strings.Ju(), Strings.JV() }
+            .Concat((Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
+            .Where(path => !string.IsNullOrWhiteSpace(path)).Select(path => Path.Combine(path.Trim('"'), name)).FirstOrDefault(FfmpegInstaller.IsReady) ?? "";
+    }
+    public static void Validate(TourProject project, VideoExportSettings settings)
+    {
+        if (project.Scenes.Count == 0) throw new ArgumentException("当前项目没有全景场景。");
+        if (project.Scenes.Any(scene => scene.Is3D)) throw new ArgumentException("导出视频仅支持 3D 场景，请先将当前项目转换为 3D。");
+        // Height is always Width / 2, so every allowed width gives a 2:1 frame.
+        if (settings.Width is not (1024 or 1920 or 2048 or 3840 or 4096) || settings.FrameRate is not (25 or 30)) throw new ArgumentException("请选择支持的视频画质和帧率。");
+        // Counts must match and IDs must be distinct. An ID that is not in the project is caught
+        // by the lookup below.
+        if (settings.Scenes.Count != project.Scenes.Count || settings.Scenes.Select(item => item.SceneId).Distinct().Count() != project.Scenes.Count) throw new ArgumentException("视频导出场景设置与当前项目不一致，请重新生成默认设置。");
+        foreach (var scene in project.Scenes)
+        {
+            var sceneSettings = settings.Scenes.SingleOrDefault(item => item.SceneId == scene.Id) ?? throw new ArgumentException(Strings.JY());
+            var duration = settings.UniformDuration ? settings.Duration : sceneSettings.Duration;
+            // Rejects NaN and infinities as well as values outside 0.1–3600 s.
+            if (double.IsFinite(duration) is false || duration < .1 || duration > 3600) throw new ArgumentException("每个场景的视频时长必须在 0.1-3600 秒之间。");
+            var choices = Choices(scene);
+            // An ID passes if Choices marks it supported, or if it is a hotspot for which HasIcon
+            // holds. Those hotspots are later skipped with a notice.
+            bool unsupported(string id) => !choices.Any(item => item.Id == id && item.Supported) && !scene.Elements.Any(item => item.Id == id && HasIcon(item));
+            if (sceneSettings.ElementIds.Any(unsupported)) throw new ArgumentException(Strings.JZ());
+        }
+    }
+    public static async Task ExportAsync(TourProject project, string destination, VideoExportSettings settings, ExportPermit? permit = null, IProgress<string>? progress = null, CancellationToken token = default, bool overwrite = false, IProgress<VideoExportProgress>? detailedProgress = null)
+    {
+        ReleaseIntegrity.RequireValid();
+        // Single-scene projects may export without a permit; longer ones need one.
+        if (project.Scenes.Count > 1 && permit == null) throw new InvalidOperationException("视频导出作业的商业授权已失效，请重新执行导出。");
+        Validate(project, settings);
+        // Normalized before the comparison below, so relative and absolute spellings of one path
+        // compare equal.
+        destination = Path.GetFullPath(destination);
+        if (!Path.GetExtension(destination).Equals(".mp4", StringComparison.OrdinalIgnoreCase)) throw new ArgumentException("请选择 .mp4 视频路径。");
+        using (var document = JsonDocument.Parse(ProjectStore.Snapshot(project)))
+        {
+            // Walks the whole snapshot. Any fully qualified string path equal to the destination
+            // is a hit, compared case-insensitively on Windows.
+            bool contains(JsonElement element) => element.ValueKind switch
+            {
+                JsonValueKind.Object => element.EnumerateObject().Any(item => contains(item.Value)),
+                JsonValueKind.Array => element.EnumerateArray().Any(contains),
+                JsonValueKind.String when element.GetString() is { } path => Path.IsPathFullyQualified(path) && string.Equals(Path.GetFullPath(path), destination, OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal),
+                _ => false,
+            };
+            if (contains(document.RootElement)) throw new IOException("不能将源项目或工程文件引用文件直接覆盖为视频。");
+        }
+        // All checks that can reject the job run before TryRedeem, so a rejected job does not
+        // redeem the permit.
+        if (File.Exists(destination) && !overwrite) throw new IOException("视频 MP4 已存在；请重新选择视频文件名，或确认原视频可以被替换。");
+        var encoder = string.IsNullOrWhiteSpace(settings.EncoderPath) ? FindEncoder() : settings.EncoderPath;
+        if (!File.Exists(encoder)) throw new FileNotFoundException("当前操作系统没有可用的 ffmpeg 视频编码器，无法把工程转换为 H.264/AAC MP4；请重新运行应用自带的 ffmpeg 安装步骤。");
+        var ffmpeg = encoder;
+        var ffprobe = Path.Combine(Path.GetDirectoryName(encoder)!, OperatingSystem.IsWindows() ? "ffprobe.exe" : "ffprobe");
+        if (!File.Exists(ffprobe)) throw new FileNotFoundException("缺少 ffprobe，无法检测 Live 照片视频尺寸，也无法检测背景音乐或视频/数字人音轨。请重新安装带 ffprobe 的应用视频模块。");
+        var purchased = permit != null;
+        if (purchased && !permit!.TryRedeem(project, destination)) throw new InvalidOperationException("你的购买记录与当前视频作业不匹配，请返回购买页面重新支付后继续导出。");
+        var destinationDirectory = Path.GetDirectoryName(destination)!; Directory.CreateDirectory(destinationDirectory);
+        // Created beside the destination, so the final File.Move stays on the same volume. The
+        // finally block removes it and ignores delete failures.
+        var temporary = Path.Combine(destinationDirectory, ".dorralor-export-" + Guid.NewGuid().ToString(Strings.Q()));
+        Directory.CreateDirectory(temporary);
+        try
+        {
+            // Validate guarantees each length is at least 0.1 s, so this total is never zero when
+            // used as a divisor.
+            var totalOutput = project.Scenes.Sum(scene => settings.UniformDuration ? settings.Duration : settings.Scenes.Single(item => item.SceneId == scene.Id).Duration);
+            var completedOutput = 0d;
+            for (var sceneIndex = 0; sceneIndex < project.Scenes.Count; sceneIndex++)
+            {
+                token.ThrowIfCancellationRequested();
+                var scene = project.Scenes[sceneIndex];
+                progress?.Report($"{Strings.Nm()}{sceneIndex + 1}/{project.Scenes.Count}：{scene.Name}");
+                detailedProgress?.Report(new VideoExportProgress($"正在渲染场景 {sceneIndex + 1}/{project.Scenes.Count}：{scene.Name}", 5 + 90 * completedOutput / totalOutput, "复制素材并混音"));
+                var sceneSettings = settings.Scenes.Single(item => item.SceneId == scene.Id);
+                var sceneDuration = settings.UniformDuration ? settings.Duration : sceneSettings.Duration;
+                // Snaps the scene length to whole frames; a midpoint rounds up. For example, 10.01
+                // s at 25 fps is 250.25 frames, so 250 frames or 10.0 s. 0.1 s is 2.5 frames, so 3
+                // frames or 0.12 s.
+                var sceneOutput = Math.Round(sceneDuration * settings.FrameRate, MidpointRounding.AwayFromZero) / settings.FrameRate;
+                // Rendering maps to 5–95 of the overall bar. With two 10 s scenes, the second at
+                // 50% gives 5 + 90 × (10 + 5) / 20 = 72.5. The clamp keeps the value in range,
+                // because totalOutput sums unrounded lengths.
+                await ExportSceneAsync(project, scene, sceneSettings, sceneOutput, settings, ffmpeg, ffprobe, temporary, sceneIndex, purchased, progress, token, value => detailedProgress?.Report(new VideoExportProgress($"正在渲染场景 {sceneIndex + 1}/{project.Scenes.Count}：{scene.Name}", Math.Clamp(5 + 90 * (completedOutput + sceneOutput * value / 100) / totalOutput, 5, 95), "复制素材并混音")));
+                completedOutput += sceneOutput;
+            }
+            // One line per scene index, in scene order, matching the segment names written by
+            // ExportSceneAsync.
+            var list = Path.Combine(temporary, "concat.txt"); await File.WriteAllLinesAsync(list, Enumerable.Range(0, project.Scenes.Count).Select(index => $"{Strings.lm()}{index}{Strings.lN()}"), token);
+            var output = Path.Combine(temporary, "final.mp4");
+            progress?.Report("正在拼接 MP4…"); detailedProgress?.Report(new VideoExportProgress("正在从临时目录输出最终 MP4", 97, "整文件拷贝"));
+            await InjectSphericalMetadataAsync(ffmpeg, list, output, token);
+            token.ThrowIfCancellationRequested();
+            // Runs only after encoding and metadata injection succeed and cancellation has been
+            // checked, so a failed job leaves any existing destination file untouched.
+            File.Move(output, destination, overwrite);
+            detailedProgress?.Report(new VideoExportProgress("应用已输出完成，正在刷新文件列表", 100, "完成"));
+        }
+        finally { try { Directory.Delete(temporary, true); } catch (IOException) { } catch (UnauthorizedAccessException) { } }
+    }
+    internal static async Task InjectSphericalMetadataAsync(string encoderPath, string inputPath, string outputPath, CancellationToken token)
+    {
+        await RunAsync(encoderPath, new[] { Strings.lV(), "-v", Strings.kR(), Strings.Nr(), Strings.NS(), Strings.Ns(), Strings.cR(), "-i", inputPath, Strings.NA(), Strings.NT(), Strings.NA(), Strings.Nt(), Strings.NU(), Strings.Nu(), Strings.MI(), outputPath }, token);
+        // Rewrites the joined file in the temporary folder, before it is moved.
+        SphericalVideoMetadata.Inject(outputPath);
+    }
+    private static async Task ExportSceneAsync(TourProject project, TourScene scene, VideoSceneSettings sceneSettings, double seconds, VideoExportSettings settings, string ffmpeg, string ffprobe, string temporary, int index, bool purchased, IProgress<string>? progress, CancellationToken token, Action<double> frameProgress)
+    {
+        if (!File.Exists(scene.PanoramaPath)) throw new FileNotFoundException($"全景源文件丢失：{scene.Name}", scene.PanoramaPath);
+        var panorama = (await ProbeStreamsAsync(ffprobe, scene.PanoramaPath, token)).FirstOrDefault(item => item.Type == "video");
+        // Requires an exact 2:1 panorama, such as 8000×4000.
+        if (panorama is null || panorama.Width != panorama.Height * 2) throw new InvalidOperationException(Strings.lU() + scene.Name);
+        var panoramaSource = scene.PanoramaPath;
+        // Unpaid exports use a watermarked copy in the temporary folder; the source panorama is
+        // not modified.
+        if (!purchased)
+        {
+            panoramaSource = Path.Combine(temporary, $"{Strings.lu()}{index}{Strings.fh()}");
+            AppHost.WatermarkExporter.WatermarkImage(scene.PanoramaPath, panoramaSource);
+        }
+        // The panorama is always input 0, which is why inputIndex starts at 1.
+        var inputs = new List<string> { Strings.lV(), "-v", Strings.kR(), Strings.lW(), Strings.cR(), Strings.lO(), Strings.cR(), "-framerate", settings.FrameRate.ToString(), "-i", panoramaSource };
+        var filter = new List<string> { $"{Strings.lw()}{settings.Width}{Strings.lE()}{settings.Width / 2}{Strings.lX()}" };
+        var picture = scene.Picture;
+        if (picture is not null && (picture.Exposure != 0 || picture.Highlights != 0 || picture.Shadows != 0 || picture.Sharpen != 0))
+        {
+            PresentationValidation.Validate(picture);
+            // Exposure is in stops: 1 doubles brightness and −1 halves it. Shadows and highlights
+            // are scaled by 0.25.
+            var tone = $"{Strings.lx()}{F(Math.Pow(2, picture.Exposure))}{Strings.lY()}{F(picture.Shadows * .25)}{Strings.ly()}{F(picture.Highlights * .25)}{Strings.lZ()}";
+            // The weights sum to 1 (1 + 4s − 4s), so flat areas stay unchanged. With s = 0.5 the
+            // centre is 3 and each of the four neighbours is −0.5.
+            var sharpen = picture.Sharpen; var kernel = $"{Strings.lz()}{F(-sharpen)}{Strings.MA()}{F(-sharpen)}{Strings.da()}{F(1 + 4 * sharpen)}{Strings.da()}{F(-sharpen)}{Strings.MA()}{F(-sharpen)}{Strings.Ma()}";
+            filter[0] = $"{Strings.lw()}{settings.Width}{Strings.lE()}{settings.Width / 2}{Strings.MB()}{tone}{Strings.Mb()}{tone}{Strings.MC()}{tone}{Strings.Mc()}{kernel}{Strings.MD()}{kernel}{Strings.Md()}{kernel}{Strings.ME()}";
+        }
+        var inputIndex = 1; var elementIndex = 0; var audioInputs = new List<string>(); var maxAudioDuration = 0d;
+        // Returns this input's encoder index. Call order therefore fixes the numbers used in
+        // filter labels. Throws if the file is missing.
+        int addInput(string path, bool loop = false, bool still = false)
+        {
+            if (!File.Exists(path)) throw new FileNotFoundException(Strings.ln() + path);
+            if (still) inputs.AddRange(new[] { Strings.lO(), Strings.cR(), "-framerate", settings.FrameRate.ToString() });
+            else if (loop) inputs.AddRange(new[] { Strings.lP(), Strings.lp() });
+            if (Path.GetExtension(path).Equals(Strings.o(), StringComparison.OrdinalIgnoreCase)) inputs.AddRange(new[] { Strings.lQ(), Strings.cR() });
+            inputs.AddRange(new[] { "-i", path });
+            return inputIndex++;
+        }
+        async Task addAudioAsync(string source, bool loop, double volume, string label)
+        {
+            var streams = await ProbeStreamsAsync(ffprobe, source, token);
+            if (!streams.Any(item => item.Type == "audio")) throw new InvalidOperationException(Strings.nb() + source);
+            var audioInput = addInput(source, loop, false);
+            // Tracks the longest non-background audio, with looped audio counted as the full
+            // scene. Background music reads this value, so it must be added after voice and
+            // element audio.
+            if (label != "background" && volume > 0) maxAudioDuration = Math.Max(maxAudioDuration, loop ? seconds : streams.Where(item => item.Type == "audio").Select(item => item.Duration).DefaultIfEmpty(seconds).Max());
+            var tail = label == "background" && maxAudioDuration > 0 ? Strings.nC() + F(maxAudioDuration) + Strings.nc() : "";
+            filter.Add($"{Strings.kC()}{audioInput}{Strings.nD()}{F(Math.Clamp(volume, 0, 1))}{tail}{Strings.nd()}{F(seconds)}{Strings.kC()}{label}{Strings.Mt()}");
+            audioInputs.Add(Strings.kC() + label + Strings.Mt());
+        }
+        void reportProgress(string output)
+        {
+            if (output.StartsWith("out_time_us=") && long.TryParse(output[12..], out var value))
+            {
+                // out_time_us is in microseconds, so this equals elapsed seconds / scene seconds ×
+                // 100. For a 10 s scene, 5,000,000 gives 50.
+                var percent = Math.Clamp(value / (seconds * 10000), 0, 100);
+                progress?.Report($"{Strings.lr()}{index + 1}：{scene.Name}{Strings.lS()}{percent.ToString(Strings.bs())}{Strings.cD()}");
+                frameProgress(percent);
+            }
+        }
+        // Round-trips through a snapshot so that text resolution and card assignment below change
+        // a copy, not the project.
+        var sceneCopy = ProjectStore.Restore(ProjectStore.Snapshot(new TourProject { Scenes = new List<TourScene>(1) { scene } })).Scenes[0];
+        // A missing Presentation counts as visible with ZIndex 0. OrderBy is stable, so equal Z
+        // values keep their stored order.
+        var elements = sceneCopy.PageElements.Where(item => sceneSettings.ElementIds.Contains(item.Id) && (item.Presentation?.Visible ?? true)).OrderBy(item => item.Presentation?.ZIndex ?? 0).ToList();
+        foreach (var element in elements)
+        {
+            RichTextLayout.Resolve(element, project, scene, string.IsNullOrWhiteSpace(settings.Language) ? project.DefaultLanguage : settings.Language);
+            var card = PresentationValidation.ResolveCard(project.PresentationTheme, element.Presentation?.Card);
+            if (card is not null)
+                (element.Presentation ??= new()).Card = card;
+        }
+        var iconIndex = 0;
+        // Hotspots are appended after the sorted page elements, so they come last in the overlay
+        // chain.
+        foreach (var element in scene.Elements.Where(item => sceneSettings.ElementIds.Contains(item.Id) && (item.Presentation?.Visible ?? true)))
+        {
+            if (HasIcon(element)) { progress?.Report($"已跳过暂不支持合成的点位图标：“{element.Name}”。"); continue; }
+            var icon = element.IconPath!;
+            var animation = HotspotAnimation.Resolve(element);
+            if (animation is not null)
+            {
+                icon = Path.Combine(temporary, $"{index}{Strings.Mf()}{iconIndex++}{Strings.aH()}");
+                await RunAsync(ffmpeg, new[] { "-v", Strings.kR(), "-i", element.IconPath!, Strings.MG(), $"{Strings.Mg()}{animation.FrameWidth}{Strings.lE()}{animation.FrameHeight}{Strings.MH()}", Strings.Mh(), Strings.cR(), Strings.MI(), icon }, token);
+            }
+            // Half-size in degrees, clamped to 1–20. An icon width of 100 gives 5, a box spanning
+            // 10° each way around Ath/Atv.
+            var size = Math.Clamp((element.IconWidth > 0 ? element.IconWidth : 48) / 20, 1, 20);
+            // If the icon file is absent, the hotspot becomes a placeholder text element instead
+            // of an image.
+            elements.Add(new PageElement { Id = element.Id, Name = element.Name, Kind = File.Exists(icon) ? PageElementKind.Image : PageElementKind.Text, Source = icon, Text = "Lucide（暂不支持）", FontSize = 160, BackgroundOpacity = 0, Corners = new() { new() { HorizontalAngle = element.Ath - size, VerticalAngle = element.Atv - size }, new() { HorizontalAngle = element.Ath + size, VerticalAngle = element.Atv - size }, new() { HorizontalAngle = element.Ath + size, VerticalAngle = element.Atv + size }, new() { HorizontalAngle = element.Ath - size, VerticalAngle = element.Atv + size } } });
+        }
+        foreach (var element in elements)
+        {
+            token.ThrowIfCancellationRequested(); progress?.Report($"{Strings.lr()}{index + 1}{Strings.MJ()}{element.Name}");
+            // Videos and digital humans always play and loop, whatever their own flags say.
+            var piece = $"{index}-{elementIndex}"; var source = element.Source; var imageLike = element.Kind is PageElementKind.Image or PageElementKind.Text or PageElementKind.Movable; var isVideo = element.Kind is PageElementKind.Video or PageElementKind.DigitalHuman; var play = isVideo || (element.Kind == PageElementKind.Frames ? element.FrameAutoPlay : element.AutoPlay); var loop = isVideo || element.Loop;
+            if (element.Kind == PageElementKind.Text || (element.Kind == PageElementKind.Image && (element.RichText is not null || !string.IsNullOrWhiteSpace(element.ImageText))))
+            { source = Path.Combine(temporary, piece + ".jpg"); AppHost.RichTextImage.Render(element, source); }
+            if (element.Kind == PageElementKind.Frames)
+            {
+                if (element.Frames.Count == 0) throw new InvalidOperationException(Strings.MK() + element.Name);
+                // Also rejects NaN and +∞; the allowed range is above 0 and at most 120 fps.
+                if (element.FrameRate is <= 0 or > 120 or double.NaN or double.PositiveInfinity) throw new InvalidOperationException("图片序列帧率必须在 0.1-120 fps 之间。");
+                // Frames are renumbered from FrameStart and wrap around. With 5 frames and start
+                // 3, the order is 3, 4, 0, 1, 2.
+                var start = Math.Clamp(element.FrameStart, 0, element.Frames.Count - 1);
+                if (!play) { source = element.Frames[start]; imageLike = true; }
+                else
+                {
+                    var animation = Path.Combine(temporary, piece + "-frames"); Directory.CreateDirectory(animation);
+                    for (var offset = 0; offset < element.Frames.Count; offset++) { token.ThrowIfCancellationRequested(); AppHost.RichTextImage.CopyFrame(element.Frames[(start + offset) % element.Frames.Count], Path.Combine(animation, $"{Strings.Ml()}{offset.ToString(Strings.MM())}{Strings.aH()}")); }
+                    source = Path.Combine(temporary, piece + ".apng");
+                    await RunAsync(ffmpeg, new[] { "-v", Strings.kR(), "-framerate", F(element.FrameRate), "-i", Path.Combine(animation, Strings.MN()), Strings.MG(), Strings.Mn(), Strings.Mh(), element.Frames.Count.ToString(), Strings.MO(), Strings.Mo(), Strings.MI(), source }, token);
+                }
+            }
+            // Images are fed as stills; other media loop only when they both play and loop.
+            var input = addInput(source, !imageLike && play && loop, imageLike);
+            var mapPath = Path.Combine(temporary, piece + "-map.pgm"); var cropPath = Path.Combine(temporary, piece + "-crop.pgm");
+            // Screen-fixed elements are placed on the sphere from the scene's initial view.
+            var clipCorners = element.IsScreenFixed ? VideoProjection.ScreenCorners(element, scene.InitialView) : element.Corners;
+            ImageCaptionLayout.Box? captionBox = element.Kind == PageElementKind.Image && (element.RichText is not null || !string.IsNullOrWhiteSpace(element.ImageText)) ? ImageCaptionLayout.Page(element).Item3 : null;
+            VideoProjection.WriteMaps(clipCorners, settings.Width, mapPath, cropPath, token, captionBox);
+            var mapInput = addInput(mapPath, false, true); var cropInput = addInput(cropPath, false, true);
+            var timing = imageLike ? "" : !play ? Strings.Mq() + F(seconds) + Strings.Dm() : Strings.MQ() + F(seconds) + Strings.Dm();
+            var chroma = "";
+            if (element.ChromaEnabled)
+            {
+                // The colour must be #RRGGBB; the '#' is stripped below.
+                if (!System.Text.RegularExpressions.Regex.IsMatch(element.ChromaColor, "^#[0-9a-fA-F]{6}$") || !double.IsFinite(element.ChromaTolerance) || !double.IsFinite(element.ChromaSoftness)) throw new InvalidOperationException("綠幕參數無效。");
+                // Tolerance 0.5 becomes about 0.2887. The lower bound keeps it above zero.
+                var tolerance = F(Math.Clamp(element.ChromaTolerance / Math.Sqrt(3), .00001, 1));
+                var blend = F(Math.Clamp(element.ChromaSoftness / Math.Sqrt(3), 0, 1));
+                chroma = $"{Strings.Mr()}{element.ChromaColor[1..]}{Strings.lE()}{tolerance}{Strings.lE()}{blend}{Strings.Dm()}";
+            }
+            filter.Add($"{Strings.kC()}{input}{Strings.MS()}{timing}{Strings.Ms()}{settings.FrameRate}{Strings.MT()}{elementIndex}{Strings.Mt()}");
+            if (element.ChromaEnabled)
+            {
+                filter.Add($"{Strings.MT()}{elementIndex}{Strings.MU()}{elementIndex}{Strings.Mu()}{elementIndex}{Strings.Mt()}");
+                filter.Add($"{Strings.MV()}{elementIndex}{Strings.Mt()}{chroma}{Strings.Mv()}{elementIndex}{Strings.Mt()}");
+                filter.Add($"{Strings.MW()}{elementIndex}{Strings.Mw()}{elementIndex}{Strings.MX()}{elementIndex}{Strings.Mt()}");
+                filter.Add($"{Strings.Mx()}{elementIndex}{Strings.MY()}{elementIndex}{Strings.Mt()}");
+                filter.Add($"{Strings.My()}{elementIndex}{Strings.MZ()}{elementIndex}{Strings.Mz()}{elementIndex}{Strings.Mt()}");
+                filter.Add($"{Strings.mA()}{elementIndex}{Strings.ma()}{elementIndex}{Strings.mB()}{elementIndex}{Strings.Mt()}");
+            }
+            else filter.Add($"{Strings.MT()}{elementIndex}{Strings.mb()}{elementIndex}{Strings.Mt()}");
+            var label = $"{Strings.mC()}{elementIndex}";
+            if (element.Subtitles.Count > 0 && !imageLike)
+            {
+                var duration = (await ProbeStreamsAsync(ffprobe, element.Source, token)).FirstOrDefault(item => item.Type == "video")?.Duration ?? 0;
+                // Without a positive clip length, the looping loop below would never advance.
+                if (loop && duration <= 0) throw new InvalidOperationException(Strings.mc() + element.Name);
+                // Repeats cues every clip period until the scene ends, clipping each cue to the
+                // clip length and the scene end; empty cues are dropped. With a 4 s clip, a 10 s
+                // scene and a cue at 1–3, the output is 1–3, 5–7 and 9–10. Without looping there
+                // is a single pass.
+                var subtitlePath = piece + ".ass"; var subtitle = new System.Text.StringBuilder(); var lineNumber = 0; for (var start = 0d; start < seconds; start += loop ? duration : seconds) foreach (var line in element.Subtitles) { var begin = start + line.StartSeconds; var end = Math.Min(seconds, start + Math.Min(line.EndSeconds, duration > 0 ? duration : line.EndSeconds)); if (begin >= end) continue; subtitle.AppendLine((++lineNumber).ToString()).AppendLine($"{FormatTimestamp(begin)} --> {FormatTimestamp(end)}").AppendLine(line.Text).AppendLine(); }
+                // Written as UTF-8 without a BOM.
+                await File.WriteAllTextAsync(Path.Combine(temporary, subtitlePath), subtitle.ToString(), new System.Text.UTF8Encoding(false), token);
+                // The relative file name resolves because the scene encode runs with the temporary
+                // folder as its working directory.
+                if (lineNumber > 0) { filter.Add($"{Strings.kC()}{label}{Strings.mE()}{subtitlePath}{Strings.me()}{elementIndex}{Strings.Mt()}"); label = $"{Strings.mF()}{elementIndex}"; }
+            }
+            var presentation = element.Presentation;
+            if (presentation is not null && presentation.Entrance != EntranceEffect.None)
+            {
+                // The 0.001 floor keeps the effect length above zero.
+                var delay = F(presentation.DelaySeconds); var duration = F(Math.Max(.001, presentation.DurationSeconds));
+                filter.Add($"{Strings.kC()}{label}{Strings.mf()}{delay}{Strings.mG()}{duration}{Strings.mg()}{elementIndex}{Strings.Mt()}");
+                label = $"{Strings.mH()}{elementIndex}";
+                if (presentation.Entrance is EntranceEffect.Scale or EntranceEffect.Slide)
+                {
+                    var ease = $"{Strings.mh()}{delay}{Strings.mI()}{duration}{Strings.mi()}";
+                    var scale = presentation.Entrance == EntranceEffect.Scale ? $"{Strings.mj()}{ease}{Strings.mK()}{ease}{Strings.mk()}" : Strings.mJ();
+                    filter.Add($"{Strings.kC()}{label}{Strings.Mt()}{scale}{Strings.mL()}{elementIndex}{Strings.Mt()}");
+                    filter.Add($"{Strings.ml()}{settings.FrameRate}{Strings.mG()}{F(seconds)}{Strings.mM()}{elementIndex}{Strings.Mt()}");
+                    var slide = presentation.Entrance == EntranceEffect.Slide ? $"{Strings.mN()}{delay}{Strings.mI()}{duration}{Strings.mi()}" : Strings.mm();
+                    filter.Add($"{Strings.mn()}{elementIndex}{Strings.mO()}{elementIndex}{Strings.mo()}{slide}{Strings.mP()}{elementIndex}{Strings.Mt()}");
+                    label = $"{Strings.mp()}{elementIndex}";
+                }
+            }
+            filter.Add($"{Strings.kC()}{label}{Strings.mQ()}{mapInput}{Strings.mq()}{cropInput}{Strings.mR()}{elementIndex}{Strings.Mt()}");
+            filter.Add($"{Strings.mr()}{elementIndex}{Strings.mS()}{elementIndex}{Strings.ms()}{elementIndex + 1}{Strings.Mt()}");
+            if (settings.IncludeAudio && element.PlaySound && play && !imageLike)
+            {
+                if (!string.IsNullOrWhiteSpace(element.AudioSource)) await addAudioAsync(element.AudioSource, loop, 1, Strings.mT() + elementIndex.ToString());
+                else if ((await ProbeStreamsAsync(ffprobe, source, token)).Any(item => item.Type == "audio"))
+                {
+                    filter.Add($"{Strings.kC()}{input}{Strings.mt()}{F(seconds)}{Strings.mU()}{elementIndex}{Strings.Mt()}");
+                    audioInputs.Add($"{Strings.mU()}{elementIndex}{Strings.Mt()}");
+                    // An element's own audio track counts as lasting the whole scene.
+                    maxAudioDuration = seconds;
+                }
+            }
+            elementIndex++;
+        }
+        if (settings.IncludeAudio)
+        {
+            if (scene.VoiceOver.AutoPlay && !string.IsNullOrWhiteSpace(scene.VoiceOver.SourcePath)) await addAudioAsync(scene.VoiceOver.SourcePath, scene.VoiceOver.Loop, scene.VoiceOver.Volume, "voice");
+            if (scene.BackgroundMusic.AutoPlay && !string.IsNullOrWhiteSpace(scene.BackgroundMusic.SourcePath)) await addAudioAsync(scene.BackgroundMusic.SourcePath, scene.BackgroundMusic.Loop, scene.BackgroundMusic.Volume, "background");
+        }
+        // When no audio was collected, a different audio expression built from the scene length is
+        // used instead.
+        if (audioInputs.Count == 0) filter.Add(Strings.mv() + F(seconds) + Strings.mW());
+        else filter.Add(string.Concat(audioInputs) + $"{Strings.mw()}{audioInputs.Count}{Strings.mX()}");
+        filter.Add($"{Strings.mr()}{elementIndex}{Strings.mx()}");
+        var filterPath = Path.Combine(temporary, $"{Strings.mY()}{index}{Strings.my()}"); await File.WriteAllTextAsync(filterPath, string.Join(Strings.mZ(), filter), token);
+        inputs.AddRange(new[] { Strings.mz(), filterPath, Strings.NA(), Strings.Na(), Strings.NA(), Strings.mW(), Strings.NB(), F(seconds), Strings.Nb(), settings.FrameRate.ToString(), Strings.MO(), Strings.NC(), Strings.Nc(), Strings.ND(), Strings.Nd(), Strings.NE(), Strings.Ne(), Strings.NF(), Strings.Nf(), Strings.NG(), Strings.Ng(), Strings.NH(), Strings.Nh(), Strings.MI(), Path.Combine(temporary, $"{Strings.NI()}{index}.mp4") });
+        // The working directory is the temporary folder so relative names in the filter file
+        // resolve.
+        await RunAsync(ffmpeg, inputs, token, reportProgress, temporary);
+    }
+    private static async Task<ProbedStream[]> ProbeStreamsAsync(string ffprobe, string filePath, CancellationToken token)
+    {
+        if (!File.Exists(filePath)) throw new FileNotFoundException(Strings.NV() + filePath);
+        using var document = JsonDocument.Parse(await RunAsync(ffprobe, new[] { "-v", Strings.kR(), "-print_format", "json", "-show_format", "-show_streams", filePath }, token));
+        // Used for streams that report no positive duration of their own.
+        var probedDuration = document.RootElement.TryGetProperty("format", out var format) && format.TryGetProperty("duration", out var formatDuration) && double.TryParse(formatDuration.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var parsed) && double.IsFinite(parsed) ? parsed : 0d;
+        return document.RootElement.GetProperty("streams").EnumerateArray().Select(stream => new ProbedStream(
+            stream.GetProperty("codec_type").GetString()!,
+            stream.TryGetProperty(Strings.cn(), out var width) ? width.GetInt32() : 0,
+            stream.TryGetProperty(Strings.co(), out var height) ? height.GetInt32() : 0,
+            stream.TryGetProperty("duration", out var item) && double.TryParse(item.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var streamDuration) && double.IsFinite(streamDuration) && streamDuration > 0 ? streamDuration : probedDuration)).ToArray();
+    }
+    internal static double ReadDurationProperty(JsonElement element)
+        => element.TryGetProperty("duration", out var item) && double.TryParse(item.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var duration) && double.IsFinite(duration) && duration > 0 ? duration : 0d;
+    internal static string FormatTimestamp(double seconds) => TimeSpan.FromSeconds(seconds).ToString(Strings.jA(), System.Globalization.CultureInfo.InvariantCulture);
+    private static async Task<string> RunAsync(string encoder, IEnumerable<string> arguments, CancellationToken token, Action<string>? onOutput = null, string? workingDirectory = null)
+    {
+        token.ThrowIfCancellationRequested();
+        // ArgumentList passes each argument as-is, so paths with spaces need no quoting.
+        var startInfo = new ProcessStartInfo(encoder) { UseShellExecute = false, CreateNoWindow = true, RedirectStandardError = true, RedirectStandardOutput = true }; if (workingDirectory is not null) startInfo.WorkingDirectory = workingDirectory;
+        foreach (var item in arguments) startInfo.ArgumentList.Add(item);
+        using var process = Process.Start(startInfo) ?? throw new IOException("无法启动视频编码器。");
+        await using var cancellation = token.Register(() => { try { if (!process.HasExited) process.Kill(true); } catch (InvalidOperationException) { } });
+        async Task<string> readOutput()
+        {
+            var outputBuilder = new System.Text.StringBuilder();
+            // When onOutput is given, lines go only to it, and the returned string is empty.
+            while (await process.StandardOutput.ReadLineAsync() is { } line) { if (onOutput is not null) onOutput(line); else outputBuilder.AppendLine(line); }
+            return outputBuilder.ToString();
+        }
+        // Standard output and standard error are drained concurrently, so neither pipe can fill
+        // and stall the process.
+        var outputTask = readOutput(); var errorTask = process.StandardError.ReadToEndAsync();
+        // Waits without the token so a killed process is fully reaped before cancellation is
+        // reported.
+        await process.WaitForExitAsync(CancellationToken.None); var failure = await errorTask; var output = await outputTask; token.ThrowIfCancellationRequested();
+        // Error text is cut to 3000 characters.
+        if (process.ExitCode != 0) throw new InvalidOperationException("视频编码失败：" + failure[..Math.Min(failure.Length, 3000)]);
+        return output;
+    }
+}
