@@ -3,11 +3,11 @@ using System.Text.Json.Serialization;
 namespace GarreZa.Models;
 
 public sealed class ScreenPoint { public double X { get; set; } public double Y { get; set; } }
-public sealed class PagePoint { public double HorizontalAngle { get; set; } public double VerticalAngle { get; set; } }
+public sealed class PagePoint { public double Ath { get; set; } public double Atv { get; set; } }
 
 /// <summary>
-/// Unlike the small settings classes below, none of these lists or nested objects are initialised.
-/// A new or partially deserialized element holds null in all of them.
+/// A new element has its lists and text fields set; Presentation, RichText, SubtitleStyle and
+/// Movement start null until an edit or deserialization assigns them.
 /// </summary>
 public sealed class PageElement
 {
@@ -18,19 +18,19 @@ public sealed class PageElement
     [JsonIgnore]
     public bool IsScreenFixed => Presentation?.AnchorMode == TextAnchorMode.Screen
         || (Presentation?.AnchorMode != TextAnchorMode.Scene && Kind == PageElementKind.DigitalHuman);
-    public PresentationSettings Presentation { get; set; }
-    public RichTextDocument RichText { get; set; }
-    public List<LanguageText> Languages { get; set; }
-    public List<InteractionRule> Interactions { get; set; }
-    public List<SubtitleCue> Subtitles { get; set; }
-    public SubtitleStyle SubtitleStyle { get; set; }
+    public PresentationSettings? Presentation { get; set; }
+    public RichTextDocument? RichText { get; set; }
+    public List<LanguageText> Languages { get; set; } = new();
+    public List<InteractionRule> Interactions { get; set; } = new();
+    public List<SubtitleCue> Subtitles { get; set; } = new();
+    public SubtitleStyle? SubtitleStyle { get; set; }
     public bool CrossScenePlayback { get; set; }
-    public MovementBounds Movement { get; set; }
-    public string DisplayTitle { get; set; }
-    public string DisplayDescription { get; set; }
-    public List<HotspotAsset> GalleryItems { get; set; }
-    public string Id { get; set; }
-    public string Name { get; set; }
+    public MovementBounds? Movement { get; set; }
+    public string DisplayTitle { get; set; } = "";
+    public string DisplayDescription { get; set; } = "";
+    public List<HotspotAsset> GalleryItems { get; set; } = new();
+    public string Id { get; set; } = Guid.NewGuid().ToString("N");
+    public string Name { get; set; } = "";
     public PageElementKind Kind { get; set; }
     /// <summary>
     /// A Movable element counts as a model only when Source ends in .glb, in any case. Source must
@@ -49,57 +49,57 @@ public sealed class PageElement
     /// </summary>
     [JsonIgnore]
     public bool IsGif => Kind == PageElementKind.DigitalHuman && Path.GetExtension(Source).Equals(".gif", StringComparison.OrdinalIgnoreCase);
-    public List<ScreenPoint> ScreenCorners { get; set; }
-    public string Source { get; set; }
+    public List<ScreenPoint> ScreenCorners { get; set; } = [new() { X = 0.35, Y = 0.35 }, new() { X = 0.65, Y = 0.35 }, new() { X = 0.65, Y = 0.65 }, new() { X = 0.35, Y = 0.65 }];
+    public string Source { get; set; } = "";
     public WebSourceKind WebSourceKind { get; set; }
     public WebOpenMode WebOpenMode { get; set; }
-    public string WebRootPath { get; set; }
+    public string WebRootPath { get; set; } = "";
     public bool WebPopupWindow { get; set; }
-    public double WebDesktopWidth { get; set; }
-    public double WebDesktopHeight { get; set; }
-    public double WebMobileWidth { get; set; }
-    public double WebMobileHeight { get; set; }
+    public double WebDesktopWidth { get; set; } = 80;
+    public double WebDesktopHeight { get; set; } = 80;
+    public double WebMobileWidth { get; set; } = 90;
+    public double WebMobileHeight { get; set; } = 80;
     public bool WebDesktopPixels { get; set; }
     public bool WebMobilePixels { get; set; }
 
     public bool WebPauseMusic { get; set; }
-    public string HotspotOwnerId { get; set; }
+    public string HotspotOwnerId { get; set; } = "";
     public double AnchorAth { get; set; }
     public double AnchorAtv { get; set; }
-    public List<string> Frames { get; set; }
+    public List<string> Frames { get; set; } = new();
     public int FrameStart { get; set; }
-    public double FrameRate { get; set; }
+    public double FrameRate { get; set; } = 12;
     public bool FrameAutoPlay { get; set; }
     public double ModelYaw { get; set; }
     public double ModelPitch { get; set; }
-    public double ModelLight { get; set; }
-    public string ModelBackground { get; set; }
+    public double ModelLight { get; set; } = 1;
+    public string ModelBackground { get; set; } = "#FF000000";
     public bool ModelTransparent { get; set; }
     public bool ModelAutoRotate { get; set; }
-    public string ImageText { get; set; }
-    public string CaptionPosition { get; set; }
-    public double CaptionWidth { get; set; }
-    public double CaptionHeight { get; set; }
-    public string CaptionWritingMode { get; set; }
-    public string TextAlign { get; set; }
+    public string ImageText { get; set; } = "";
+    public string CaptionPosition { get; set; } = "bottom";
+    public double CaptionWidth { get; set; } = 100;
+    public double CaptionHeight { get; set; } = 30;
+    public string CaptionWritingMode { get; set; } = "horizontal";
+    public string TextAlign { get; set; } = "left";
     public bool Bold { get; set; }
     public bool Italic { get; set; }
     public bool Underline { get; set; }
     public double LetterSpacing { get; set; }
     public double LineHeight { get; set; }
-    public string InputLabel { get; set; }
-    public string InputLabelFontFamily { get; set; }
-    public double InputLabelFontSize { get; set; }
-    public string InputLabelColor { get; set; }
-    public string InputLabelAlign { get; set; }
-    public string InputPlaceholder { get; set; }
+    public string InputLabel { get; set; } = "";
+    public string InputLabelFontFamily { get; set; } = "Segoe UI";
+    public double InputLabelFontSize { get; set; } = 16;
+    public string InputLabelColor { get; set; } = "#FFFFFFFF";
+    public string InputLabelAlign { get; set; } = "left";
+    public string InputPlaceholder { get; set; } = "";
     public bool InputMultiline { get; set; }
-    public string Text { get; set; }
-    public string FontFamily { get; set; }
-    public double FontSize { get; set; }
-    public string TextColor { get; set; }
-    public string BackgroundColor { get; set; }
-    public double BackgroundOpacity { get; set; }
+    public string Text { get; set; } = "";
+    public string FontFamily { get; set; } = "Segoe UI";
+    public double FontSize { get; set; } = 24;
+    public string TextColor { get; set; } = "#FFFFFFFF";
+    public string BackgroundColor { get; set; } = "#FF000000";
+    public double BackgroundOpacity { get; set; } = 0.35;
     public bool ChromaEnabled { get; set; }
     public bool AutoPlay { get; set; }
     public bool ClickToExpand { get; set; }
@@ -109,17 +109,17 @@ public sealed class PageElement
     /// </summary>
     public bool Loop { get => _loop ?? Kind != PageElementKind.Video; set => _loop = value; }
     bool? _loop;
-    public string AudioSource { get; set; }
+    public string AudioSource { get; set; } = "";
     public bool AudioLoop { get; set; }
     public bool PlaySound { get; set; }
     public double ScreenAspectRatio { get; set; }
     public bool FitMediaOnLoad { get; set; }
     public bool LockAspect { get; set; }
-    public string ChromaColor { get; set; }
-    public double ChromaTolerance { get; set; }
-    public double ChromaSoftness { get; set; }
-    public List<PagePoint> Corners { get; set; }
-    public List<PagePoint> OriginalCorners { get; set; }
+    public string ChromaColor { get; set; } = "#FF00FF00";
+    public double ChromaTolerance { get; set; } = 0.08;
+    public double ChromaSoftness { get; set; } = 0.03;
+    public List<PagePoint> Corners { get; set; } = new();
+    public List<PagePoint> OriginalCorners { get; set; } = new();
     public override string ToString() => Name;
 }
 /// <summary>
@@ -162,16 +162,16 @@ public sealed class PolygonPoint { public double HorizontalAngle { get; set; } p
 
 public sealed class TourProject
 {
-    public string Name { get; set; }
+    public string Name { get; set; } = "";
     public bool StartSceneLittlePlanet { get; set; }
-    public List<SceneGroup> Groups { get; set; }
-    public List<TourScene> Scenes { get; set; }
-    public MediaLibrary Library { get; set; }
+    public List<SceneGroup> Groups { get; set; } = new();
+    public List<TourScene> Scenes { get; set; } = new();
+    public MediaLibrary Library { get; set; } = new();
     public string PresentationTheme { get; set; }
-    public string DefaultLanguage { get; set; }
-    public List<NamedTextStyle> TextStyles { get; set; }
-    public List<GuideStep> GuideSteps { get; set; }
-    public List<string> UserHotspotIcons { get; set; }
+    public string DefaultLanguage { get; set; } = "zh-CN";
+    public List<NamedTextStyle> TextStyles { get; set; } = new();
+    public List<GuideStep> GuideSteps { get; set; } = new();
+    public List<string> UserHotspotIcons { get; set; } = new();
     /// <summary>
     /// Not written to the project JSON, so a deserialized project has it null until assigned.
     /// </summary>
@@ -181,21 +181,21 @@ public sealed class TourProject
 
 public sealed class SceneGroup
 {
-    public string Id { get; set; }
-    public string Name { get; set; }
+    public string Id { get; set; } = Guid.NewGuid().ToString("N");
+    public string Name { get; set; } = "";
 
     public override string ToString() => Name;
 }
 
 public sealed class TourScene
 {
-    public string Id { get; set; }
-    public string GroupId { get; set; }
+    public string Id { get; set; } = Guid.NewGuid().ToString("N");
+    public string GroupId { get; set; } = "";
     public bool IsStartScene { get; set; }
     public bool AutoRoam { get; set; }
-    public string Name { get; set; }
-    public string PanoramaPath { get; set; }
-    public string PanoramaTileFolder { get; set; }
+    public string Name { get; set; } = "";
+    public string PanoramaPath { get; set; } = "";
+    public string PanoramaTileFolder { get; set; } = "";
     public Scene3DSettings World3D { get; set; } = new();
 
     /// <summary>
@@ -211,26 +211,22 @@ public sealed class TourScene
     [JsonIgnore]
     public string ThumbnailPath => string.IsNullOrWhiteSpace(CoverImagePath) ? PanoramaPath : CoverImagePath;
 
-    public string CoverImagePath { get; set; }
-    /// <summary>
-    /// The view settings are created up front, but element lists, audio, effects and masks start
-    /// null.
-    /// </summary>
+    public string CoverImagePath { get; set; } = "";
     public TourView InitialView { get; set; } = new();
     public ViewLimit ViewLimit { get; set; } = new();
-    public string CompareSceneId { get; set; }
+    public string CompareSceneId { get; set; } = "";
     public PictureAdjustment Picture { get; set; } = new();
-    public List<SceneElement> Elements { get; set; }
-    public List<string> HotspotGroups { get; set; }
-    public List<PageElement> PageElements { get; set; }
+    public List<SceneElement> Elements { get; set; } = new();
+    public List<string> HotspotGroups { get; set; } = new();
+    public List<PageElement> PageElements { get; set; } = new();
     public double TransitionSeconds { get; set; }
     public double TransitionDirection { get; set; }
-    public SceneAudio BackgroundMusic { get; set; }
-    public SceneAudio VoiceOver { get; set; }
-    public SceneEffects Effects { get; set; }
-    public SceneMask SkyMask { get; set; }
-    public SceneMask GroundMask { get; set; }
-    public SceneSandTable SandTable { get; set; }
+    public SceneAudio BackgroundMusic { get; set; } = new();
+    public SceneAudio VoiceOver { get; set; } = new();
+    public SceneEffects Effects { get; set; } = new();
+    public SceneMask SkyMask { get; set; } = new() { Kind = MaskKind.Sky };
+    public SceneMask GroundMask { get; set; } = new() { Kind = MaskKind.Ground };
+    public SceneSandTable SandTable { get; set; } = new();
 
     public override string ToString() => Name;
 }

@@ -53,11 +53,11 @@ public static class HotspotAnimation
             bool namedStacked = Path.GetFileNameWithoutExtension(item.IconPath).Contains(Localized.Strings.IndicatorFrameBase(), StringComparison.OrdinalIgnoreCase);
             // A vertical strip needs a height that is an exact multiple of the width; 64x640 gives
             // ten 64x64 frames.
-            if ((StackedSizes.Contains(hash) || namedStacked) && width > 0 && height > width && height % width == 0)
+            if ((StackedSizes.Contains($"{width}x{height}") || namedStacked) && width > 0 && height > width && height % width == 0)
                 return new HotspotIconAnimation(hash, width, width, height / width) { Vertical = true };
             // A horizontal strip needs a width that is an exact multiple of the height; 640x64
             // gives ten 64x64 frames.
-            if ((WholeImageSizes.Contains(hash) || namedStacked) && height > 0 && width > height && width % height == 0)
+            if ((WholeImageSizes.Contains($"{width}x{height}") || namedStacked) && height > 0 && width > height && width % height == 0)
                 return new HotspotIconAnimation(hash, height, height, width / height);
             return null;
         }

@@ -41,9 +41,9 @@ public static class HotspotLibrary
         // Defaults depend on the kind: media kinds fit on load and lock aspect, and web pages open
         // in a modal.
         var d = new PageElement { Kind = kind, ModelTransparent = kind == PageElementKind.Movable,
-            FitMediaOnLoad = kind is PageElementKind.Video or PageElementKind.Audio or PageElementKind.Model,
-            LockAspect = kind is PageElementKind.Video or PageElementKind.Audio or PageElementKind.Model,
-            WebOpenMode = kind == PageElementKind.Web ? WebOpenMode.Modal : WebOpenMode.Inline };
+            FitMediaOnLoad = kind is PageElementKind.Video or PageElementKind.Model3D,
+            LockAspect = kind is PageElementKind.Video or PageElementKind.Model3D,
+            WebOpenMode = kind == PageElementKind.Web ? WebOpenMode.Dialog : WebOpenMode.LegacyInline };
         // A restored surface uses its stored original placement rather than its current corners.
         if (page.OriginalCorners.Count == 4) page.Corners = page.OriginalCorners.Select(c => new PagePoint { Ath = c.Ath, Atv = c.Atv }).ToList();
         else if (page.Corners.Count == 4)

@@ -13,7 +13,7 @@ public static class KrpanoRegistration
         // Only macOS with a data root keeps the key file. Elsewhere the temporary key is deleted
         // after the check.
         var licenseRoot = OperatingSystem.IsMacOS() && dataRoot is not null ? Path.Combine(dataRoot, "license") : null;
-        try { return await RegisterWithCallbacks(tool, v => WritePlatformRegistrationAsync(v, licenseRoot), LicenseService.ReadRegistrationAsync, ActivateSharedLicenseAsync); }
+        try { return await RegisterWithCallbacks(tool, v => WritePlatformRegistrationAsync(v, licenseRoot), LicenseService.FetchRegistrationCodeAsync, ActivateSharedLicenseAsync); }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or System.ComponentModel.Win32Exception or InvalidOperationException) { return false; }
     }
 
@@ -75,7 +75,7 @@ public static class KrpanoRegistration
     }
 }
 
-public static class LicenseProtocol
+public static partial class LicenseProtocol
 {
     public const string Product = "garreza";
     public static bool Verify(string payload, string signature, string publicKey, string machine, string nonce, DateTimeOffset now)

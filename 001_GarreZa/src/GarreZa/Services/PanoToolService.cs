@@ -27,3 +27,9 @@ public sealed record PanoProgress(string Message, double? Percent)
 		return new PanoProgress(message.Length > 160 ? message[..157] + "..." : message, percent);
 	}
 }
+
+public static class PanoToolService
+{
+	public static string FindToolPath() => throw new NotImplementedException();
+	public static Task<PanoToolResult> BuildTilesAsync(string source, string sceneId, IProgress<PanoProgress> progress, CancellationToken token) => throw new NotImplementedException();
+}

@@ -28,6 +28,10 @@ public static class PlatformRuntime
 	public static void WriteSecret(string key, string value) => writeSecret(key, value);
 	public static string GetMachineCode() => machineCode();
 	/// <summary>
+	/// Secret-store key of the authorization code the user entered.
+	/// </summary>
+	public const string AuthorizationCodeKey = "authorization-code";
+	/// <summary>
 	/// Windows paths compare case-insensitively and other platforms ordinally.
 	/// </summary>
 	internal static StringComparison PathComparison => OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;

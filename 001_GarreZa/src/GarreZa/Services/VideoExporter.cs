@@ -1,9 +1,10 @@
 using System.Diagnostics;
 using System.Text.Json;
 using GarreZa.Models;
-using Strings = Localized.Strings;
 
 namespace GarreZa.Services;
+
+using Strings = Localized.Strings;
 
 /// <summary>
 /// Renders every scene to its own MP4 segment in a temporary folder, joins the segments in scene
@@ -38,6 +39,7 @@ public static class VideoExporter
     /// True when an icon path is set but no file exists at it.
     /// </summary>
     private static bool HasIcon(SceneElement element) => !string.IsNullOrWhiteSpace(element.IconPath) && !File.Exists(element.IconPath);
+    public static string[] PresentationWarnings(TourProject project) => throw new NotImplementedException();
     public static async Task<VideoDurationDefaults> ReadDefaultDurationsAsync(TourProject project, string? encoderPath = null, CancellationToken token = default)
     {
         var encoder = string.IsNullOrWhiteSpace(encoderPath) ? FindEncoder() : encoderPath!;
@@ -293,7 +295,7 @@ public static class VideoExporter
             var size = Math.Clamp((element.IconWidth > 0 ? element.IconWidth : 48) / 20, 1, 20);
             // If the icon file is absent, the hotspot becomes a placeholder text element instead
             // of an image.
-            elements.Add(new PageElement { Id = element.Id, Name = element.Name, Kind = File.Exists(icon) ? PageElementKind.Image : PageElementKind.Text, Source = icon, Text = "Lucide（暂不支持）", FontSize = 160, BackgroundOpacity = 0, Corners = new() { new() { HorizontalAngle = element.Ath - size, VerticalAngle = element.Atv - size }, new() { HorizontalAngle = element.Ath + size, VerticalAngle = element.Atv - size }, new() { HorizontalAngle = element.Ath + size, VerticalAngle = element.Atv + size }, new() { HorizontalAngle = element.Ath - size, VerticalAngle = element.Atv + size } } });
+            elements.Add(new PageElement { Id = element.Id, Name = element.Name, Kind = File.Exists(icon) ? PageElementKind.Image : PageElementKind.Text, Source = icon, Text = "Lucide（暂不支持）", FontSize = 160, BackgroundOpacity = 0, Corners = new() { new() { Ath = element.Ath - size, Atv = element.Atv - size }, new() { Ath = element.Ath + size, Atv = element.Atv - size }, new() { Ath = element.Ath + size, Atv = element.Atv + size }, new() { Ath = element.Ath - size, Atv = element.Atv + size } } });
         }
         foreach (var element in elements)
         {

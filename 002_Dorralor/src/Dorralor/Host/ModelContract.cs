@@ -76,7 +76,7 @@ public static class ModelContract
             // Field names must match the property name exactly, including case.
             var property = EditableProperties(target.GetType()).FirstOrDefault(candidate => candidate.Name == item.Name);
             // Id is the mutation address and stays read-only.
-            if (property == null || property.Name == nameof(PagePoint.Id))
+            if (property == null || property.Name == nameof(SceneElement.Id))
                 throw new ArgumentException("Unknown or read-only model field " + item.Name);
             var raw = item.Value;
             var value = JsonSerializer.Deserialize(raw.GetRawText(), property.PropertyType, RpcServer.Json);
