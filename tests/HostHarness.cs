@@ -12,8 +12,9 @@ namespace Dorralor.Tests;
 
 /// <summary>
 /// Joins RpcServer and EditorSession as Program does and plays the desktop shell's side of the
-/// framed JSON-RPC: it sends requests, answers the host's platform calls from an in-memory secret
-/// store and collects replies and notifications.
+/// framed JSON-RPC: it lays out the resources root from stubs/resources as the shell does, sends
+/// requests, answers the host's platform calls from an in-memory secret store and collects
+/// replies and notifications.
 /// </summary>
 internal sealed class HostHarness : IAsyncDisposable
 {
@@ -46,6 +47,7 @@ internal sealed class HostHarness : IAsyncDisposable
     public static async Task<HostHarness> StartAsync(bool initialize = true)
     {
         var host = new HostHarness();
+        ResourcesLayout.Apply(Path.Combine(AppContext.BaseDirectory, "resources"), host.Resources);
         Directory.CreateDirectory(host.Resources);
         if (initialize)
             await host.CallAsync(ResourceStrings.LoadString409(), new Dictionary<string, object?>

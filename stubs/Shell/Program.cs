@@ -14,7 +14,7 @@ using App.Resources;
 var data = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "dorralor-shell"));
 var resources = Path.Combine(data, "resources");
 Directory.CreateDirectory(data);
-Layout(Path.Combine(AppContext.BaseDirectory, "resources"), resources);
+ResourcesLayout.Apply(Path.Combine(AppContext.BaseDirectory, "resources"), resources);
 
 var codeFile = Path.Combine(data, "machine-code.txt");
 if (!File.Exists(codeFile)) File.WriteAllText(codeFile, new Fare.Xeger(ResourceStrings.LoadString406()).Generate());
@@ -157,26 +157,3 @@ static string Named(string text) =>
     text.Length > 1 && text[0] == '@' && int.TryParse(text[1..], out var number)
         ? (string)typeof(ResourceStrings).GetMethod("LoadString" + number)!.Invoke(null, null)!
         : text;
-
-// Copies each stand-in folder of stubs/resources to where the host looks it up.
-static void Layout(string source, string resources)
-{
-    var places = new Dictionary<string, string>
-    {
-        ["icons"] = Path.Combine(resources, ResourceStrings.LoadString147(), ResourceStrings.LoadString148()),
-    };
-    foreach (var (folder, target) in places)
-    {
-        var from = Path.Combine(source, folder);
-        if (!Directory.Exists(from)) continue;
-        foreach (var file in Directory.EnumerateFiles(from, "*", SearchOption.AllDirectories))
-        {
-            var destination = Path.Combine(target, Path.GetRelativePath(from, file));
-            // A frame strip is named as the host looks for the animated sibling of its still.
-            if (file.EndsWith(".strip.png", StringComparison.Ordinal))
-                destination = Path.Combine(target, Path.GetFileName(file)[..^".strip.png".Length] + ResourceStrings.LoadString169());
-            Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
-            File.Copy(file, destination, true);
-        }
-    }
-}

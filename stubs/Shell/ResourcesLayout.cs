@@ -1,0 +1,29 @@
+// Part of the desktop-shell stand-in: lays out the resources root that the host reads, copying
+// each stand-in folder of stubs/resources to where the host looks it up. The tests lay out the
+// same root with it.
+using App.Resources;
+
+internal static class ResourcesLayout
+{
+    public static void Apply(string source, string resources)
+    {
+        var places = new Dictionary<string, string>
+        {
+            ["icons"] = Path.Combine(resources, ResourceStrings.LoadString147(), ResourceStrings.LoadString148()),
+        };
+        foreach (var (folder, target) in places)
+        {
+            var from = Path.Combine(source, folder);
+            if (!Directory.Exists(from)) continue;
+            foreach (var file in Directory.EnumerateFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var destination = Path.Combine(target, Path.GetRelativePath(from, file));
+                // A frame strip is named as the host looks for the animated sibling of its still.
+                if (file.EndsWith(".strip.png", StringComparison.Ordinal))
+                    destination = Path.Combine(target, Path.GetFileName(file)[..^".strip.png".Length] + ResourceStrings.LoadString169());
+                Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
+                File.Copy(file, destination, true);
+            }
+        }
+    }
+}
