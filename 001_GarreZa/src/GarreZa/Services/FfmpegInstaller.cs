@@ -150,7 +150,7 @@ public static class FfmpegInstaller
         if (hashResponse.RequestMessage?.RequestUri?.Scheme != Uri.UriSchemeHttps) throw new IOException("URL hash FFmpeg non HTTPS.");
         var match = Regex.Match(await hashResponse.Content.ReadAsStringAsync(token), "^([a-f0-9]{64})  .*$");
         if (!match.Success) throw new IOException("Hash FFmpeg invalide.");
-        return match.Value;
+        return match.Groups[1].Value;
     }
 
     internal static void ExtractArchive(string zipPath, string destination, bool windows, CancellationToken token = default)

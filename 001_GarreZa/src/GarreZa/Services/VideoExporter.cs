@@ -39,7 +39,24 @@ public static class VideoExporter
     /// True when an icon path is set but no file exists at it.
     /// </summary>
     private static bool HasIcon(SceneElement element) => !string.IsNullOrWhiteSpace(element.IconPath) && !File.Exists(element.IconPath);
-    public static string[] PresentationWarnings(TourProject project) => throw new NotImplementedException();
+    /// <summary>
+    /// One warning per kind of content that the video cannot show, in scene order, each named once.
+    /// </summary>
+    public static string[] PresentationWarnings(TourProject project) => project.Scenes.SelectMany(scene => new[]
+    {
+        scene.Elements.Count > 0 || scene.PageElements.Any(element => element.Interactions.Count > 0) ? "视频中不能点击热点、数字人或网页，热点仅显示图标。" : null,
+        scene.Elements.Any(element => element.Polygon.Count > 0) ? "多边形热点没有图标，不会合成到视频。" : null,
+        scene.Elements.Any(HasIcon) ? "图标缺失的热点将被跳过。" : null,
+        scene.PageElements.Any(element => element.Kind == PageElementKind.Web || element.IsModel) ? "网页和 3D 模型暂不合成。" : null,
+        scene.PageElements.Any(element => element.Kind == PageElementKind.InteractiveInput) ? "输入提示不会合成到视频。" : null,
+        scene.PageElements.Any(element => element.IsVideo || element.IsGif) ? "视频和数字人从头自动循环播放，场景结束即截断。" : null,
+        scene.PageElements.Any(element => element.Kind == PageElementKind.DigitalHuman) ? "数字人按初始视角及编辑预览比例固定在球面上。" : null,
+        scene.AutoRoam || project.GuideSteps.Count > 0 ? "不包含自动漫游。" : null,
+        scene.TransitionSeconds > 0 ? "按场景顺序直接切换，不包含过渡。" : null,
+        scene.Effects.Particles != ParticlePreset.Legacy ? "天气效果暂不合成。" : null,
+        !string.IsNullOrWhiteSpace(scene.SkyMask.ImagePath) || !string.IsNullOrWhiteSpace(scene.GroundMask.ImagePath) ? "遮罩暂不合成。" : null,
+        !string.IsNullOrWhiteSpace(scene.SandTable.ImagePath) ? "沙盘暂不合成。" : null,
+    }).OfType<string>().Distinct().ToArray();
     public static async Task<VideoDurationDefaults> ReadDefaultDurationsAsync(TourProject project, string? encoderPath = null, CancellationToken token = default)
     {
         var encoder = string.IsNullOrWhiteSpace(encoderPath) ? FindEncoder() : encoderPath!;
