@@ -225,9 +225,10 @@ public static class Strings
     public static string Mg() => "crop=";
     public static string MH() => ":0:0";
 
-    // Panorama base [v0], with optional tone curve (lutrgb) and sharpening (geq).
+    // Panorama base [v0], with optional tone curve (lutrgb) and sharpening (geq); the still is
+    // filtered once and its frame repeated.
     public static string lw() => "[0:v]scale=";
-    public static string lX() => ",setsar=1[v0]";
+    public static string lX() => ",setsar=1,loop=loop=-1:size=1[v0]";
     public static string lx() => "clip(val*";
     public static string lY() => "+255*";
     public static string ly() => "*pow(1-val/255,2)+255*";
@@ -246,7 +247,7 @@ public static class Strings
     public static string Mc() => "',geq=r='";
     public static string MD() => "':g='";
     public static string Md() => "':b='";
-    public static string ME() => "',setsar=1[v0]";
+    public static string ME() => "',setsar=1,loop=loop=-1:size=1[v0]";
 
     // Element source [e#] -> 1024x1024 texture with alpha [s#].
     public static string MS() => ":v]";
