@@ -133,7 +133,7 @@ public sealed class RichTextParagraph { public string Align { get; set; } = "lef
 /// <summary>
 /// FontSize is nullable so an unset size stays distinct from any explicit value, including 0.
 /// </summary>
-public sealed class TextRun { public string Text { get; set; } = ""; public string FontFamily { get; set; } public double? FontSize { get; set; } public string Color { get; set; } public bool Bold { get; set; } public bool Italic { get; set; } public bool Underline { get; set; } }
+public sealed class TextRun { public string Text { get; set; } = ""; public string? FontFamily { get; set; } public double? FontSize { get; set; } public string? Color { get; set; } public bool Bold { get; set; } public bool Italic { get; set; } public bool Underline { get; set; } }
 public sealed class LanguageText { public string Language { get; set; } = "当前语言"; public RichTextDocument Document { get; set; } = new(); }
 public sealed class NamedTextStyle { public string Name { get; set; } = "标题"; public PresentationSettings Presentation { get; set; } = new(); public string FontFamily { get; set; } = "Segoe UI"; public double FontSize { get; set; } = 24; public string TextColor { get; set; } = "#FFFFFFFF"; public string BackgroundColor { get; set; } = "#FF000000"; public double BackgroundOpacity { get; set; } = 0.35; }
 public sealed class InteractionRule { public InteractionTrigger Trigger { get; set; } public List<InteractionAction> Actions { get; set; } = new(); }
