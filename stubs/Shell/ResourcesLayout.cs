@@ -10,6 +10,7 @@ internal static class ResourcesLayout
         var places = new Dictionary<string, string>
         {
             ["icons"] = Path.Combine(resources, ResourceStrings.LoadString147(), ResourceStrings.LoadString148()),
+            ["viewer"] = Path.Combine(resources, ResourceStrings.LoadString151()),
         };
         foreach (var (folder, target) in places)
         {
@@ -21,6 +22,9 @@ internal static class ResourcesLayout
                 // A frame strip is named as the host looks for the animated sibling of its still.
                 if (file.EndsWith(".strip.png", StringComparison.Ordinal))
                     destination = Path.Combine(target, Path.GetFileName(file)[..^".strip.png".Length] + ResourceStrings.LoadString169());
+                // The viewer's blank hotspot image goes where the host looks for its default icon.
+                if (file == Path.Combine(from, "hotspot.png"))
+                    destination = Path.Combine(target, ResourceStrings.LoadString152(), ResourceStrings.LoadString153());
                 Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
                 File.Copy(file, destination, true);
             }
