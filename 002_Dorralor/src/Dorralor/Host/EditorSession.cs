@@ -690,7 +690,7 @@ public sealed partial class EditorSession : IAsyncDisposable
         }
         if (action == ResourceStrings.LoadString110())
         {
-            ModelContract.Patch(Scene, JsonSerializer.SerializeToElement(new { changes = p.GetProperty(ResourceStrings.LoadString111()) }));
+            ModelContract.Patch(Scene, JsonSerializer.SerializeToElement(new { InitialView = p.GetProperty(ResourceStrings.LoadString111()) }));
             previewReady = false;
             return;
         }
@@ -701,7 +701,7 @@ public sealed partial class EditorSession : IAsyncDisposable
             var target = (object?)Scene.PageElements.FirstOrDefault(item => item.Id == objectId) ??
                          Scene.Elements.FirstOrDefault(item => item.Id == objectId);
             if (target is not null)
-                ModelContract.Patch(target, JsonSerializer.SerializeToElement(new { display = p.GetProperty(ResourceStrings.LoadString113()) }));
+                ModelContract.Patch(target, JsonSerializer.SerializeToElement(new { Presentation = p.GetProperty(ResourceStrings.LoadString113()) }));
             previewReady = false;
             return;
         }
@@ -716,9 +716,10 @@ public sealed partial class EditorSession : IAsyncDisposable
             var target = (object?)Scene.PageElements.FirstOrDefault(item => item.Id == objectId) ??
                          Scene.Elements.FirstOrDefault(item => item.Id == objectId);
             if (target is not null)
-                ModelContract.Patch(target, JsonSerializer.SerializeToElement(new { media = p.GetProperty(ResourceStrings.LoadString117()) }));
+                ModelContract.Patch(target, JsonSerializer.SerializeToElement(target is PageElement
+                    ? new { Source = p.GetProperty(ResourceStrings.LoadString117()) } : (object)new { SourcePath = p.GetProperty(ResourceStrings.LoadString117()) }));
             if (target is SceneElement sceneMedia && p.TryGetProperty(ResourceStrings.LoadString118(), out var mediaPoints))
-                ModelContract.Patch(sceneMedia, JsonSerializer.SerializeToElement(new { points = mediaPoints }));
+                ModelContract.Patch(sceneMedia, JsonSerializer.SerializeToElement(new { Polygon = mediaPoints }));
             previewReady = false;
             return;
         }
@@ -727,11 +728,11 @@ public sealed partial class EditorSession : IAsyncDisposable
             var target = (object?)Scene.PageElements.FirstOrDefault(item => item.Id == objectId) ??
                          Scene.Elements.FirstOrDefault(item => item.Id == objectId);
             if (target is not null)
-                ModelContract.Patch(target, JsonSerializer.SerializeToElement(new { text = p.GetProperty(ResourceStrings.LoadString120()) }));
+                ModelContract.Patch(target, JsonSerializer.SerializeToElement(new { Text = p.GetProperty(ResourceStrings.LoadString120()) }));
             if (target is PageElement textImage && p.TryGetProperty(ResourceStrings.LoadString121(), out var geometry))
                 PresentationValidation.ApplyDisplay(textImage, geometry);
             if (target is PageElement textWeb && p.TryGetProperty(ResourceStrings.LoadString122(), out var textGeometry))
-                ModelContract.Patch(textWeb, JsonSerializer.SerializeToElement(new { textGeometry }));
+                ModelContract.Patch(textWeb, JsonSerializer.SerializeToElement(new { Corners = textGeometry }));
             previewReady = false;
             return;
         }
@@ -768,13 +769,13 @@ public sealed partial class EditorSession : IAsyncDisposable
             if (action == ResourceStrings.LoadString127() || action == ResourceStrings.LoadString128())
             {
                 if (p.TryGetProperty(ResourceStrings.LoadString130(), out var corners))
-                    ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { corners }));
+                    ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { Corners = corners }));
                 if (overlay.IsScreenFixed && p.TryGetProperty(ResourceStrings.LoadString131(), out var screenCorners))
-                    ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { screenCorners }));
+                    ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { ScreenCorners = screenCorners }));
             }
             if ((action == ResourceStrings.LoadString127() || action == ResourceStrings.LoadString128()) &&
                 p.TryGetProperty(ResourceStrings.LoadString132(), out var crop))
-                ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { crop }));
+                ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { ScreenAspectRatio = crop }));
             if (action == ResourceStrings.LoadString128())
             {
                 overlay.FitMediaOnLoad = false;
@@ -788,10 +789,10 @@ public sealed partial class EditorSession : IAsyncDisposable
             if (action == ResourceStrings.LoadString129())
                 ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new
                 {
-                    chromaEnabled = true,
-                    chromaColor = Str(p, ResourceStrings.LoadString133()),
-                    chromaTolerance = 0.08,
-                    chromaSoftness = 0.03
+                    ChromaEnabled = true,
+                    ChromaColor = Str(p, ResourceStrings.LoadString133()),
+                    ChromaTolerance = 0.08,
+                    ChromaSoftness = 0.03
                 }));
             return;
         }
@@ -813,7 +814,7 @@ public sealed partial class EditorSession : IAsyncDisposable
             // polygon. The anchor is then kept within ±180 and ±90.
             if (p.TryGetProperty(ResourceStrings.LoadString118(), out var points) &&
                 points.ValueKind == JsonValueKind.Array && points.GetArrayLength() >= 3)
-                ModelContract.Patch(element, JsonSerializer.SerializeToElement(new { points }));
+                ModelContract.Patch(element, JsonSerializer.SerializeToElement(new { Polygon = points }));
             element.Ath = Math.Clamp(Num(p, ResourceStrings.LoadString136(), 0d), -180d, 180d);
             element.Atv = Math.Clamp(Num(p, ResourceStrings.LoadString137(), 0d), -90d, 90d);
         }
@@ -824,7 +825,7 @@ public sealed partial class EditorSession : IAsyncDisposable
             element.IconHeight = Math.Clamp(Num(p, ResourceStrings.LoadString140(), 0d), 8d, 3840d);
         }
         else if (action == ResourceStrings.LoadString141() && p.TryGetProperty(ResourceStrings.LoadString130(), out var style))
-            ModelContract.Patch(element, JsonSerializer.SerializeToElement(new { style }));
+            ModelContract.Patch(element, JsonSerializer.SerializeToElement(new { ContentCorners = style }));
         else if (action == ResourceStrings.LoadString142())
         {
             var targetSceneId = Str(p, ResourceStrings.LoadString90(), ResourceStrings.LoadString42());
