@@ -1,0 +1,177 @@
+using System.Text.Json;
+using App.Resources;
+using GarreZa.Models;
+using GarreZa.Services;
+using SkiaSharp;
+using Xunit;
+
+namespace Dorralor.Tests;
+
+public class EditTests
+{
+    private static string S(int n) => n switch
+    {
+        46 => ResourceStrings.LoadString46(), 47 => ResourceStrings.LoadString47(), 53 => ResourceStrings.LoadString53(),
+        54 => ResourceStrings.LoadString54(), 60 => ResourceStrings.LoadString60(), 61 => ResourceStrings.LoadString61(), 63 => ResourceStrings.LoadString63(),
+        64 => ResourceStrings.LoadString64(), 66 => ResourceStrings.LoadString66(), 68 => ResourceStrings.LoadString68(),
+        76 => ResourceStrings.LoadString76(), 77 => ResourceStrings.LoadString77(), 78 => ResourceStrings.LoadString78(),
+        79 => ResourceStrings.LoadString79(), 83 => ResourceStrings.LoadString83(), 84 => ResourceStrings.LoadString84(),
+        86 => ResourceStrings.LoadString86(), 88 => ResourceStrings.LoadString88(), 90 => ResourceStrings.LoadString90(),
+        92 => ResourceStrings.LoadString92(), 98 => ResourceStrings.LoadString98(), 100 => ResourceStrings.LoadString100(),
+        102 => ResourceStrings.LoadString102(), 127 => ResourceStrings.LoadString127(), 130 => ResourceStrings.LoadString130(),
+        136 => ResourceStrings.LoadString136(), _ => throw new ArgumentOutOfRangeException(nameof(n))
+    };
+
+    /// <summary>
+    /// Puts a project of the given scenes into the session and returns the host and its state. Open
+    /// cannot load a project yet (ProjectResources is still missing), so the project is set on the
+    /// session as open would set it.
+    /// </summary>
+    private static async Task<(HostHarness Host, JsonElement State)> OpenAsync(int scenes = 1)
+    {
+        var host = await HostHarness.StartAsync();
+        var project = new TourProject { Scenes = Enumerable.Range(1, scenes).Select(i => new TourScene { Name = "s" + i }).ToList() };
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var session = typeof(HostHarness).GetField("session", flags)!.GetValue(host)!;
+        session.GetType().GetField("project", flags)!.SetValue(session, project);
+        session.GetType().GetField("selectedSceneId", flags)!.SetValue(session, project.Scenes[0].Id);
+        session.GetType().GetMethod("ResetHistory", flags)!.Invoke(session, null);
+        var state = await host.CallAsync(ResourceStrings.LoadString277());
+        return (host, state);
+    }
+
+    private static Task<JsonElement> Edit(HostHarness host, string action, Dictionary<string, object?>? args = null)
+    {
+        args ??= new();
+        args["edit"] = action;
+        return host.CallAsync(ResourceStrings.LoadString425(), args);
+    }
+
+    private static JsonElement Scene(JsonElement state) => state.GetProperty("project").GetProperty("Scenes")[0];
+
+    [Fact]
+    public async Task HotspotsAreAddedPatchedReorderedGroupedAndRemovedAsUndoSteps()
+    {
+        var (host, state) = await OpenAsync();
+        await using var _ = host;
+        state = await Edit(host, "addHotspot", new() { ["type"] = "Link", [S(136)] = 30.0 });
+        var first = state.GetProperty("selectedItemId").GetString()!;
+        var hotspot = Scene(state).GetProperty("Elements")[0];
+        Assert.Equal(("Link", 30.0, "Hotspot 1"), (hotspot.GetProperty("Type").GetString(), hotspot.GetProperty("Ath").GetDouble(), hotspot.GetProperty("Name").GetString()));
+
+        state = await Edit(host, "patch", new() { ["target"] = S(47), ["values"] = new { Name = "Door" } });
+        state = await Edit(host, "addHotspot");
+        state = await Edit(host, "moveHotspot", new() { [S(84)] = -1 });
+        Assert.Equal(["Hotspot 2", "Door"], Scene(state).GetProperty("Elements").EnumerateArray().Select(e => e.GetProperty("Name").GetString()));
+
+        state = await Edit(host, "selectHotspot", new() { [S(102)] = first });
+        state = await Edit(host, "hotspotGroup", new() { [S(64)] = "Rooms" });
+        state = await Edit(host, "hotspotGroup", new() { [S(60)] = S(66), [S(64)] = "Rooms" });
+        Assert.Equal("Rooms", Scene(state).GetProperty("Elements")[1].GetProperty("Group").GetString());
+
+        // Reorder within the group only: the one grouped hotspot has no neighbour to swap with.
+        state = await Edit(host, "moveHotspot", new() { [S(84)] = -1, ["group"] = "Rooms" });
+        Assert.Equal("Door", Scene(state).GetProperty("Elements")[1].GetProperty("Name").GetString());
+
+        state = await host.CallAsync(ResourceStrings.LoadString423());
+        Assert.Equal("", Scene(state).GetProperty("Elements")[1].GetProperty("Group").GetString());
+        state = await host.CallAsync(ResourceStrings.LoadString424());
+        Assert.Equal("Rooms", Scene(state).GetProperty("Elements")[1].GetProperty("Group").GetString());
+
+        state = await Edit(host, "removeHotspot");
+        Assert.Equal(1, Scene(state).GetProperty("Elements").GetArrayLength());
+        Assert.Equal(JsonValueKind.Null, state.GetProperty("selectedItemId").ValueKind);
+    }
+
+    [Fact]
+    public async Task PageElementsAreAddedResetCentredMovedByTheViewerAndRemovedWithTheirReferences()
+    {
+        var (host, state) = await OpenAsync();
+        await using var _ = host;
+        var sceneId = Scene(state).GetProperty("Id").GetString()!;
+        state = await Edit(host, "addPage", new() { [S(136)] = 40.0 });
+        var page = Scene(state).GetProperty("PageElements")[0];
+        var pageId = page.GetProperty("Id").GetString()!;
+        Assert.Equal(("Text", "Text", 4), (page.GetProperty("Kind").GetString(), page.GetProperty("Text").GetString(), page.GetProperty("Corners").GetArrayLength()));
+        Assert.Equal(28.0, page.GetProperty("Corners")[0].GetProperty("Ath").GetDouble());
+
+        state = await Edit(host, "patch", new() { ["target"] = S(53), ["values"] = new { Text = "Hello", FontSize = 40 } });
+        Assert.Equal("Hello", Scene(state).GetProperty("PageElements")[0].GetProperty("Text").GetString());
+        state = await Edit(host, "resetPage", new() { ["kind"] = "Video" });
+        page = Scene(state).GetProperty("PageElements")[0];
+        Assert.Equal(("Video", true), (page.GetProperty("Kind").GetString(), page.GetProperty("FitMediaOnLoad").GetBoolean()));
+
+        // The viewer drags the page; the corners it reports become the page's corners.
+        var corners = new[] { new { Ath = 1.0, Atv = 1.0 }, new { Ath = 2.0, Atv = 1.0 }, new { Ath = 2.0, Atv = 2.0 }, new { Ath = 1.0, Atv = 2.0 } };
+        state = await Edit(host, "viewer", new() { [S(98)] = S(127), [S(100)] = sceneId, [S(102)] = pageId, [S(130)] = corners });
+        Assert.Equal(2.0, Scene(state).GetProperty("PageElements")[0].GetProperty("Corners")[1].GetProperty("Ath").GetDouble());
+        state = await Edit(host, "centrePage", new() { [S(136)] = 100.0 });
+        Assert.Equal(88.0, Scene(state).GetProperty("PageElements")[0].GetProperty("Corners")[0].GetProperty("Ath").GetDouble());
+
+        // A hotspot whose click shows the page loses that action when the page goes.
+        await Edit(host, "addHotspot");
+        await Edit(host, "patch", new() { ["target"] = S(47), ["values"] = new { Interactions = new[] { new { Trigger = "Click", Actions = new[] { new { Type = "Show", TargetId = pageId } } } } } });
+        await Edit(host, "selectPage", new() { [S(102)] = pageId });
+        state = await Edit(host, "removePage");
+        Assert.Equal(0, Scene(state).GetProperty("PageElements").GetArrayLength());
+        Assert.Equal(0, Scene(state).GetProperty("Elements")[0].GetProperty("Interactions")[0].GetProperty("Actions").GetArrayLength());
+        Assert.StartsWith("1 ", state.GetProperty("editingMessage").GetString());
+    }
+
+    [Fact]
+    public async Task FramesAssetsAndSandSpotsEditTheirListsAndScenesAreSelectedAndRemoved()
+    {
+        var (host, state) = await OpenAsync();
+        await using var _ = host;
+        var sceneId = Scene(state).GetProperty("Id").GetString()!;
+        var files = new[] { "f10.png", "f2.png" }.Select(name => Path.Combine(host.Root, name)).ToArray();
+        foreach (var file in files)
+        {
+            using var bitmap = new SKBitmap(4, 4);
+            using var stream = File.Create(file);
+            bitmap.Encode(stream, SKEncodedImageFormat.Png, 100);
+        }
+        await Edit(host, "addPage", new() { ["kind"] = "Frames" });
+        state = await Edit(host, "frames", new() { [S(76)] = S(53), [S(79)] = files });
+        Assert.Equal(files.Reverse(), Scene(state).GetProperty("PageElements")[0].GetProperty("Frames").EnumerateArray().Select(f => f.GetString()));
+
+        await Edit(host, "addHotspot");
+        state = await Edit(host, "assets", new() { [S(79)] = files });
+        state = await Edit(host, "assets", new() { [S(61)] = S(83), [S(78)] = 0, [S(84)] = 1 });
+        var hotspot = Scene(state).GetProperty("Elements")[0];
+        Assert.Equal(files.Reverse(), hotspot.GetProperty("Assets").EnumerateArray().Select(a => a.GetProperty("SourcePath").GetString()));
+
+        state = await Edit(host, "sandSpot", new() { [S(90)] = sceneId, [S(92)] = 0.25 });
+        state = await Edit(host, "sandSpot", new() { [S(88)] = S(83), [S(78)] = 0, [S(90)] = sceneId, [S(92)] = 0.75 });
+        Assert.Equal(0.75, Scene(state).GetProperty("SandTable").GetProperty("Spots")[0].GetProperty("Left").GetDouble());
+        state = await Edit(host, "sandSpot", new() { [S(88)] = S(68), [S(78)] = 0 });
+        Assert.Equal(0, Scene(state).GetProperty("SandTable").GetProperty("Spots").GetArrayLength());
+
+        state = await Edit(host, "selectScene", new() { [S(100)] = sceneId });
+        Assert.Equal(JsonValueKind.Null, state.GetProperty("selectedItemId").ValueKind);
+        state = await Edit(host, "removeScene", new() { [S(100)] = sceneId });
+        Assert.Equal(0, state.GetProperty("project").GetProperty("Scenes").GetArrayLength());
+        Assert.Equal(JsonValueKind.Null, state.GetProperty("selectedSceneId").ValueKind);
+    }
+
+    [Fact]
+    public async Task EditsAreRefusedForAStaleVersionAnUnknownTargetABadValueOrAnUnlicensedTour()
+    {
+        var (host, state) = await OpenAsync();
+        await using (host)
+        {
+            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = "nowhere", ["values"] = new { Name = "x" } }));
+            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(46), ["values"] = new { DefaultLanguage = 5 } }));
+            await Assert.ThrowsAsync<HostError>(() => Edit(host, "addHotspot", new() { ["type"] = 99 }));
+            Assert.False((await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("hasUndo").GetBoolean());
+            var old = state.GetProperty("projectVersion").GetString();
+            await host.CallAsync(ResourceStrings.LoadString420());
+            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["projectVersion"] = old, ["target"] = S(46), ["values"] = new { Name = "x" } }));
+            Assert.Equal("", (await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("project").GetProperty("Name").GetString());
+        }
+        // Editing a tour of more than one scene needs a licence, which this build never has.
+        (host, _) = await OpenAsync(scenes: 2);
+        await using (host)
+            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(54), ["values"] = new { Fov = 60 } }));
+    }
+}
