@@ -30,7 +30,11 @@ public class EditTests
     private static async Task<(HostHarness Host, JsonElement State)> OpenAsync(int scenes = 1)
     {
         var host = await HostHarness.StartAsync();
-        var project = new TourProject { Scenes = Enumerable.Range(1, scenes).Select(i => new TourScene { Name = "s" + i }).ToList() };
+        var panorama = Path.Combine(host.Root, "pano.jpg");
+        using (var bitmap = new SKBitmap(256, 128))
+        using (var stream = File.Create(panorama))
+            bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
+        var project = new TourProject { Scenes = Enumerable.Range(1, scenes).Select(i => new TourScene { Name = "s" + i, PanoramaPath = panorama }).ToList() };
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         var session = typeof(HostHarness).GetField("session", flags)!.GetValue(host)!;
         session.GetType().GetField("project", flags)!.SetValue(session, project);
@@ -92,6 +96,10 @@ public class EditTests
         state = await Edit(host, "addPage", new() { [S(136)] = 40.0 });
         var page = Scene(state).GetProperty("PageElements")[0];
         var pageId = page.GetProperty("Id").GetString()!;
+        // The preview is rebuilt and the viewer is handed the page elements.
+        Assert.Equal((true, 1, ""), (state.GetProperty("hasPreview").GetBoolean(), state.GetProperty("previewVersion").GetInt32(),
+            state.GetProperty("editingMessage").GetString()));
+        Assert.Contains(pageId, state.GetProperty("editingCode").GetString());
         Assert.Equal(("Text", "Text", 4), (page.GetProperty("Kind").GetString(), page.GetProperty("Text").GetString(), page.GetProperty("Corners").GetArrayLength()));
         Assert.Equal(28.0, page.GetProperty("Corners")[0].GetProperty("Ath").GetDouble());
 
