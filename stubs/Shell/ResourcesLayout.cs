@@ -2,6 +2,7 @@
 // each stand-in folder of stubs/resources to where the host looks it up. The tests lay out the
 // same root with it.
 using App.Resources;
+using GarreZa.Services;
 
 internal static class ResourcesLayout
 {
@@ -10,6 +11,7 @@ internal static class ResourcesLayout
         var places = new Dictionary<string, string>
         {
             ["icons"] = Path.Combine(resources, ResourceStrings.LoadString147(), ResourceStrings.LoadString148()),
+            ["krpanotools"] = Path.GetDirectoryName(PanoToolService.FindToolPath(resources))!,
         };
         foreach (var (folder, target) in places)
         {
@@ -21,8 +23,13 @@ internal static class ResourcesLayout
                 // A frame strip is named as the host looks for the animated sibling of its still.
                 if (file.EndsWith(".strip.png", StringComparison.Ordinal))
                     destination = Path.Combine(target, Path.GetFileName(file)[..^".strip.png".Length] + ResourceStrings.LoadString169());
+                // The pano tool script is copied under the name the host runs on this platform, executable.
+                if (folder == "krpanotools")
+                    destination = PanoToolService.FindToolPath(resources);
                 Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
                 File.Copy(file, destination, true);
+                if (folder == "krpanotools" && !OperatingSystem.IsWindows())
+                    File.SetUnixFileMode(destination, File.GetUnixFileMode(destination) | UnixFileMode.UserExecute | UnixFileMode.GroupExecute | UnixFileMode.OtherExecute);
             }
         }
     }

@@ -31,7 +31,7 @@ public static class PlatformImages
 		// Creates the destination folder, resolved from the full path, before writing.
 		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(destination))!);
 		using SKImage snapshot = surface.Snapshot();
-		bool png = Path.GetExtension(destination).Equals(".jpg", StringComparison.OrdinalIgnoreCase);
+		bool png = Path.GetExtension(destination).Equals(".png", StringComparison.OrdinalIgnoreCase);
 		using SKData data = snapshot.Encode(png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, 96);
 		using FileStream output = File.Create(destination);
 		data.SaveTo(output);

@@ -2,6 +2,7 @@ namespace GarreZa.Services;
 
 public static class Scene3DAssets
 {
-    public static bool IsModel(string path) => throw new NotImplementedException();
-    public static void Validate(string path) => throw new NotImplementedException();
+    /// <summary>A .glb file (any letter case) becomes a 3D scene instead of a panorama.</summary>
+    public static bool IsModel(string path) => Path.GetExtension(path).Equals(Localized.Strings.O(), StringComparison.OrdinalIgnoreCase);
+    public static void Validate(string path) => HotspotLibrary.ValidateGlb(path);
 }

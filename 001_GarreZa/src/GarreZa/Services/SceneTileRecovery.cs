@@ -60,7 +60,7 @@ public static class SceneTileRecovery
 						for (int row = 1; row <= count; row++)
 							for (int column = 1; column <= count; column++)
 							{
-								string file = Regex.Replace(template, @"%(i|l|c|y)", match =>
+								string file = Regex.Replace(template, @"%(0)?(i|l|c|y)", match =>
 								{
 									if (match.Groups[2].Value == "i")
 										return face;
