@@ -12,6 +12,7 @@ internal static class ResourcesLayout
         {
             ["icons"] = Path.Combine(resources, ResourceStrings.LoadString147(), ResourceStrings.LoadString148()),
             ["krpanotools"] = Path.GetDirectoryName(PanoToolService.FindToolPath(resources))!,
+            ["viewer"] = Path.Combine(resources, ResourceStrings.LoadString151()),
         };
         foreach (var (folder, target) in places)
         {
@@ -26,6 +27,9 @@ internal static class ResourcesLayout
                 // The pano tool script is copied under the name the host runs on this platform, executable.
                 if (folder == "krpanotools")
                     destination = PanoToolService.FindToolPath(resources);
+                // The viewer's blank hotspot image goes where the host looks for its default icon.
+                if (file == Path.Combine(from, "hotspot.png"))
+                    destination = Path.Combine(target, ResourceStrings.LoadString152(), ResourceStrings.LoadString153());
                 Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
                 File.Copy(file, destination, true);
                 if (folder == "krpanotools" && !OperatingSystem.IsWindows())
