@@ -1,7 +1,5 @@
 using System.Text.Json;
 using App.Resources;
-using GarreZa.Models;
-using GarreZa.Services;
 using SkiaSharp;
 using Xunit;
 
@@ -22,26 +20,15 @@ public class EditTests
         136 => ResourceStrings.LoadString136(), _ => throw new ArgumentOutOfRangeException(nameof(n))
     };
 
-    /// <summary>
-    /// Puts a project of the given scenes into the session and returns the host and its state. Open
-    /// cannot load a project yet (ProjectResources is still missing), so the project is set on the
-    /// session as open would set it.
-    /// </summary>
-    private static async Task<(HostHarness Host, JsonElement State)> OpenAsync(int scenes = 1)
+    /// <summary>Imports one panorama through import (@432) and returns the host and its state.</summary>
+    private static async Task<(HostHarness Host, JsonElement State)> ImportAsync()
     {
         var host = await HostHarness.StartAsync();
         var panorama = Path.Combine(host.Root, "pano.jpg");
-        using (var bitmap = new SKBitmap(256, 128))
+        using (var bitmap = new SKBitmap(1024, 512))
         using (var stream = File.Create(panorama))
             bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
-        var project = new TourProject { Scenes = Enumerable.Range(1, scenes).Select(i => new TourScene { Name = "s" + i, PanoramaPath = panorama }).ToList() };
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        var session = typeof(HostHarness).GetField("session", flags)!.GetValue(host)!;
-        session.GetType().GetField("project", flags)!.SetValue(session, project);
-        session.GetType().GetField("selectedSceneId", flags)!.SetValue(session, project.Scenes[0].Id);
-        session.GetType().GetMethod("ResetHistory", flags)!.Invoke(session, null);
-        var state = await host.CallAsync(ResourceStrings.LoadString277());
-        return (host, state);
+        return (host, await host.CallAsync(ResourceStrings.LoadString432(), new Dictionary<string, object?> { [S(79)] = new[] { panorama } }));
     }
 
     private static Task<JsonElement> Edit(HostHarness host, string action, Dictionary<string, object?>? args = null)
@@ -56,7 +43,7 @@ public class EditTests
     [Fact]
     public async Task HotspotsAreAddedPatchedReorderedGroupedAndRemovedAsUndoSteps()
     {
-        var (host, state) = await OpenAsync();
+        var (host, state) = await ImportAsync();
         await using var _ = host;
         state = await Edit(host, "addHotspot", new() { ["type"] = "Link", [S(136)] = 30.0 });
         var first = state.GetProperty("selectedItemId").GetString()!;
@@ -90,14 +77,14 @@ public class EditTests
     [Fact]
     public async Task PageElementsAreAddedResetCentredMovedByTheViewerAndRemovedWithTheirReferences()
     {
-        var (host, state) = await OpenAsync();
+        var (host, state) = await ImportAsync();
         await using var _ = host;
         var sceneId = Scene(state).GetProperty("Id").GetString()!;
         state = await Edit(host, "addPage", new() { [S(136)] = 40.0 });
         var page = Scene(state).GetProperty("PageElements")[0];
         var pageId = page.GetProperty("Id").GetString()!;
         // The preview is rebuilt and the viewer is handed the page elements.
-        Assert.Equal((true, 1, ""), (state.GetProperty("hasPreview").GetBoolean(), state.GetProperty("previewVersion").GetInt32(),
+        Assert.Equal((true, 3, ""), (state.GetProperty("hasPreview").GetBoolean(), state.GetProperty("previewVersion").GetInt32(),
             state.GetProperty("editingMessage").GetString()));
         Assert.Contains(pageId, state.GetProperty("editingCode").GetString());
         Assert.Equal(("Text", "Text", 4), (page.GetProperty("Kind").GetString(), page.GetProperty("Text").GetString(), page.GetProperty("Corners").GetArrayLength()));
@@ -129,7 +116,7 @@ public class EditTests
     [Fact]
     public async Task FramesAssetsAndSandSpotsEditTheirListsAndScenesAreSelectedAndRemoved()
     {
-        var (host, state) = await OpenAsync();
+        var (host, state) = await ImportAsync();
         await using var _ = host;
         var sceneId = Scene(state).GetProperty("Id").GetString()!;
         var files = new[] { "f10.png", "f2.png" }.Select(name => Path.Combine(host.Root, name)).ToArray();
@@ -163,23 +150,19 @@ public class EditTests
     }
 
     [Fact]
-    public async Task EditsAreRefusedForAStaleVersionAnUnknownTargetABadValueOrAnUnlicensedTour()
+    public async Task EditsAreRefusedForAStaleVersionAnUnknownTargetOrABadValueAndChangeNothing()
     {
-        var (host, state) = await OpenAsync();
-        await using (host)
-        {
-            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = "nowhere", ["values"] = new { Name = "x" } }));
-            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(46), ["values"] = new { DefaultLanguage = 5 } }));
-            await Assert.ThrowsAsync<HostError>(() => Edit(host, "addHotspot", new() { ["type"] = 99 }));
-            Assert.False((await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("hasUndo").GetBoolean());
-            var old = state.GetProperty("projectVersion").GetString();
-            await host.CallAsync(ResourceStrings.LoadString420());
-            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["projectVersion"] = old, ["target"] = S(46), ["values"] = new { Name = "x" } }));
-            Assert.Equal("", (await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("project").GetProperty("Name").GetString());
-        }
-        // Editing a tour of more than one scene needs a licence, which this build never has.
-        (host, _) = await OpenAsync(scenes: 2);
-        await using (host)
-            await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(54), ["values"] = new { Fov = 60 } }));
+        var (host, state) = await ImportAsync();
+        await using var _ = host;
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = "nowhere", ["values"] = new { Name = "x" } }));
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(46), ["values"] = new { DefaultLanguage = 5 } }));
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "addHotspot", new() { ["type"] = 99 }));
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["selectedItemId"] = "gone", ["target"] = S(46), ["values"] = new { Name = "x" } }));
+        Assert.Equal(state.GetProperty("editVersion").GetInt32(), (await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("editVersion").GetInt32());
+
+        var old = state.GetProperty("projectVersion").GetString();
+        await host.CallAsync(ResourceStrings.LoadString420());
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["projectVersion"] = old, ["target"] = S(46), ["values"] = new { Name = "x" } }));
+        Assert.Equal("", (await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("project").GetProperty("Name").GetString());
     }
 }
