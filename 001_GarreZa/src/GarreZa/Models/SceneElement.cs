@@ -44,7 +44,7 @@ public sealed class SceneElement
     public double ModelYaw { get; set; }
     public double ModelPitch { get; set; }
     public double ModelLight { get; set; } = 1;
-    public string ModelBackground { get; set; } = "#FF000000";
+    public string ModelBackground { get; set; } = "";
     public bool ModelTransparent { get; set; }
     public bool ModelAutoRotate { get; set; }
     public string FontFamily { get; set; } = "Segoe UI";
@@ -52,7 +52,7 @@ public sealed class SceneElement
     public string TextColor { get; set; } = "#FFFFFFFF";
     public string BackgroundColor { get; set; } = "#FF000000";
     public double BackgroundOpacity { get; set; } = 0.35;
-    public string CaptionPosition { get; set; } = "bottom";
+    public string CaptionPosition { get; set; } = "below";
     public double CaptionWidth { get; set; } = 100;
     public double CaptionHeight { get; set; } = 30;
     public string CaptionWritingMode { get; set; } = "horizontal";

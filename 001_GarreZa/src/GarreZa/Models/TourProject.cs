@@ -73,11 +73,11 @@ public sealed class PageElement
     public double ModelYaw { get; set; }
     public double ModelPitch { get; set; }
     public double ModelLight { get; set; } = 1;
-    public string ModelBackground { get; set; } = "#FF000000";
+    public string ModelBackground { get; set; } = "";
     public bool ModelTransparent { get; set; }
     public bool ModelAutoRotate { get; set; }
     public string ImageText { get; set; } = "";
-    public string CaptionPosition { get; set; } = "bottom";
+    public string CaptionPosition { get; set; } = "below";
     public double CaptionWidth { get; set; } = 100;
     public double CaptionHeight { get; set; } = 30;
     public string CaptionWritingMode { get; set; } = "horizontal";
@@ -126,7 +126,7 @@ public sealed class PageElement
 /// Visible defaults to true and the entrance lasts 0.4 seconds. Card, Entrance and Hover start
 /// null.
 /// </summary>
-public sealed class PresentationSettings { public bool Visible { get; set; } = true; public bool Locked { get; set; } public int ZIndex { get; set; } public TextAnchorMode AnchorMode { get; set; } public double DelaySeconds { get; set; } public double DurationSeconds { get; set; } = 0.4; public CardStyle Card { get; set; } public EntranceEffect Entrance { get; set; } public HoverEffect Hover { get; set; } }
+public sealed class PresentationSettings { public bool Visible { get; set; } = true; public bool Locked { get; set; } public int ZIndex { get; set; } public TextAnchorMode AnchorMode { get; set; } public double DelaySeconds { get; set; } public double DurationSeconds { get; set; } = 0.4; public CardStyle? Card { get; set; } public EntranceEffect Entrance { get; set; } public HoverEffect Hover { get; set; } }
 public sealed class CardStyle { public double Radius { get; set; } public double Padding { get; set; } = 12; public double BorderWidth { get; set; } public string BorderColor { get; set; } = "#FFFFFFFF"; public double Shadow { get; set; } public double Outline { get; set; } public double Glow { get; set; } public double MaxHeight { get; set; } public double BackdropBlur { get; set; } }
 public sealed class RichTextDocument { public List<RichTextParagraph> Paragraphs { get; set; } = new(); }
 public sealed class RichTextParagraph { public string Align { get; set; } = "left"; public double LineHeight { get; set; } public List<TextRun> Runs { get; set; } = new(); }
@@ -142,7 +142,7 @@ public sealed class InteractionAction { public InteractionActionType Type { get;
 /// Opacity and BackgroundOpacity are separate settings. The defaults give a fully opaque style over
 /// a 0.65 background.
 /// </summary>
-public sealed class SubtitleStyle { public string TimingMode { get; set; } = "sceneProgress"; public string Position { get; set; } = "bottom"; public string FontFamily { get; set; } = "Segoe UI"; public double FontSize { get; set; } = 28; public string TextColor { get; set; } = "#FFFFFFFF"; public string BackgroundColor { get; set; } = "#FF000000"; public double BackgroundOpacity { get; set; } = 0.65; public double Opacity { get; set; } = 1; }
+public sealed class SubtitleStyle { public string TimingMode { get; set; } = "element"; public string Position { get; set; } = "bottom"; public string FontFamily { get; set; } = "Segoe UI"; public double FontSize { get; set; } = 28; public string TextColor { get; set; } = "#FFFFFFFF"; public string BackgroundColor { get; set; } = "#FF000000"; public double BackgroundOpacity { get; set; } = 0.65; public double Opacity { get; set; } = 1; }
 /// <summary>
 /// Nothing here requires EndSeconds to be at or after StartSeconds.
 /// </summary>

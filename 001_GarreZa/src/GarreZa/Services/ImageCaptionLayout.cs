@@ -18,7 +18,7 @@ public static class ImageCaptionLayout
             : (640 - captionWidth) / 2;
         // Side captions are centred vertically. A bottom caption starts at 360, just under the
         // page.
-        var y = element.CaptionPosition == "top" ? -captionHeight : vertical ? (360 - captionHeight) / 2 : 360;
+        var y = element.CaptionPosition == "above" ? -captionHeight : vertical ? (360 - captionHeight) / 2 : 360;
         var left = Math.Min(0, x); var top = Math.Min(0, y);
         // The caption sits outside the 640x360 page, so the last box is the union of page and
         // caption and can start at negative coordinates.
@@ -29,7 +29,7 @@ public static class ImageCaptionLayout
     public static (Box Image, Box Caption) Calculate(PageElement element, double imageWidth, double imageHeight, double width = 640, double height = 360)
     {
         var horizontal = element.CaptionPosition is "left" or "right";
-        var captionFirst = element.CaptionPosition is "top" or "left";
+        var captionFirst = element.CaptionPosition is "above" or "left";
         var captionWidth = element.CaptionWidth * width / 100;
         var captionHeight = element.CaptionHeight * height / 100;
         // If no caption size is given, 30% of the side is reserved. Max(1, …) keeps the space

@@ -9,6 +9,7 @@ namespace GarreZa.Services;
 /// <summary>Input validation for untrusted editor and player data.</summary>
 public static class PresentationValidation
 {
+    private const string HexColor = "^#([0-9a-fA-F]{2})?[0-9a-fA-F]{6}$";
     private static readonly HashSet<Type> AllowedTypes = new()
     {
         typeof(PresentationSettings), typeof(CardStyle), typeof(RichTextDocument), typeof(RichTextParagraph),
@@ -59,11 +60,12 @@ public static class PresentationValidation
             if (propertyValue is string text)
             {
                 if (text.Length > 1_000_000) throw new ArgumentException("String property is too large.");
-                // Any name ending in "Color" must be exactly "#" plus six hex digits, for example
-                // "#1a2B3c"; shorthand "#abc" and alpha forms are rejected.
-                if (property.Name.EndsWith("Color") || property.Name == "Color")
-                    if (!Regex.IsMatch(text, "^#[0-9a-fA-F]{6}$")) throw new ArgumentException("Color must be #RRGGBB.");
-                if (property.Name == "BackgroundColor" &&
+                // Any name ending in "Color" must be "#" plus six hex digits, optionally led by two
+                // alpha digits, for example "#1a2B3c" or "#FF1a2B3c"; shorthand "#abc" is rejected.
+                // A BackgroundColor may instead be one of the semantic translucent tokens.
+                if ((property.Name.EndsWith("Color") || property.Name == "Color") && property.Name != "BackgroundColor")
+                    if (!Regex.IsMatch(text, HexColor)) throw new ArgumentException("Color must be #RRGGBB or #AARRGGBB.");
+                if (property.Name == "BackgroundColor" && !Regex.IsMatch(text, HexColor) &&
                     text is not ("$color_neutral_translucent_inverted" or "$color_neutral_translucent_normal" or
                         "$color_neutral_translucent_dark" or "$color_neutral_translucent_light"))
                     throw new ArgumentException("Background color must be transparent or an approved semantic translucent token.");
@@ -150,7 +152,7 @@ public static class PresentationValidation
     /// </summary>
     public static void ValidateCaption(string position, double width, double height, string mode)
     {
-        if (position is not ("above" or "below" or "bottom" or "top") || mode is not ("horizontal-tb" or "vertical-rl") ||
+        if (position is not ("above" or "below" or "left" or "right") || mode is not ("horizontal" or "vertical") ||
             !double.IsFinite(width) || !double.IsFinite(height) || width < 0 || width > 100 || height < 0 || height > 100)
             throw new ArgumentException("Caption styling is invalid.");
     }
@@ -287,8 +289,8 @@ public static class PresentationValidation
             throw new ArgumentException("Picture corners are invalid.");
         if (value is double number && (!double.IsFinite(number) || (jsonProperty.Name == "Rate" && (number < 6 || number > 240)) || (jsonProperty.Name == "BackgroundOpacity" && (number < 0 || number > 1)) || (jsonProperty.Name == "Atv" && Math.Abs(number) > 90)))
             throw new ArgumentException("Numeric display value is invalid.");
-        if (jsonProperty.Name.EndsWith("Color") && value is string color && !Regex.IsMatch(color, "^#[0-9a-fA-F]{6}$"))
-            throw new ArgumentException("Color must be #RRGGBB.");
+        if (jsonProperty.Name.EndsWith("Color") && value is string color && !Regex.IsMatch(color, HexColor))
+            throw new ArgumentException("Color must be #RRGGBB or #AARRGGBB.");
         property.SetValue(target, value);
     }
 }

@@ -18,6 +18,11 @@ public static class ProjectStore
     {
         var project = Restore(File.ReadAllText(path));
         project.FilePath = Path.GetFullPath(path);
+        // Paths relative to the project file, as a package holds them, are made absolute.
+        var folder = Path.GetDirectoryName(project.FilePath)!;
+        string Resolve(string item) => string.IsNullOrWhiteSpace(item) || ProjectResources.IsRemote(item) || Path.IsPathRooted(item)
+            ? item : Path.GetFullPath(Path.Combine(folder, item));
+        ProjectResources.Map(project, Resolve, Resolve, null, null);
         return project;
     }
 

@@ -1168,9 +1168,10 @@ public sealed partial class EditorSession : IAsyncDisposable
             }
             // Comparison ignores case on Windows only. The newest path goes first and the list
             // keeps 12 entries.
+            path = Path.GetFullPath(path);
             recent.RemoveAll(item => item.Equals(path,
                 OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
-            recent.Insert(0, Path.GetFullPath(path));
+            recent.Insert(0, path);
             File.WriteAllText(file, JsonSerializer.Serialize(recent.Take(12)));
         }
         catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)

@@ -111,11 +111,12 @@ public static class ModelContract
             // NaN is false and would otherwise let it through.
             if (!double.IsFinite(number)) throw new ArgumentException("Number must be finite: " + name);
             var limits = Range(name, owner);
-            // These four names accept 0 even though it lies outside their range. With the (8,
-            // 3840) range, 0 and 8 pass, while 5 and 4000 throw.
+            // These four names, and ScreenAspectRatio (0 means unset), accept 0 even though it lies
+            // outside their range. With the (8, 3840) range, 0 and 8 pass, while 5 and 4000 throw.
             if (limits != null && (number < limits.Value.min || number > limits.Value.max) &&
                 !((name == ResourceStrings.LoadString183() || name == ResourceStrings.LoadString184() ||
-                   name == ResourceStrings.LoadString185() || name == ResourceStrings.LoadString186()) && number == 0))
+                   name == ResourceStrings.LoadString185() || name == ResourceStrings.LoadString186() ||
+                   name == nameof(PageElement.ScreenAspectRatio)) && number == 0))
                 throw new ArgumentException("Number is out of range: " + name);
         }
         if (name == ResourceStrings.LoadString188() && !(value is string typeName &&
@@ -148,12 +149,13 @@ public static class ModelContract
             throw new ArgumentException("ScreenPoint warp geometry must be four finite normalized points.");
         if (value is string text && text.Length > 1_000_000)
             throw new ArgumentException("Text value is too large.");
-        // Any name containing "Path", plus three listed names, must be a drive-rooted path such as
-        // C:\ or C:/, or a UNC path starting with \\. Control characters are not allowed anywhere
-        // after the root.
+        // Any name containing "Path", plus three listed names, must be empty or an absolute path:
+        // drive-rooted such as C:\ or C:/, a UNC path starting with \\, or rooted at / as on macOS
+        // and Linux. Control characters are not allowed anywhere after the root. BackgroundColor
+        // holds a colour and is never taken for a path.
         if ((name.Contains("Path") || name == ResourceStrings.LoadString204() || name == ResourceStrings.LoadString205() ||
-             name == ResourceStrings.LoadString206()) &&
-            value is string path && !System.Text.RegularExpressions.Regex.IsMatch(path, @"^([A-Za-z]:[\\/]|\\\\)[^\x00-\x1F]+$"))
+             name == ResourceStrings.LoadString206()) && name != nameof(PageElement.BackgroundColor) &&
+            value is string path && !System.Text.RegularExpressions.Regex.IsMatch(path, @"^(([A-Za-z]:[\\/]|\\\\|/)[^\x00-\x1F]+)?$"))
             throw new ArgumentException("Must be an absolute media or web path.");
         // Strings are enumerable, so they are excluded here so they are not walked character by
         // character.
