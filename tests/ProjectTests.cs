@@ -14,14 +14,7 @@ public class ProjectTests
     /// each type, a page element of each kind, a text style, a guide step and a subtitle.</summary>
     private static TourProject DefaultsProject(string folder)
     {
-        var panorama = Path.Combine(folder, "pano.jpg");
-        using (var bitmap = new SKBitmap(256, 128))
-        {
-            bitmap.Erase(SKColors.SteelBlue);
-            using var stream = File.Create(panorama);
-            bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
-        }
-        var scene = new TourScene { Name = "hall", PanoramaPath = panorama, IsStartScene = true };
+        var scene = new TourScene { Name = "hall", PanoramaPath = Panorama(folder), IsStartScene = true };
         foreach (var type in Enum.GetValues<SceneElementType>())
         {
             var element = new SceneElement { Name = type.ToString() };
@@ -40,6 +33,16 @@ public class ProjectTests
         project.TextStyles.Add(new NamedTextStyle());
         project.GuideSteps.Add(new GuideStep { SceneId = scene.Id });
         return project;
+    }
+
+    private static string Panorama(string folder)
+    {
+        var panorama = Path.Combine(folder, "pano.jpg");
+        using var bitmap = new SKBitmap(256, 128);
+        bitmap.Erase(SKColors.SteelBlue);
+        using var stream = File.Create(panorama);
+        bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
+        return panorama;
     }
 
     private static Dictionary<string, object?> PathArg(string path) => new() { [ResourceStrings.LoadString362()] = path };
@@ -67,6 +70,32 @@ public class ProjectTests
         // The newest of the files saved or opened comes first in the recent projects.
         var recent = await host.CallAsync(ResourceStrings.LoadString419());
         Assert.Equal([copy, file], recent.EnumerateArray().Select(item => item.GetProperty("path").GetString()));
+    }
+
+    [Fact]
+    public async Task UndoAndRedoStepThroughAnImportAndKeepWhereTheProjectSaves()
+    {
+        await using var host = await HostHarness.StartAsync();
+        var file = Path.Combine(host.Root, "empty.json");
+        ProjectStore.Save(new TourProject(), file);
+        await host.CallAsync(ResourceStrings.LoadString421(), PathArg(file));
+        var imported = await host.CallAsync(ResourceStrings.LoadString432(),
+            new Dictionary<string, object?> { [ResourceStrings.LoadString79()] = new[] { Panorama(host.Root) } });
+        Assert.True(imported.GetProperty("dirty").GetBoolean());
+
+        JsonElement state = default;
+        for (var step = 0; step < 2; step++) state = await host.CallAsync(ResourceStrings.LoadString423());
+        Assert.Equal(0, state.GetProperty("project").GetProperty("Scenes").GetArrayLength());
+        Assert.False(state.GetProperty("dirty").GetBoolean());
+        Assert.False(state.GetProperty("hasUndo").GetBoolean());
+        Assert.Equal(file, state.GetProperty("projectFile").GetString());
+
+        for (var step = 0; step < 2; step++) state = await host.CallAsync(ResourceStrings.LoadString424());
+        Assert.False(state.GetProperty("hasRedo").GetBoolean());
+        Assert.Equal(imported.GetProperty("project").GetProperty("Scenes")[0].GetProperty("Id").GetString(),
+            state.GetProperty("project").GetProperty("Scenes")[0].GetProperty("Id").GetString());
+        Assert.NotEqual("", state.GetProperty("project").GetProperty("Scenes")[0].GetProperty("PanoramaTileFolder").GetString());
+        Assert.Equal(file, state.GetProperty("projectFile").GetString());
     }
 
     [Fact]
