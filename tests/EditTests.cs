@@ -1,5 +1,7 @@
 using System.Text.Json;
 using App.Resources;
+using GarreZa.Models;
+using GarreZa.Services;
 using SkiaSharp;
 using Xunit;
 
@@ -150,7 +152,7 @@ public class EditTests
     }
 
     [Fact]
-    public async Task EditsAreRefusedForAStaleVersionAnUnknownTargetOrABadValueAndChangeNothing()
+    public async Task EditsAreRefusedForAStaleVersionAnUnknownTargetOrABadValueAndForAnUnlicensedTourOfTwoScenes()
     {
         var (host, state) = await ImportAsync();
         await using var _ = host;
@@ -164,5 +166,11 @@ public class EditTests
         await host.CallAsync(ResourceStrings.LoadString420());
         await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["projectVersion"] = old, ["target"] = S(46), ["values"] = new { Name = "x" } }));
         Assert.Equal("", (await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("project").GetProperty("Name").GetString());
+
+        // Editing a tour of more than one scene needs a licence, which this build never has.
+        var file = Path.Combine(host.Root, "two.json");
+        ProjectStore.Save(new TourProject { Scenes = [new TourScene(), new TourScene()] }, file);
+        await host.CallAsync(ResourceStrings.LoadString421(), new Dictionary<string, object?> { [ResourceStrings.LoadString362()] = file });
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(46), ["values"] = new { Name = "x" } }));
     }
 }
