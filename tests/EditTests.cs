@@ -9,18 +9,8 @@ namespace Dorralor.Tests;
 
 public class EditTests
 {
-    private static string S(int n) => n switch
-    {
-        46 => ResourceStrings.LoadString46(), 47 => ResourceStrings.LoadString47(), 53 => ResourceStrings.LoadString53(),
-        54 => ResourceStrings.LoadString54(), 60 => ResourceStrings.LoadString60(), 61 => ResourceStrings.LoadString61(), 63 => ResourceStrings.LoadString63(),
-        64 => ResourceStrings.LoadString64(), 66 => ResourceStrings.LoadString66(), 68 => ResourceStrings.LoadString68(),
-        76 => ResourceStrings.LoadString76(), 77 => ResourceStrings.LoadString77(), 78 => ResourceStrings.LoadString78(),
-        79 => ResourceStrings.LoadString79(), 83 => ResourceStrings.LoadString83(), 84 => ResourceStrings.LoadString84(),
-        86 => ResourceStrings.LoadString86(), 88 => ResourceStrings.LoadString88(), 90 => ResourceStrings.LoadString90(),
-        92 => ResourceStrings.LoadString92(), 98 => ResourceStrings.LoadString98(), 100 => ResourceStrings.LoadString100(),
-        102 => ResourceStrings.LoadString102(), 127 => ResourceStrings.LoadString127(), 130 => ResourceStrings.LoadString130(),
-        136 => ResourceStrings.LoadString136(), _ => throw new ArgumentOutOfRangeException(nameof(n))
-    };
+    /// <summary>The value of ResourceStrings.LoadStringN(), for the keys and actions the session names through it.</summary>
+    private static string S(int n) => (string)typeof(ResourceStrings).GetMethod("LoadString" + n)!.Invoke(null, null)!;
 
     /// <summary>Imports one panorama through import (@432) and returns the host and its state.</summary>
     private static async Task<(HostHarness Host, JsonElement State)> ImportAsync()
