@@ -1,7 +1,6 @@
-using System.Reflection;
+using System.Text.Json;
 using System.Xml.Linq;
 using App.Resources;
-using Dorralor.Host;
 using GarreZa.Models;
 using GarreZa.Services;
 using SkiaSharp;
@@ -16,7 +15,7 @@ public class ExportTests
     {
         await using var host = await HostHarness.StartAsync();
         var project = Project(host.Root, 2);
-        Load(host, project, project.Scenes[1].Id);
+        await Open(host, project);
 
         var preview = (await host.CallAsync(ResourceStrings.LoadString427())).GetProperty("preview").GetString()!;
         Assert.True(File.Exists(preview));
@@ -25,7 +24,8 @@ public class ExportTests
         Assert.Equal(1, state.GetProperty("previewVersion").GetInt32());
 
         var tour = XElement.Load(Path.Combine(Path.GetDirectoryName(preview)!, "tour.xml"));
-        Assert.Contains("scene_" + project.Scenes[1].Id, (string?)tour.Attribute("onstart"));
+        // Open selects the first scene, and the preview starts on it rather than on the start scene.
+        Assert.Contains("scene_" + project.Scenes[0].Id, (string?)tour.Attribute("onstart"));
         // The editor's preview is not watermarked; the untiled scene shows its panorama.
         var sphere = tour.Descendants("sphere").Single();
         Assert.DoesNotContain("watermarked", (string?)sphere.Attribute("url"));
@@ -37,14 +37,14 @@ public class ExportTests
     {
         await using var host = await HostHarness.StartAsync();
         var project = Project(host.Root, 1);
-        Load(host, project, project.Scenes[0].Id);
+        await Open(host, project);
         var standalone = await host.CallAsync(ResourceStrings.LoadString427(), new Dictionary<string, object?> { [ResourceStrings.LoadString436()] = true });
         Assert.True(File.Exists(standalone.GetProperty("path").GetString()));
         Assert.False(standalone.GetProperty("licensed").GetBoolean());
         var playback = await host.CallAsync(ResourceStrings.LoadString428());
         Assert.True(File.Exists(playback.GetProperty("path").GetString()));
 
-        Load(host, Project(host.Root, 2), project.Scenes[0].Id);
+        await Open(host, Project(host.Root, 2));
         await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString428()));
     }
 
@@ -53,7 +53,7 @@ public class ExportTests
     {
         await using var host = await HostHarness.StartAsync();
         var project = Project(host.Root, 1);
-        Load(host, project, project.Scenes[0].Id);
+        await Open(host, project);
         var folder = Path.Combine(host.Root, "out");
         var args = new Dictionary<string, object?> { [ResourceStrings.LoadString289()] = folder };
         // Unlicensed, a final export needs the watermark flag.
@@ -97,21 +97,17 @@ public class ExportTests
         finally { Directory.Delete(root, true); }
     }
 
-    /// <summary>
-    /// Puts the project into the session as open (@421) leaves it, with the scene selected. Open
-    /// still refuses the paths of this platform, so the session's fields are set directly.
-    /// </summary>
-    private static void Load(HostHarness host, TourProject project, string selected)
+    /// <summary>Saves the project and opens it in the session, which selects its first scene.</summary>
+    private static Task<JsonElement> Open(HostHarness host, TourProject project)
     {
-        const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-        var session = typeof(HostHarness).GetField("session", flags)!.GetValue(host)!;
-        typeof(EditorSession).GetField("project", flags)!.SetValue(session, project);
-        typeof(EditorSession).GetField("selectedSceneId", flags)!.SetValue(session, selected);
+        var path = Path.Combine(host.Root, "tour-" + project.Scenes.Count + ".json");
+        ProjectStore.Save(project, path);
+        return host.CallAsync(ResourceStrings.LoadString421(), new Dictionary<string, object?> { [ResourceStrings.LoadString362()] = path });
     }
 
     /// <summary>
     /// The first scene has six cube faces and two hotspots (one linking back to it with the default
-    /// icon, one polygon); the others are untiled.
+    /// icon, one polygon); the others are untiled, and the last is the start scene.
     /// </summary>
     private static TourProject Project(string root, int scenes)
     {
@@ -130,6 +126,7 @@ public class ExportTests
             }
             project.Scenes.Add(scene);
         }
+        project.Scenes[^1].IsStartScene = true;
         return project;
     }
 
