@@ -109,7 +109,7 @@ public static class KrpanoExporter
         string icon = string.IsNullOrWhiteSpace(item.IconPath) ? defaultIcon ?? "" : item.IconPath;
         var hotspot = new XElement("hotspot", new XAttribute("name", "hs_" + item.Id), new XAttribute("tooltip", item.Name),
             new XAttribute("type", item.Type), new XAttribute("ath", item.Ath), new XAttribute("atv", item.Atv));
-        if (item.Polygon.Count == 0) hotspot.Add(new XAttribute("url", Media(icon, media, false)));
+        if (item.Polygon.Count == 0) hotspot.Add(new XAttribute("url", Media(icon, media, watermark)));
         foreach (var point in item.Polygon)
             hotspot.Add(new XElement("point", new XAttribute("ath", point.HorizontalAngle), new XAttribute("atv", point.VerticalAngle)));
         if (item.IconWidth > 0) hotspot.Add(new XAttribute("width", item.IconWidth));
