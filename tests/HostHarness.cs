@@ -49,15 +49,17 @@ internal sealed class HostHarness : IAsyncDisposable
         var host = new HostHarness();
         ResourcesLayout.Apply(Path.Combine(AppContext.BaseDirectory, "resources"), host.Resources);
         Directory.CreateDirectory(host.Resources);
-        if (initialize)
-            await host.CallAsync(ResourceStrings.LoadString409(), new Dictionary<string, object?>
-            {
-                [ResourceStrings.LoadString403()] = host.Resources,
-                [ResourceStrings.LoadString404()] = host.Data,
-                [ResourceStrings.LoadString405()] = MachineCode()
-            });
+        if (initialize) await host.InitializeAsync(MachineCode());
         return host;
     }
+
+    /// <summary>Sends initialize with this harness's resources and data roots.</summary>
+    public Task<JsonElement> InitializeAsync(string machineCode) => CallAsync(ResourceStrings.LoadString409(), new Dictionary<string, object?>
+    {
+        [ResourceStrings.LoadString403()] = Resources,
+        [ResourceStrings.LoadString404()] = Data,
+        [ResourceStrings.LoadString405()] = machineCode
+    });
 
     /// <summary>A machine code of the form that initialize checks, generated from the host's own pattern.</summary>
     public static string MachineCode() => new Fare.Xeger(ResourceStrings.LoadString406()).Generate();

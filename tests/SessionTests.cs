@@ -27,13 +27,23 @@ public class SessionTests
     public async Task InitializeRefusesAMachineCodeOutsideThePatternAndTheSessionStaysClosed()
     {
         await using var host = await HostHarness.StartAsync(initialize: false);
-        await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString409(), new Dictionary<string, object?>
-        {
-            [ResourceStrings.LoadString403()] = host.Resources,
-            [ResourceStrings.LoadString404()] = host.Data,
-            [ResourceStrings.LoadString405()] = "\n"
-        }));
+        await Assert.ThrowsAsync<HostError>(() => host.InitializeAsync("\n"));
         await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString277()));
+    }
+
+    [Fact]
+    public async Task InitializeRefusesAReleaseWhoseProgramDiffersFromItsManifest()
+    {
+        var manifest = Path.Combine(AppContext.BaseDirectory, ReleaseIntegrity.ManifestFileName);
+        var original = File.ReadAllText(manifest);
+        try
+        {
+            File.WriteAllText(manifest, new string('0', 64) + original[64..]);
+            await using var host = await HostHarness.StartAsync(initialize: false);
+            await Assert.ThrowsAsync<HostError>(() => host.InitializeAsync(HostHarness.MachineCode()));
+            await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString277()));
+        }
+        finally { File.WriteAllText(manifest, original); }
     }
 
     [Fact]
