@@ -25,7 +25,7 @@ internal sealed class HostHarness : IAsyncDisposable
     private readonly EditorSession session;
     private readonly Task run, reader;
     private readonly ConcurrentDictionary<string, TaskCompletionSource<JsonElement>> replies = new();
-    private readonly SemaphoreSlim writeLock = new(1, 1);
+    private readonly Framing framing;
     private int nextId;
 
     public string Root { get; } = Directory.CreateTempSubdirectory("dorralor-test-").FullName;
@@ -38,6 +38,7 @@ internal sealed class HostHarness : IAsyncDisposable
     {
         hostInput = new AnonymousPipeClientStream(PipeDirection.In, toHost.ClientSafePipeHandle);
         hostOutput = new AnonymousPipeClientStream(PipeDirection.Out, fromHost.ClientSafePipeHandle);
+        framing = new Framing(fromHost, toHost);
         rpc = new RpcServer(hostInput, hostOutput);
         session = new EditorSession(rpc);
         run = rpc.RunAsync(session.InvokeAsync);
@@ -87,27 +88,18 @@ internal sealed class HostHarness : IAsyncDisposable
         return await completion.Task.WaitAsync(TimeSpan.FromMinutes(3));
     }
 
-    private async Task WriteAsync(object message)
-    {
-        var body = JsonSerializer.SerializeToUtf8Bytes(message, RpcServer.Json);
-        await writeLock.WaitAsync();
-        try
-        {
-            await toHost.WriteAsync(Encoding.ASCII.GetBytes(ResourceStrings.LoadString461() + body.Length + ResourceStrings.LoadString462()));
-            await toHost.WriteAsync(body);
-            await toHost.FlushAsync();
-        }
-        finally { writeLock.Release(); }
-    }
+    private Task WriteAsync(object message) => framing.WriteAsync(JsonSerializer.SerializeToUtf8Bytes(message, RpcServer.Json));
 
     private async Task ReadLoopAsync()
     {
-        while (await ReadMessageAsync() is { } message)
+        while (await framing.ReadAsync() is { } body)
         {
+            using var document = JsonDocument.Parse(body);
+            var message = document.RootElement;
             var hasId = message.TryGetProperty(ResourceStrings.LoadString102(), out var id);
             if (message.TryGetProperty(ResourceStrings.LoadString452(), out var method))
             {
-                if (hasId) _ = AnswerPlatformAsync(id.GetString()!, method.GetString()!, message.GetProperty(ResourceStrings.LoadString458()));
+                if (hasId) _ = AnswerPlatformAsync(id.GetString()!, method.GetString()!, message.GetProperty(ResourceStrings.LoadString458()).Clone());
                 else Notifications.Enqueue((method.GetString()!, message.GetProperty(ResourceStrings.LoadString458()).Clone()));
             }
             else if (hasId && replies.TryRemove(id.GetString()!, out var completion))
@@ -128,23 +120,6 @@ internal sealed class HostHarness : IAsyncDisposable
             [ResourceStrings.LoadString102()] = id,
             [ResourceStrings.LoadString455()] = result
         });
-    }
-
-    private async Task<JsonElement?> ReadMessageAsync()
-    {
-        var header = new List<byte>();
-        var one = new byte[1];
-        while (header.Count < 4 || !(header[^4] == '\r' && header[^3] == '\n' && header[^2] == '\r' && header[^1] == '\n'))
-        {
-            if (await fromHost.ReadAsync(one) == 0) return null;
-            header.Add(one[0]);
-        }
-        var text = Encoding.ASCII.GetString([.. header]);
-        var size = int.Parse(text[ResourceStrings.LoadString461().Length..].Trim());
-        var body = new byte[size];
-        await fromHost.ReadExactlyAsync(body);
-        using var document = JsonDocument.Parse(body);
-        return document.RootElement.Clone();
     }
 
     public async ValueTask DisposeAsync()

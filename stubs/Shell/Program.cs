@@ -25,16 +25,16 @@ var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, Redir
 start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Dorralor.dll"));
 using var host = Process.Start(start)!;
 var toHost = host.StandardInput.BaseStream;
-var fromHost = host.StandardOutput.BaseStream;
+var framing = new Framing(host.StandardOutput.BaseStream, toHost);
 var print = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-var writeLock = new SemaphoreSlim(1, 1);
 var pending = new HashSet<string>();
 var nextId = 0;
 
 var reader = Task.Run(async () =>
 {
-    while (await ReadAsync() is { } message)
+    while (await framing.ReadAsync() is { } body)
     {
+        var message = JsonNode.Parse(body)!.AsObject();
         var hasId = message.TryGetPropertyValue(ResourceStrings.LoadString102(), out var id);
         var method = message[ResourceStrings.LoadString452()]?.GetValue<string>();
         if (method != null && hasId && method.StartsWith(ResourceStrings.LoadString448(), StringComparison.Ordinal))
@@ -95,32 +95,7 @@ async Task AnswerPlatformAsync(JsonNode id, string method, JsonNode parameters)
     await WriteAsync(new JsonObject { [ResourceStrings.LoadString102()] = id, [ResourceStrings.LoadString455()] = result });
 }
 
-async Task WriteAsync(JsonObject message)
-{
-    var body = Encoding.UTF8.GetBytes(message.ToJsonString());
-    await writeLock.WaitAsync();
-    try
-    {
-        await toHost.WriteAsync(Encoding.ASCII.GetBytes(ResourceStrings.LoadString461() + body.Length + ResourceStrings.LoadString462()));
-        await toHost.WriteAsync(body);
-        await toHost.FlushAsync();
-    }
-    finally { writeLock.Release(); }
-}
-
-async Task<JsonObject?> ReadAsync()
-{
-    var header = new List<byte>();
-    var one = new byte[1];
-    while (header.Count < 4 || !(header[^4] == '\r' && header[^3] == '\n' && header[^2] == '\r' && header[^1] == '\n'))
-    {
-        if (await fromHost.ReadAsync(one) == 0) return null;
-        header.Add(one[0]);
-    }
-    var body = new byte[int.Parse(Encoding.ASCII.GetString([.. header])[ResourceStrings.LoadString461().Length..].Trim())];
-    await fromHost.ReadExactlyAsync(body);
-    return JsonNode.Parse(body)!.AsObject();
-}
+Task WriteAsync(JsonObject message) => framing.WriteAsync(Encoding.UTF8.GetBytes(message.ToJsonString()));
 
 // A large result or params arrives as a file in the payload folder, as RpcServer writes it: the
 // file is read back when its size and hash match, then deleted.
