@@ -16,10 +16,7 @@ public class EditTests
     private static async Task<(HostHarness Host, JsonElement State)> ImportAsync()
     {
         var host = await HostHarness.StartAsync();
-        var panorama = Path.Combine(host.Root, "pano.jpg");
-        using (var bitmap = new SKBitmap(1024, 512))
-        using (var stream = File.Create(panorama))
-            bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
+        var panorama = HostHarness.Jpeg(Path.Combine(host.Root, "pano.jpg"), 1024, 512, SKColors.Black);
         return (host, await host.CallAsync(ResourceStrings.LoadString432(), new Dictionary<string, object?> { [S(79)] = new[] { panorama } }));
     }
 
@@ -159,8 +156,7 @@ public class EditTests
 
         // Editing a tour of more than one scene needs a licence, which this build never has.
         var file = Path.Combine(host.Root, "two.json");
-        ProjectStore.Save(new TourProject { Scenes = [new TourScene(), new TourScene()] }, file);
-        await host.CallAsync(ResourceStrings.LoadString421(), new Dictionary<string, object?> { [ResourceStrings.LoadString362()] = file });
+        await host.OpenAsync(new TourProject { Scenes = [new TourScene(), new TourScene()] }, file);
         await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(46), ["values"] = new { Name = "x" } }));
     }
 }

@@ -15,7 +15,7 @@ public class ExportTests
     {
         await using var host = await HostHarness.StartAsync();
         var project = Project(host.Root, 2);
-        await Open(host, project);
+        await OpenAsync(host, project);
 
         var preview = (await host.CallAsync(ResourceStrings.LoadString427())).GetProperty("preview").GetString()!;
         Assert.True(File.Exists(preview));
@@ -37,14 +37,14 @@ public class ExportTests
     {
         await using var host = await HostHarness.StartAsync();
         var project = Project(host.Root, 1);
-        await Open(host, project);
+        await OpenAsync(host, project);
         var standalone = await host.CallAsync(ResourceStrings.LoadString427(), new Dictionary<string, object?> { [ResourceStrings.LoadString436()] = true });
         Assert.True(File.Exists(standalone.GetProperty("path").GetString()));
         Assert.False(standalone.GetProperty("licensed").GetBoolean());
         var playback = await host.CallAsync(ResourceStrings.LoadString428());
         Assert.True(File.Exists(playback.GetProperty("path").GetString()));
 
-        await Open(host, Project(host.Root, 2));
+        await OpenAsync(host, Project(host.Root, 2));
         await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString428()));
     }
 
@@ -53,7 +53,7 @@ public class ExportTests
     {
         await using var host = await HostHarness.StartAsync();
         var project = Project(host.Root, 1);
-        await Open(host, project);
+        await OpenAsync(host, project);
         var folder = Path.Combine(host.Root, "out");
         var args = new Dictionary<string, object?> { [ResourceStrings.LoadString289()] = folder };
         // Unlicensed, a final export needs the watermark flag.
@@ -97,13 +97,11 @@ public class ExportTests
         finally { Directory.Delete(root, true); }
     }
 
-    /// <summary>Saves the project and opens it in the session, which selects its first scene.</summary>
-    private static Task<JsonElement> Open(HostHarness host, TourProject project)
-    {
-        var path = Path.Combine(host.Root, "tour-" + project.Scenes.Count + ".json");
-        ProjectStore.Save(project, path);
-        return host.CallAsync(ResourceStrings.LoadString421(), new Dictionary<string, object?> { [ResourceStrings.LoadString362()] = path });
-    }
+    private static readonly SKColor Dark = new(20, 40, 90);
+
+    /// <summary>Opens the project in the session, which selects its first scene.</summary>
+    private static Task<JsonElement> OpenAsync(HostHarness host, TourProject project) =>
+        host.OpenAsync(project, Path.Combine(host.Root, "tour-" + project.Scenes.Count + ".json"));
 
     /// <summary>
     /// The first scene has six cube faces and two hotspots (one linking back to it with the default
@@ -115,11 +113,11 @@ public class ExportTests
         for (var index = 0; index < scenes; index++)
         {
             var folder = Path.Combine(root, "scene" + index);
-            var scene = new TourScene { Name = "Scene " + index, PanoramaPath = Image(Path.Combine(folder, "pano.jpg"), 512, 256) };
+            var scene = new TourScene { Name = "Scene " + index, PanoramaPath = HostHarness.Jpeg(Path.Combine(folder, "pano.jpg"), 512, 256, Dark) };
             if (index == 0)
             {
                 foreach (var face in new[] { "f", "r", "b", "l", "u", "d" })
-                    Image(Path.Combine(folder, "tiles", face + ".jpg"), 256, 256);
+                    HostHarness.Jpeg(Path.Combine(folder, "tiles", face + ".jpg"), 256, 256, Dark);
                 scene.PanoramaTileFolder = Path.Combine(folder, "tiles");
                 scene.Elements.Add(new SceneElement { Name = "back", Ath = 10, Atv = 5, TargetSceneId = scene.Id });
                 scene.Elements.Add(new SceneElement { Name = "area", Polygon = [new() { HorizontalAngle = 1 }, new() { HorizontalAngle = 9 }, new() { VerticalAngle = 9 }] });
@@ -128,16 +126,6 @@ public class ExportTests
         }
         project.Scenes[^1].IsStartScene = true;
         return project;
-    }
-
-    private static string Image(string path, int width, int height)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
-        using var bitmap = new SKBitmap(width, height);
-        bitmap.Erase(new SKColor(20, 40, 90));
-        using var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 90);
-        File.WriteAllBytes(path, data.ToArray());
-        return path;
     }
 
     /// <summary>The plain dark source has no light pixels, so any in the copy come from the watermark.</summary>

@@ -3,6 +3,9 @@ using System.IO.Pipes;
 using System.Text.Json;
 using App.Resources;
 using Dorralor.Host;
+using GarreZa.Models;
+using GarreZa.Services;
+using SkiaSharp;
 
 // PlatformRuntime is process-wide, as in the program, so sessions under test run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -60,6 +63,24 @@ internal sealed class HostHarness : IAsyncDisposable
         [ResourceStrings.LoadString404()] = Data,
         [ResourceStrings.LoadString405()] = machineCode
     });
+
+    /// <summary>Saves the project to the file and opens it in the session.</summary>
+    public Task<JsonElement> OpenAsync(TourProject project, string file)
+    {
+        ProjectStore.Save(project, file);
+        return CallAsync(ResourceStrings.LoadString421(), new Dictionary<string, object?> { [ResourceStrings.LoadString362()] = file });
+    }
+
+    /// <summary>A plain JPEG of one colour, made at run time.</summary>
+    public static string Jpeg(string path, int width, int height, SKColor color)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        using var bitmap = new SKBitmap(width, height);
+        bitmap.Erase(color);
+        using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
+        File.WriteAllBytes(path, data.ToArray());
+        return path;
+    }
 
     /// <summary>A machine code of the form that initialize checks, generated from the host's own pattern.</summary>
     public static string MachineCode() => new Fare.Xeger(ResourceStrings.LoadString406()).Generate();

@@ -10,16 +10,6 @@ namespace Dorralor.Tests;
 
 public class ImportTests
 {
-    private static string Jpeg(HostHarness host, string name, int width, int height, SKColor color)
-    {
-        using var bitmap = new SKBitmap(width, height);
-        bitmap.Erase(color);
-        using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
-        var path = Path.Combine(host.Root, name);
-        File.WriteAllBytes(path, data.ToArray());
-        return path;
-    }
-
     /// <summary>A minimal binary glTF: header, then one JSON chunk padded with spaces to 4 bytes.</summary>
     private static string Glb(HostHarness host, string name, uint version = 2)
     {
@@ -49,7 +39,7 @@ public class ImportTests
     public async Task ImportingAPanoramaShowsAQuickPreviewThenTilesItAsASecondStep()
     {
         await using var host = await HostHarness.StartAsync();
-        var pano = Jpeg(host, "hall.jpg", 2048, 1024, SKColors.Teal);
+        var pano = HostHarness.Jpeg(Path.Combine(host.Root, "hall.jpg"), 2048, 1024, SKColors.Teal);
         var state = await Import(host, [pano]);
 
         var scene = Scenes(state).Single();
@@ -80,8 +70,8 @@ public class ImportTests
     public async Task WithoutALicenceOnlyTheFirstOfSeveralGoesIntoAnEmptyProjectAndNoMoreAfterIt()
     {
         await using var host = await HostHarness.StartAsync();
-        var a = Jpeg(host, "a.jpg", 1024, 512, SKColors.Red);
-        var b = Jpeg(host, "b.jpg", 1024, 512, SKColors.Blue);
+        var a = HostHarness.Jpeg(Path.Combine(host.Root, "a.jpg"), 1024, 512, SKColors.Red);
+        var b = HostHarness.Jpeg(Path.Combine(host.Root, "b.jpg"), 1024, 512, SKColors.Blue);
         var state = await Import(host, [a, b]);
         Assert.Equal(a, Scenes(state).Single().GetProperty("PanoramaPath").GetString());
         Assert.True(state.GetProperty("editingMessage").GetString() == ResourceStrings.LoadString397());
@@ -97,10 +87,10 @@ public class ImportTests
     public async Task ReplacingAScenesPanoramaRebuildsItsTilesAndAModelReplacesTheTiles()
     {
         await using var host = await HostHarness.StartAsync();
-        var id = Scenes(await Import(host, [Jpeg(host, "old.jpg", 1024, 512, SKColors.Red)]))[0].GetProperty("Id").GetString()!;
+        var id = Scenes(await Import(host, [HostHarness.Jpeg(Path.Combine(host.Root, "old.jpg"), 1024, 512, SKColors.Red)]))[0].GetProperty("Id").GetString()!;
         var before = Faces(Scenes(await host.CallAsync(ResourceStrings.LoadString277()))[0]).Select(File.ReadAllBytes).ToArray();
 
-        var other = Jpeg(host, "new.jpg", 1024, 512, SKColors.Yellow);
+        var other = HostHarness.Jpeg(Path.Combine(host.Root, "new.jpg"), 1024, 512, SKColors.Yellow);
         var scene = Scenes(await Import(host, [other], id)).Single();
         Assert.Equal(id, scene.GetProperty("Id").GetString());
         Assert.Equal(other, scene.GetProperty("PanoramaPath").GetString());
@@ -118,7 +108,7 @@ public class ImportTests
     {
         await using var host = await HostHarness.StartAsync();
         File.WriteAllText(PanoToolService.FindToolPath(host.Resources), "#!/bin/sh\necho broken >&2\nexit 4\n");
-        var state = await Import(host, [Jpeg(host, "a.jpg", 1024, 512, SKColors.Red)]);
+        var state = await Import(host, [HostHarness.Jpeg(Path.Combine(host.Root, "a.jpg"), 1024, 512, SKColors.Red)]);
         Assert.Equal("", Scenes(state).Single().GetProperty("PanoramaTileFolder").GetString());
         var log = Regex.Match(state.GetProperty("editingMessage").GetString()!, @"/\S+\.log").Value;
         Assert.Equal("broken", File.ReadAllText(log).Trim());
@@ -140,7 +130,7 @@ public class ImportTests
     public async Task FilesThatAreNotA2To1PanoramaOrAValidGlbAreRefusedWithoutAScene()
     {
         await using var host = await HostHarness.StartAsync();
-        var square = Jpeg(host, "square.jpg", 1024, 1024, SKColors.Green);
+        var square = HostHarness.Jpeg(Path.Combine(host.Root, "square.jpg"), 1024, 1024, SKColors.Green);
         var wrongVersion = Glb(host, "old.glb", version: 1);
         foreach (var file in new[] { square, wrongVersion })
             await Assert.ThrowsAsync<HostError>(() => Import(host, [file]));

@@ -35,15 +35,7 @@ public class ProjectTests
         return project;
     }
 
-    private static string Panorama(string folder)
-    {
-        var panorama = Path.Combine(folder, "pano.jpg");
-        using var bitmap = new SKBitmap(256, 128);
-        bitmap.Erase(SKColors.SteelBlue);
-        using var stream = File.Create(panorama);
-        bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
-        return panorama;
-    }
+    private static string Panorama(string folder) => HostHarness.Jpeg(Path.Combine(folder, "pano.jpg"), 256, 128, SKColors.SteelBlue);
 
     private static Dictionary<string, object?> PathArg(string path) => new() { [ResourceStrings.LoadString362()] = path };
 
@@ -53,9 +45,8 @@ public class ProjectTests
         await using var host = await HostHarness.StartAsync();
         var file = Path.Combine(host.Root, "tour.json");
         var project = DefaultsProject(host.Root);
-        ProjectStore.Save(project, file);
 
-        var opened = await host.CallAsync(ResourceStrings.LoadString421(), PathArg(file));
+        var opened = await host.OpenAsync(project, file);
         Assert.Equal(file, opened.GetProperty("projectFile").GetString());
         Assert.False(opened.GetProperty("dirty").GetBoolean());
         Assert.Equal(ProjectStore.Snapshot(project), ProjectStore.Snapshot(ProjectStore.Restore(opened.GetProperty("project").GetRawText())));
@@ -77,8 +68,7 @@ public class ProjectTests
     {
         await using var host = await HostHarness.StartAsync();
         var file = Path.Combine(host.Root, "empty.json");
-        ProjectStore.Save(new TourProject(), file);
-        await host.CallAsync(ResourceStrings.LoadString421(), PathArg(file));
+        await host.OpenAsync(new TourProject(), file);
         var imported = await host.CallAsync(ResourceStrings.LoadString432(),
             new Dictionary<string, object?> { [ResourceStrings.LoadString79()] = new[] { Panorama(host.Root) } });
         Assert.True(imported.GetProperty("dirty").GetBoolean());
@@ -103,8 +93,7 @@ public class ProjectTests
     {
         await using var host = await HostHarness.StartAsync();
         var file = Path.Combine(host.Root, "tour.json");
-        ProjectStore.Save(DefaultsProject(host.Root), file);
-        var before = await host.CallAsync(ResourceStrings.LoadString421(), PathArg(file));
+        var before = await host.OpenAsync(DefaultsProject(host.Root), file);
 
         var bad = DefaultsProject(host.Root);
         bad.Scenes[0].Elements[1].Id = bad.Scenes[0].Elements[0].Id;
@@ -129,8 +118,7 @@ public class ProjectTests
         File.WriteAllText(Path.Combine(tiles, "l1", "f.jpg"), "tile");
         project.Scenes[0].PanoramaTileFolder = tiles;
         project.Scenes[0].CoverImagePath = project.Scenes[0].PanoramaPath;
-        ProjectStore.Save(project, file);
-        await host.CallAsync(ResourceStrings.LoadString421(), PathArg(file));
+        await host.OpenAsync(project, file);
 
         var package = Path.Combine(host.Root, "out", "tour.zip");
         var result = await host.CallAsync(ResourceStrings.LoadString426(), new Dictionary<string, object?> { [ResourceStrings.LoadString289()] = package });

@@ -53,8 +53,7 @@ public class VideoTests
                 },
                 Elements = { new() { Name = "热点", IconPath = Path.Combine(AppContext.BaseDirectory, "resources", "icons", "dot.png"), IconWidth = 64, Ath = 0, Atv = 30 } }
             });
-        ProjectStore.Save(project, Path.Combine(host.Root, "video.json"));
-        await host.CallAsync(ResourceStrings.LoadString421(), new Dictionary<string, object?> { [ResourceStrings.LoadString362()] = project.FilePath });
+        await host.OpenAsync(project, Path.Combine(host.Root, "video.json"));
         return (project, media);
     }
 
