@@ -147,7 +147,13 @@ public class EditTests
         await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(46), ["values"] = new { DefaultLanguage = 5 } }));
         await Assert.ThrowsAsync<HostError>(() => Edit(host, "addHotspot", new() { ["type"] = 99 }));
         await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["selectedItemId"] = "gone", ["target"] = S(46), ["values"] = new { Name = "x" } }));
-        Assert.Equal(state.GetProperty("editVersion").GetInt32(), (await host.CallAsync(ResourceStrings.LoadString277())).GetProperty("editVersion").GetInt32());
+        // An inverted field of view or vertical limit is refused before anything is written.
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(54), ["values"] = new { FovMin = 150 } }));
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(56), ["values"] = new { VAovMin = 60, VAovMax = 30 } }));
+        var after = await host.CallAsync(ResourceStrings.LoadString277());
+        Assert.Equal(state.GetProperty("editVersion").GetInt32(), after.GetProperty("editVersion").GetInt32());
+        Assert.Equal(Scene(state).GetProperty("InitialView").GetRawText(), Scene(after).GetProperty("InitialView").GetRawText());
+        Assert.Equal(Scene(state).GetProperty("ViewLimit").GetRawText(), Scene(after).GetProperty("ViewLimit").GetRawText());
 
         var old = state.GetProperty("projectVersion").GetString();
         await host.CallAsync(ResourceStrings.LoadString420());

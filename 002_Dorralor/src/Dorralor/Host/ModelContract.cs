@@ -64,8 +64,8 @@ public static class ModelContract
 
     /// <summary>
     /// All fields are deserialized and validated before any is written, so a bad field throws with
-    /// the target still untouched by this request. The FOV and AOV order checks at the end run
-    /// after the writes.
+    /// the target still untouched by this request. The FOV and AOV order checks compare the values
+    /// that the request would leave, also before any write.
     /// </summary>
     public static void Patch(object target, JsonElement values)
     {
@@ -85,6 +85,9 @@ public static class ModelContract
             Validate(property.Name, value, target.GetType().Name);
             writes.Add((property, value));
         }
+        double Final(string name, double current) => writes.FirstOrDefault(w => w.property.Name == name).value is double written ? written : current;
+        if (target is TourView view && Final(nameof(TourView.FovMax), view.FovMax) < Final(nameof(TourView.FovMin), view.FovMin)) throw new ArgumentException("FovMax must be greater than or equal to FovMin.");
+        if (target is ViewLimit limit && Final(nameof(ViewLimit.VAovMax), limit.VAovMax) < Final(nameof(ViewLimit.VAovMin), limit.VAovMin)) throw new ArgumentException("VAovMax must be greater than or equal to VAovMin.");
         // The content reset runs before the writes are applied. Fields sent in the same request
         // therefore overwrite the reset defaults rather than being wiped by them.
         if (target is SceneElement element && writes.FirstOrDefault(w => w.property.Name == nameof(SceneElement.Type)).value is SceneElementType kind && kind != element.Type)
@@ -97,8 +100,6 @@ public static class ModelContract
         foreach (var write in writes) write.property.SetValue(target, write.value);
         // This receives only the names written in this request, after the new values are in place.
         MediaInput.Changes(target, writes.Select(write => write.property.Name));
-        if (target is TourView view && view.FovMax < view.FovMin) throw new ArgumentException("FovMax must be greater than or equal to FovMin.");
-        if (target is ViewLimit limit && limit.VAovMax < limit.VAovMin) throw new ArgumentException("VAovMax must be greater than or equal to VAovMin.");
     }
 
     public static void Validate(string name, object? value, string owner)

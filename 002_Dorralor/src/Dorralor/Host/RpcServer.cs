@@ -57,6 +57,7 @@ public sealed class RpcServer(Stream input, Stream output) : IAsyncDisposable
     public async Task RunAsync(Func<string, JsonElement, Task<object?>> invoke)
     {
         Exception? fatal = null;
+        Task queued = Task.CompletedTask;
         try
         {
             while (!Closed)
@@ -84,9 +85,9 @@ public sealed class RpcServer(Stream input, Stream output) : IAsyncDisposable
                 // shutdown.
                 if (handlers.Count >= 64) throw new InvalidDataException(ResourceStrings.LoadString456());
                 // Each request waits on the previously queued handler, so requests run one after
-                // another in arrival order; the one method compared here skips the queue and
-                // starts at once.
-                var dependency = method.GetString() == ResourceStrings.LoadString408() ? Task.CompletedTask : handlers.LastOrDefault() ?? Task.CompletedTask;
+                // another in arrival order; the one method compared here skips the queue, starts at
+                // once and is not waited on by the requests after it.
+                var dependency = method.GetString() == ResourceStrings.LoadString408() ? Task.CompletedTask : queued;
                 handlers.Add(Task.Run(async () =>
                 {
                     // A failed predecessor must not stop later requests, so its exception is
@@ -107,6 +108,7 @@ public sealed class RpcServer(Stream input, Stream output) : IAsyncDisposable
                         if (hasId) await WriteAsync(new { jsonrpc = ResourceStrings.LoadString276(), id, error = new { code = error is MissingMethodException ? -32601 : -32000, message = error.Message } });
                     }
                 }));
+                if (method.GetString() != ResourceStrings.LoadString408()) queued = handlers[^1];
             }
         }
         catch (Exception error) when (error is IOException or JsonException or OperationCanceledException)
@@ -118,8 +120,9 @@ public sealed class RpcServer(Stream input, Stream output) : IAsyncDisposable
             fatal = error;
         }
         // Cancelling first makes WriteAsync drop further output and fails every outstanding
-        // platform call before handlers are drained.
-        closed.Cancel();
+        // platform call before handlers are drained. DisposeAsync may already have cancelled and
+        // disposed the source while the loop was reading.
+        if (!Closed) closed.Cancel();
         foreach (var completion in pending.Values) completion.TrySetCanceled();
         try
         {
