@@ -81,6 +81,10 @@ public class EditTests
 
         state = await Edit(host, "patch", new() { ["target"] = S(53), ["values"] = new { Text = "Hello", FontSize = 40 } });
         Assert.Equal("Hello", Scene(state).GetProperty("PageElements")[0].GetProperty("Text").GetString());
+        // A subtitle background is a hex colour or one of the semantic tokens.
+        foreach (var colour in new[] { "#80336699", "$color_neutral_translucent_dark" })
+            state = await Edit(host, "patch", new() { ["target"] = S(53), ["values"] = new { SubtitleStyle = new { BackgroundColor = colour } } });
+        Assert.Equal("$color_neutral_translucent_dark", Scene(state).GetProperty("PageElements")[0].GetProperty("SubtitleStyle").GetProperty("BackgroundColor").GetString());
         state = await Edit(host, "resetPage", new() { ["kind"] = "Video" });
         page = Scene(state).GetProperty("PageElements")[0];
         Assert.Equal(("Video", true), (page.GetProperty("Kind").GetString(), page.GetProperty("FitMediaOnLoad").GetBoolean()));
@@ -154,6 +158,9 @@ public class EditTests
         Assert.Equal(state.GetProperty("editVersion").GetInt32(), after.GetProperty("editVersion").GetInt32());
         Assert.Equal(Scene(state).GetProperty("InitialView").GetRawText(), Scene(after).GetProperty("InitialView").GetRawText());
         Assert.Equal(Scene(state).GetProperty("ViewLimit").GetRawText(), Scene(after).GetProperty("ViewLimit").GetRawText());
+        // A page's movement keeps its vertical limits within -90 to 90.
+        await Edit(host, "addPage");
+        await Assert.ThrowsAsync<HostError>(() => Edit(host, "patch", new() { ["target"] = S(53), ["values"] = new { Movement = new { Span = 360, MinAtv = -500, MaxAtv = 90 } } }));
 
         var old = state.GetProperty("projectVersion").GetString();
         await host.CallAsync(ResourceStrings.LoadString420());

@@ -80,6 +80,23 @@ public class ExportTests
     }
 
     [Fact]
+    public async Task TilesNamedWithPaddedRowsAndColumnsAreExportedAsTheyAreWithoutARebuild()
+    {
+        await using var host = await HostHarness.StartAsync();
+        var project = Project(host.Root, 1);
+        var tiles = project.Scenes[0].PanoramaTileFolder;
+        File.WriteAllText(Path.Combine(tiles, "tour.xml"), "<krpano><scene><cube><level tiles_size=\"256,256\" tile_path=\"%i/l%l/%0y_%0c.jpg\"/></cube></scene></krpano>");
+        foreach (var face in new[] { "f", "r", "b", "l", "u", "d" }) HostHarness.Jpeg(Path.Combine(tiles, face, "l1", "01_01.jpg"), 256, 256, Dark);
+        await OpenAsync(host, project);
+
+        var preview = (await host.CallAsync(ResourceStrings.LoadString427(), new Dictionary<string, object?> { [ResourceStrings.LoadString436()] = true })).GetProperty("path").GetString()!;
+        var state = await host.CallAsync(ResourceStrings.LoadString277());
+        Assert.Equal(tiles, state.GetProperty("project").GetProperty("Scenes")[0].GetProperty("PanoramaTileFolder").GetString());
+        Assert.False(state.GetProperty("hasUndo").GetBoolean());
+        Assert.EndsWith("%s/l%l/%0v_%0h.jpg", (string?)XElement.Load(Path.Combine(Path.GetDirectoryName(preview)!, "tour.xml")).Descendants("cube").Single().Attribute("url"));
+    }
+
+    [Fact]
     public void APermitRedeemsOnceForItsProjectAndFolderAndLeavesTheTourUnwatermarked()
     {
         var root = Directory.CreateTempSubdirectory("dorralor-permit-").FullName;

@@ -1,4 +1,6 @@
 using App.Resources;
+using GarreZa.Models;
+using SkiaSharp;
 using Xunit;
 
 namespace Dorralor.Tests;
@@ -16,5 +18,18 @@ public class IconTests
         Assert.Equal(10, animation.GetProperty("FrameCount").GetInt32());
         Assert.True(animation.GetProperty("Vertical").GetBoolean());
         Assert.False(icons["dot"].GetProperty("animated").GetBoolean());
+
+        // Without the frame marker in their names, a user's strips are told by their sizes.
+        var strips = new[] { (Name: "spin", Width: 64, Height: 640), (Name: "wave", Width: 640, Height: 64) }.Select(strip =>
+        {
+            using var bitmap = new SKBitmap(strip.Width, strip.Height);
+            var path = Path.Combine(host.Root, strip.Name + ".png");
+            File.WriteAllBytes(path, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            return path;
+        }).ToList();
+        await host.OpenAsync(new TourProject { UserHotspotIcons = strips }, Path.Combine(host.Root, "icons.json"));
+        icons = (await host.CallAsync(ResourceStrings.LoadString418())).EnumerateArray().ToDictionary(icon => icon.GetProperty("name").GetString()!);
+        Assert.Equal((10, true), (icons["spin"].GetProperty("animation").GetProperty("FrameCount").GetInt32(), icons["spin"].GetProperty("animation").GetProperty("Vertical").GetBoolean()));
+        Assert.Equal((10, false), (icons["wave"].GetProperty("animation").GetProperty("FrameCount").GetInt32(), icons["wave"].GetProperty("animation").GetProperty("Vertical").GetBoolean()));
     }
 }

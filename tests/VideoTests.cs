@@ -31,7 +31,8 @@ public class VideoTests
 
     /// <summary>
     /// Saves and opens a project whose scenes each hold an image with a caption, a video (2 s)
-    /// with subtitles, a text and a hotspot icon over a plain grey panorama; returns the media folder.
+    /// with subtitles, a text, a web page, a GIF image and a hotspot icon over a plain grey
+    /// panorama; returns the media folder.
     /// </summary>
     private static async Task<(TourProject Project, string Media)> OpenAsync(HostHarness host, int scenes = 1)
     {
@@ -39,6 +40,7 @@ public class VideoTests
         Run($"-f lavfi -i color=c=gray:s=2048x1024 -frames:v 1 {media}/pano.jpg");
         Run($"-f lavfi -i testsrc=s=320x180:d=2:r=25 -f lavfi -i sine=d=2 -c:v libx264 -pix_fmt yuv420p -c:a aac -shortest {media}/clip.mp4");
         Run($"-f lavfi -i testsrc2=s=320x180 -frames:v 1 {media}/photo.png");
+        Run($"-f lavfi -i testsrc=s=64x64:d=1:r=10 {media}/spin.gif");
         var project = new TourProject { Name = "video" };
         for (var index = 0; index < scenes; index++)
             project.Scenes.Add(new TourScene
@@ -49,7 +51,8 @@ public class VideoTests
                     new() { Name = "图片", Kind = PageElementKind.Image, Source = $"{media}/photo.png", ImageText = "图片说明", Corners = Corners(-30, 0) },
                     new() { Name = "视频", Kind = PageElementKind.Video, Source = $"{media}/clip.mp4", PlaySound = true, Corners = Corners(0, 0), Subtitles = { new() { StartSeconds = .2, EndSeconds = 1, Text = "字幕" } } },
                     new() { Name = "文字", Kind = PageElementKind.Text, Text = "你好\nHello", FontSize = 40, Corners = Corners(30, 0) },
-                    new() { Name = "网页", Kind = PageElementKind.Web, Source = "https://example.invalid/" }
+                    new() { Name = "网页", Kind = PageElementKind.Web, Source = "https://example.invalid/" },
+                    new() { Name = "动图", Kind = PageElementKind.Image, Source = $"{media}/spin.gif", Corners = Corners(60, 0) }
                 },
                 Elements = { new() { Name = "热点", IconPath = Path.Combine(AppContext.BaseDirectory, "resources", "icons", "dot.png"), IconWidth = 64, Ath = 0, Atv = 30 } }
             });
@@ -80,7 +83,7 @@ public class VideoTests
         var scene = options.GetProperty("scenes")[0];
         Assert.Equal(2, scene.GetProperty("duration").GetDouble());
         var choices = scene.GetProperty("elements").EnumerateArray().ToDictionary(choice => choice.GetProperty("Name").GetString()!, choice => choice.GetProperty("Supported").GetBoolean());
-        Assert.Equal(new Dictionary<string, bool> { ["图片"] = true, ["视频"] = true, ["文字"] = true, ["网页"] = false, ["热点（热点）"] = true }, choices);
+        Assert.Equal(new Dictionary<string, bool> { ["图片"] = true, ["视频"] = true, ["文字"] = true, ["网页"] = false, ["动图"] = true, ["热点（热点）"] = true }, choices);
         var warnings = options.GetProperty("warnings").EnumerateArray().Select(item => item.GetString()).ToArray();
         // Both scenes hold hotspots, a web page and a looping video: each is named once.
         Assert.Equal(3, warnings.Length);

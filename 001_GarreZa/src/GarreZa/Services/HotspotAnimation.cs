@@ -55,9 +55,9 @@ public static class HotspotAnimation
             // ten 64x64 frames.
             if ((StackedSizes.Contains($"{width}x{height}") || namedStacked) && width > 0 && height > width && height % width == 0)
                 return new HotspotIconAnimation(hash, width, width, height / width) { Vertical = true };
-            // A horizontal strip needs a width that is an exact multiple of the height; 640x64
-            // gives ten 64x64 frames.
-            if ((WholeImageSizes.Contains($"{width}x{height}") || namedStacked) && height > 0 && width > height && width % height == 0)
+            // A horizontal strip needs a width that is an exact multiple of the height and, without
+            // the frame marker, frames of a listed icon size; 640x64 gives ten 64x64 frames.
+            if ((WholeImageSizes.Contains($"{height}x{height}") || namedStacked) && height > 0 && width > height && width % height == 0)
                 return new HotspotIconAnimation(hash, height, height, width / height);
             return null;
         }

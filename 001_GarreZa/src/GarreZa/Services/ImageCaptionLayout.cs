@@ -6,7 +6,7 @@ public static class ImageCaptionLayout
 {
     public readonly record struct Box(double X, double Y, double Width, double Height);
 
-    public static (Box Bounds, Box Image, Box Caption) Page(PageElement element)
+    public static (Box Image, Box Caption, Box Bounds) Page(PageElement element)
     {
         var vertical = element.CaptionPosition is "left" or "right";
         // A percentage above 100 is capped to the full page side. Without a size, a side caption

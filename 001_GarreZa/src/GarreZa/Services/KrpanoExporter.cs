@@ -95,11 +95,12 @@ public static class KrpanoExporter
         string tourXml = Path.Combine(scene.PanoramaTileFolder, "tour.xml");
         if (!File.Exists(tourXml))
             return new XElement("image", new XElement("cube", new XAttribute("url", prefix + "%s.jpg")));
-        // The tool's levels name the face %i, the row %y and the column %c; krpano calls them %s,
-        // %v and %h. The first tiles_size value is the tile edge and the rest the level sizes.
+        // The tool's levels name the face %i, the row %y and the column %c (padded: %0y, %0c);
+        // krpano calls them %s, %v and %h. The first tiles_size value is the tile edge and the rest
+        // the level sizes.
         var cube = XDocument.Load(tourXml).Descendants("scene").First().Element("cube")!;
         return new XElement("image", cube.Descendants("level").Select(level => new XElement("cube",
-            new XAttribute("url", prefix + ((string?)level.Attribute("tile_path") ?? "").Replace("%i", "%s").Replace("%y", "%v").Replace("%c", "%h")),
+            new XAttribute("url", prefix + ((string?)level.Attribute("tile_path") ?? "").Replace("%i", "%s").Replace("%y", "%v").Replace("%c", "%h").Replace("%0y", "%0v").Replace("%0c", "%0h")),
             new XAttribute("multires", (string?)level.Attribute("tiles_size") ??
                 ((int?)cube.Attribute("tile_size") ?? 512) + "," + ((int?)cube.Attribute("size") ?? 512)))));
     }

@@ -46,7 +46,7 @@ public static class PresentationValidation
                 {
                     "Rate" => (6d, 240d), "FovMin" or "FovMax" => (1d, 179d), "BackgroundOpacity" => (0d, 1d),
                     "StartSeconds" or "EndSeconds" or "DurationSeconds" => (0d, 86400d), "Ath" => (-180d, 180d),
-                    "Atv" or "MinAth" or "MaxAth" => (-90d, 90d), _ => (double.MinValue, double.MaxValue)
+                    "Atv" or "MinAtv" or "MaxAtv" => (-90d, 90d), _ => (double.MinValue, double.MaxValue)
                 };
                 // double.IsFinite rejects NaN and both infinities, which would otherwise pass
                 // every range comparison.

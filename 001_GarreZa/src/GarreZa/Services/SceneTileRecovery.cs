@@ -60,13 +60,14 @@ public static class SceneTileRecovery
 						for (int row = 1; row <= count; row++)
 							for (int column = 1; column <= count; column++)
 							{
+								// A zero after % pads the number to two digits, as krpano's %0v and %0h do.
 								string file = Regex.Replace(template, @"%(0)?(i|l|c|y)", match =>
 								{
 									if (match.Groups[2].Value == "i")
 										return face;
 									int number = match.Groups[2].Value == "l" ? i + 1 :
 										match.Groups[2].Value == "y" ? row : column;
-									return number.ToString(match.Groups[1].Success ? "00000" + match.Groups[1].Value : "", CultureInfo.InvariantCulture);
+									return number.ToString(match.Groups[1].Success ? "0" + match.Groups[1].Value : "", CultureInfo.InvariantCulture);
 								});
 								if (file.Contains('%') || !File.Exists(Path.Combine(folder, file)))
 									return false;

@@ -115,7 +115,7 @@ public static class VideoExporter
     public static void Validate(TourProject project, VideoExportSettings settings)
     {
         if (project.Scenes.Count == 0) throw new ArgumentException("当前项目没有全景场景。");
-        if (project.Scenes.Any(scene => scene.Is3D)) throw new ArgumentException("导出视频仅支持 3D 场景，请先将当前项目转换为 3D。");
+        if (project.Scenes.Any(scene => scene.Is3D)) throw new ArgumentException("导出视频暂不支持 3D 场景，请先移除 3D 场景。");
         // Height is always Width / 2, so every allowed width gives a 2:1 frame.
         if (settings.Width is not (1024 or 1920 or 2048 or 3840 or 4096) || settings.FrameRate is not (25 or 30)) throw new ArgumentException("请选择支持的视频画质和帧率。");
         // Counts must match and IDs must be distinct. An ID that is not in the project is caught
@@ -251,9 +251,11 @@ public static class VideoExporter
         int addInput(string path, bool loop = false, bool still = false)
         {
             if (!File.Exists(path)) throw new FileNotFoundException(Strings.ln() + path);
-            if (still) inputs.AddRange(new[] { Strings.lO(), Strings.cR(), "-framerate", settings.FrameRate.ToString() });
+            // The GIF reader takes neither -loop nor -framerate, so a GIF still plays once.
+            var gif = Path.GetExtension(path).Equals(Strings.o(), StringComparison.OrdinalIgnoreCase);
+            if (still && !gif) inputs.AddRange(new[] { Strings.lO(), Strings.cR(), "-framerate", settings.FrameRate.ToString() });
             else if (loop) inputs.AddRange(new[] { Strings.lP(), Strings.lp() });
-            if (Path.GetExtension(path).Equals(Strings.o(), StringComparison.OrdinalIgnoreCase)) inputs.AddRange(new[] { Strings.lQ(), Strings.cR() });
+            if (gif) inputs.AddRange(new[] { Strings.lQ(), Strings.cR() });
             inputs.AddRange(new[] { "-i", path });
             return inputIndex++;
         }
