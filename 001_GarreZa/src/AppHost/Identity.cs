@@ -18,19 +18,19 @@ internal sealed record DeviceAttestation(
     string Proof)
 {
     [JsonConstructor]
-    public DeviceAttestation() : this(Localized.Strings.P(), Localized.Strings.P(), Localized.Strings.P(), Localized.Strings.P(), Localized.Strings.P(), 0, Localized.Strings.P(), Localized.Strings.P())
+    public DeviceAttestation() : this(Localized.Strings.Empty(), Localized.Strings.Empty(), Localized.Strings.Empty(), Localized.Strings.Empty(), Localized.Strings.Empty(), 0, Localized.Strings.Empty(), Localized.Strings.Empty())
     {
     }
 
     [JsonIgnore]
-    public string Canonical => string.Join(Localized.Strings.aE(), [Product, Purpose, Machine, Code, Nonce, Timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture)]);
+    public string Canonical => string.Join(Localized.Strings.CanonicalSeparator(), [Product, Purpose, Machine, Code, Nonce, Timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture)]);
 }
 
 internal static class DeviceIdentity
 {
     private static readonly object Gate = new();
 
-    private static string DevicePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Localized.Strings.Fe(), Localized.Strings.FF());
+    private static string DevicePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Localized.Strings.DeviceFolderName(), Localized.Strings.DeviceFileName());
 
     public static string Identity
     {
@@ -52,7 +52,7 @@ internal static class DeviceIdentity
         var key = RSA.Create();
         try
         {
-            if (PlatformRuntime.ReadSecret(Localized.Strings.Ff()) is { Length: > 0 } stored)
+            if (PlatformRuntime.ReadSecret(Localized.Strings.DeviceKeySecretName()) is { Length: > 0 } stored)
             {
                 // The decoded PKCS#8 bytes hold the private key; they are zeroed once imported,
                 // even if the import throws.
@@ -67,7 +67,7 @@ internal static class DeviceIdentity
             // The key is persisted before it is returned, so later calls load this same key
             // instead of making a new one.
             var created = key.ExportPkcs8PrivateKey();
-            try { PlatformRuntime.WriteSecret(Localized.Strings.Ff(), Convert.ToBase64String(created)); }
+            try { PlatformRuntime.WriteSecret(Localized.Strings.DeviceKeySecretName(), Convert.ToBase64String(created)); }
             finally { CryptographicOperations.ZeroMemory(created); }
             return key;
         }
@@ -83,13 +83,13 @@ internal static class DeviceIdentity
     /// is kept.
     /// </summary>
     private static string KeyIdentity(RSA key) =>
-        Localized.Strings.FG() + Convert.ToHexString(SHA256.HashData(key.ExportSubjectPublicKeyInfo()));
+        Localized.Strings.DeviceIdentityPrefix() + Convert.ToHexString(SHA256.HashData(key.ExportSubjectPublicKeyInfo()));
 
     internal static DeviceAttestation CreateAttestation(RSA key, string machine, string nonce, string purpose, long timestamp)
     {
         // Proof starts empty and is filled from a signature over Canonical, which leaves Proof
         // out.
-        var proof = new DeviceAttestation(Localized.Strings.Fg(), KeyIdentity(key), machine, nonce, purpose, timestamp, key.ExportSubjectPublicKeyInfoPem(), Localized.Strings.P());
+        var proof = new DeviceAttestation(Localized.Strings.AttestationProduct(), KeyIdentity(key), machine, nonce, purpose, timestamp, key.ExportSubjectPublicKeyInfoPem(), Localized.Strings.Empty());
         return proof with
         {
             Proof = Convert.ToBase64String(key.SignData(Encoding.UTF8.GetBytes(proof.Canonical), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1))

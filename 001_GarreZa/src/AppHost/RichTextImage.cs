@@ -28,7 +28,7 @@ internal static class RichTextImage
             canvas.Translate((float)-bounds.X, (float)-bounds.Y);
             if (element.Kind == PageElementKind.Image)
             {
-                using var image = SKBitmap.Decode(element.Source) ?? throw new InvalidDataException(Localized.Strings.fj());
+                using var image = SKBitmap.Decode(element.Source) ?? throw new InvalidDataException(Localized.Strings.ImageCouldNotBeRead());
                 // Stretched to the page, as an image without a caption is stretched to its corners.
                 canvas.DrawBitmap(image, Rect(page));
             }
@@ -56,7 +56,7 @@ internal static class RichTextImage
 
     internal static void CopyFrame(string source, string destination)
     {
-        using var bitmap = SKBitmap.Decode(source) ?? throw new InvalidDataException(Localized.Strings.fj());
+        using var bitmap = SKBitmap.Decode(source) ?? throw new InvalidDataException(Localized.Strings.ImageCouldNotBeRead());
         Save(bitmap, destination);
     }
 
@@ -80,7 +80,7 @@ internal static class RichTextImage
     private static void Save(SKBitmap bitmap, string path)
     {
         using var image = SKImage.FromBitmap(bitmap);
-        using var data = image.Encode(Path.GetExtension(path).Equals(Localized.Strings.aH(), StringComparison.OrdinalIgnoreCase) ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, 95);
+        using var data = image.Encode(Path.GetExtension(path).Equals(Localized.Strings.PngExtension(), StringComparison.OrdinalIgnoreCase) ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, 95);
         using var file = File.Create(path);
         data.SaveTo(file);
     }

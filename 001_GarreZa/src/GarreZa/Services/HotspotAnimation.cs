@@ -70,9 +70,9 @@ public static class HotspotAnimation
         Directory.EnumerateFiles(folder)
             .Where(file => Path.GetExtension(file).ToLowerInvariant() is ".jpg" or ".jpeg" or ".png" or ".bmp" or ".gif" or ".webp")
             .Where(file => Path.GetFileNameWithoutExtension(file).EndsWith(Localized.Strings.IndicatorFrameBase(), StringComparison.OrdinalIgnoreCase)
-                ? !File.Exists(Path.Combine(folder, Path.GetFileNameWithoutExtension(file)[..^4] + Localized.Strings.ImageExtensionPng()))
+                ? !File.Exists(Path.Combine(folder, Path.GetFileNameWithoutExtension(file)[..^4] + Localized.Strings.PngExtension()))
                 : true)
-            .OrderBy(file => Enumerable.Any(Enumerable.Range(1, 11), stage => Path.GetFileName(file).Equals($"{Localized.Strings.FrameFilePrefix()}{stage.ToString(Localized.Strings.FrameNumberFormat())}{Localized.Strings.ImageExtensionPng()}", StringComparison.OrdinalIgnoreCase)) ? 0 : 1)
+            .OrderBy(file => Enumerable.Any(Enumerable.Range(1, 11), stage => Path.GetFileName(file).Equals($"{Localized.Strings.FrameFilePrefix()}{stage.ToString(Localized.Strings.FrameNumberFormat())}{Localized.Strings.PngExtension()}", StringComparison.OrdinalIgnoreCase)) ? 0 : 1)
             .ThenBy(Path.GetFileName, StringComparer.OrdinalIgnoreCase);
 
     /// <summary>Stores the logical grid for sprites from either supported packaging layout.</summary>

@@ -79,7 +79,7 @@ public static class HotspotLibrary
         // Every other writable property is copied from the defaults; a new writable property on
         // PageElement will therefore be reset unless it is excluded here.
         foreach (var property in typeof(PageElement).GetProperties().Where(p => p.CanWrite && p.Name is not nameof(PageElement.Id) and not nameof(PageElement.Name) and not nameof(PageElement.Corners) and not nameof(PageElement.OriginalCorners) and not nameof(PageElement.ScreenCorners) and not nameof(PageElement.ScreenAspectRatio)
-            && p.Name != Localized.Strings.PreservedPagePropertyA() && p.Name != Localized.Strings.PreservedPagePropertyB() && p.Name != Localized.Strings.PreservedPagePropertyC()))
+            && p.Name != Localized.Strings.PresentationProperty() && p.Name != Localized.Strings.InteractionsProperty() && p.Name != Localized.Strings.HotspotOwnerIdProperty()))
             property.SetValue(page, property.GetValue(d));
     }
 

@@ -31,10 +31,10 @@ public static class KrpanoRegistration
 
     private static async Task<bool> WritePlatformRegistrationAsync(string binary, string? destination = null)
     {
-        var path = Path.Combine(Path.GetTempPath(), "dorralor-krpano-" + Guid.NewGuid().ToString(Localized.Strings.Q()) + ".key");
+        var path = Path.Combine(Path.GetTempPath(), "dorralor-krpano-" + Guid.NewGuid().ToString(Localized.Strings.CompactGuidFormat()) + ".key");
         try
         {
-            if (!await RunAsync(binary, ["-licencecmd", "identify", Localized.Strings.lD() + path]) || !File.Exists(path) || new FileInfo(path).Length == 0) return false;
+            if (!await RunAsync(binary, ["-licencecmd", "identify", Localized.Strings.OutputFileOption() + path]) || !File.Exists(path) || new FileInfo(path).Length == 0) return false;
             // An existing key is overwritten. After the move, the temp path no longer exists, so
             // the finally block deletes nothing.
             if (destination is not null) { Directory.CreateDirectory(destination); File.Move(path, Path.Combine(destination, "dorralor.key"), true); }
@@ -45,7 +45,7 @@ public static class KrpanoRegistration
 
     private static async Task<bool> ActivateSharedLicenseAsync(string binary, string code)
     {
-        if (!await RunAsync(binary, [Localized.Strings.ld(), code])) return false;
+        if (!await RunAsync(binary, [Localized.Strings.RegisterCommand(), code])) return false;
         // Success needs identify to yield a non-empty key file, not just a zero exit from
         // activation.
         return await WritePlatformRegistrationAsync(binary);

@@ -26,7 +26,7 @@ public static partial class LicenseProtocol
     public const string AttestationPath = "/attest/";
     public const string EditingTicketVault = "editing-ticket";
     /// <summary>Codes that are a device identity (DeviceIdentity.Identity) are sent attested.</summary>
-    public static string AttestedCodePrefix => Localized.Strings.FG();
+    public static string AttestedCodePrefix => Localized.Strings.DeviceIdentityPrefix();
 }
 
 public sealed record RequestEnvelope<TKind, TCode, TMachine, TNonce, TSignature>(TKind Kind, TCode Code, TMachine Machine, TNonce Nonce, TSignature Signature);

@@ -11,12 +11,12 @@ public static class PanoramaInput
     public static void ValidateFile(string path, bool panorama = true)
     {
         using var stream = File.OpenRead(path);
-        using var codec = SkiaSharp.SKCodec.Create(stream) ?? throw new InvalidDataException(Localized.Strings.FH());
+        using var codec = SkiaSharp.SKCodec.Create(stream) ?? throw new InvalidDataException(Localized.Strings.UnrecognizedImageFormat());
         if (panorama) ValidateSize(codec.Info.Width, codec.Info.Height);
-        if (panorama && codec.FrameCount > 1) throw new InvalidDataException(Localized.Strings.Fh());
+        if (panorama && codec.FrameCount > 1) throw new InvalidDataException(Localized.Strings.PanoramaCannotBeAnimated());
         // Decoding every pixel catches files whose header parses but whose body is damaged.
         using var bitmap = new SkiaSharp.SKBitmap(codec.Info.Width, codec.Info.Height, SkiaSharp.SKColorType.Bgra8888, SkiaSharp.SKAlphaType.Premul);
-        if (codec.GetPixels(bitmap.Info, bitmap.GetPixels()) != SkiaSharp.SKCodecResult.Success) throw new InvalidDataException(Localized.Strings.FI());
+        if (codec.GetPixels(bitmap.Info, bitmap.GetPixels()) != SkiaSharp.SKCodecResult.Success) throw new InvalidDataException(Localized.Strings.ImageIsCorrupt());
     }
 
     public static void ValidateSize(int width, int height)
@@ -24,15 +24,15 @@ public static class PanoramaInput
         // The width is widened to long so that height * 2 cannot overflow; only an exact 2:1 ratio
         // with a height of at least 2 passes.
         if (height < 2 || width != height * 2L)
-            throw new InvalidDataException($"{Localized.Strings.Fi()}{width}{Localized.Strings.FJ()}{height}{Localized.Strings.Fj()}");
+            throw new InvalidDataException($"{Localized.Strings.PanoramaMustBeTwoToOne()}{width}{Localized.Strings.SizeSeparator()}{height}{Localized.Strings.FullStop()}");
     }
 }
 
 public static class MediaInput
 {
-    private static readonly string[] ImageExtensions = [Localized.Strings.fh(), Localized.Strings.fI(), Localized.Strings.aH(), Localized.Strings.fi(), Localized.Strings.o(), Localized.Strings.fJ()];
-    private static readonly string[] VideoExtensions = [Localized.Strings.Fq(), Localized.Strings.FR(), Localized.Strings.Fr(), Localized.Strings.Fu()];
-    private static readonly string[] AudioExtensions = [Localized.Strings.Ft(), Localized.Strings.FS(), Localized.Strings.FT(), Localized.Strings.Fs(), Localized.Strings.FU(), Localized.Strings.FV()];
+    private static readonly string[] ImageExtensions = [Localized.Strings.JpgExtension(), Localized.Strings.JpegExtension(), Localized.Strings.PngExtension(), Localized.Strings.BmpExtension(), Localized.Strings.GifExtension(), Localized.Strings.WebpExtension()];
+    private static readonly string[] VideoExtensions = [Localized.Strings.Mp4Extension(), Localized.Strings.M4vExtension(), Localized.Strings.MovExtension(), Localized.Strings.WebmExtension()];
+    private static readonly string[] AudioExtensions = [Localized.Strings.Mp3Extension(), Localized.Strings.WavExtension(), Localized.Strings.OggExtension(), Localized.Strings.M4aExtension(), Localized.Strings.AacExtension(), Localized.Strings.FlacExtension()];
 
     public static void File(string path, string kind)
     {
@@ -43,43 +43,43 @@ public static class MediaInput
         // unchecked.
         string[] allowed = kind switch
         {
-            _ when kind == Localized.Strings.CG() => ImageExtensions,
-            _ when kind == Localized.Strings.FK() => VideoExtensions,
-            _ when kind == Localized.Strings.Fk() => AudioExtensions,
-            _ when kind == Localized.Strings.FL() => VideoExtensions.Concat([Localized.Strings.o()]).ToArray(),
-            _ when kind == Localized.Strings.FM() => ImageExtensions.Concat([Localized.Strings.O()]).ToArray(),
-            _ when kind == Localized.Strings.Fl() => [Localized.Strings.O()],
-            _ when kind == Localized.Strings.Fm() => [Localized.Strings.FN(), Localized.Strings.Fn()],
-            _ => throw new ArgumentException(Localized.Strings.FO()) // 未知类型必须失败关闭
+            _ when kind == Localized.Strings.ImageKind() => ImageExtensions,
+            _ when kind == Localized.Strings.VideoKind() => VideoExtensions,
+            _ when kind == Localized.Strings.AudioKind() => AudioExtensions,
+            _ when kind == Localized.Strings.DigitalHumanKind() => VideoExtensions.Concat([Localized.Strings.GifExtension()]).ToArray(),
+            _ when kind == Localized.Strings.MovableKind() => ImageExtensions.Concat([Localized.Strings.GlbExtension()]).ToArray(),
+            _ when kind == Localized.Strings.ModelKind() => [Localized.Strings.GlbExtension()],
+            _ when kind == Localized.Strings.WebKind() => [Localized.Strings.HtmlExtension(), Localized.Strings.HtmExtension()],
+            _ => throw new ArgumentException(Localized.Strings.UnknownMediaKind()) // 未知类型必须失败关闭
         };
         // The extension is checked first, so a disallowed type fails before any file access.
-        if (!allowed.Contains(extension)) throw new InvalidDataException(Localized.Strings.Fo() + string.Join(Localized.Strings.FP(), allowed));
-        if (!System.IO.File.Exists(path)) throw new FileNotFoundException(Localized.Strings.Fp() + path);
+        if (!allowed.Contains(extension)) throw new InvalidDataException(Localized.Strings.UnsupportedFileType() + string.Join(Localized.Strings.ListSeparator(), allowed));
+        if (!System.IO.File.Exists(path)) throw new FileNotFoundException(Localized.Strings.FileNotFound() + path);
         var info = new FileInfo(path);
-        if (info.Length == 0) throw new InvalidDataException(Localized.Strings.FQ());
+        if (info.Length == 0) throw new InvalidDataException(Localized.Strings.FileIsEmpty());
         // This extension is checked by its own validator, not by a signature.
-        if (extension == Localized.Strings.O()) { HotspotLibrary.ValidateGlb(path); return; }
+        if (extension == Localized.Strings.GlbExtension()) { HotspotLibrary.ValidateGlb(path); return; }
         // Images go through a full decode without the 2:1 rule, which only panoramas need.
         if (ImageExtensions.Contains(extension)) { PanoramaInput.ValidateFile(path, false); return; }
         // Files of this kind are accepted on their extension alone.
-        if (kind == Localized.Strings.Fm()) return;
+        if (kind == Localized.Strings.WebKind()) return;
         using var file = System.IO.File.OpenRead(path);
         // A single read may return fewer than 32 bytes; `At` checks against `read`, so short files
         // fail the match instead of throwing.
         var header = new byte[32]; var read = file.Read(header);
         bool signature = extension switch
         {
-            _ when extension == Localized.Strings.Fq() || extension == Localized.Strings.FR() || extension == Localized.Strings.Fs() => At(4, Localized.Strings.Fv(), header, read),
-            _ when extension == Localized.Strings.Fr() => At(4, Localized.Strings.Fv(), header, read) || At(4, Localized.Strings.FW(), header, read) || At(4, Localized.Strings.Fw(), header, read) || At(4, Localized.Strings.FX(), header, read),
-            _ when extension == Localized.Strings.Fu() => read >= 4 && header[0] == 0x1A && header[1] == 0x45 && header[2] == 0xDF && header[3] == 0xA3,
-            _ when extension == Localized.Strings.FS() => At(0, Localized.Strings.Fx(), header, read) && At(8, Localized.Strings.FY(), header, read),
-            _ when extension == Localized.Strings.FT() => At(0, Localized.Strings.Fy(), header, read),
-            _ when extension == Localized.Strings.FV() => At(0, Localized.Strings.FZ(), header, read),
-            _ when extension == Localized.Strings.Ft() => At(0, Localized.Strings.Fz(), header, read) || (read >= 2 && header[0] == 0xFF && (header[1] & 0xE0) == 0xE0),
-            _ when extension == Localized.Strings.FU() => At(0, Localized.Strings.fA(), header, read) || (read >= 2 && header[0] == 0xFF && (header[1] & 0xF6) == 0xF0),
+            _ when extension == Localized.Strings.Mp4Extension() || extension == Localized.Strings.M4vExtension() || extension == Localized.Strings.M4aExtension() => At(4, Localized.Strings.FtypBox(), header, read),
+            _ when extension == Localized.Strings.MovExtension() => At(4, Localized.Strings.FtypBox(), header, read) || At(4, Localized.Strings.MoovBox(), header, read) || At(4, Localized.Strings.MdatBox(), header, read) || At(4, Localized.Strings.WideBox(), header, read),
+            _ when extension == Localized.Strings.WebmExtension() => read >= 4 && header[0] == 0x1A && header[1] == 0x45 && header[2] == 0xDF && header[3] == 0xA3,
+            _ when extension == Localized.Strings.WavExtension() => At(0, Localized.Strings.RiffSignature(), header, read) && At(8, Localized.Strings.WaveSignature(), header, read),
+            _ when extension == Localized.Strings.OggExtension() => At(0, Localized.Strings.OggSignature(), header, read),
+            _ when extension == Localized.Strings.FlacExtension() => At(0, Localized.Strings.FlacSignature(), header, read),
+            _ when extension == Localized.Strings.Mp3Extension() => At(0, Localized.Strings.Id3Signature(), header, read) || (read >= 2 && header[0] == 0xFF && (header[1] & 0xE0) == 0xE0),
+            _ when extension == Localized.Strings.AacExtension() => At(0, Localized.Strings.AdifSignature(), header, read) || (read >= 2 && header[0] == 0xFF && (header[1] & 0xF6) == 0xF0),
             _ => false
         };
-        if (!signature) throw new InvalidDataException(Localized.Strings.fa());
+        if (!signature) throw new InvalidDataException(Localized.Strings.ContentDoesNotMatchExtension());
     }
 
     private static bool At(int offset, string value, byte[] bytes, int read)
@@ -92,12 +92,12 @@ public static class MediaInput
         var file = path;
         var type = page.Kind switch
         {
-            PageElementKind.Video => Localized.Strings.FK(),
-            PageElementKind.DigitalHuman => Localized.Strings.FL(),
-            PageElementKind.Movable => Localized.Strings.FM(),
-            PageElementKind.Model3D => Localized.Strings.Fl(),
-            PageElementKind.Web => Localized.Strings.Fm(),
-            _ => Localized.Strings.CG()
+            PageElementKind.Video => Localized.Strings.VideoKind(),
+            PageElementKind.DigitalHuman => Localized.Strings.DigitalHumanKind(),
+            PageElementKind.Movable => Localized.Strings.MovableKind(),
+            PageElementKind.Model3D => Localized.Strings.ModelKind(),
+            PageElementKind.Web => Localized.Strings.WebKind(),
+            _ => Localized.Strings.ImageKind()
         };
         File(file, type);
     }
@@ -107,10 +107,10 @@ public static class MediaInput
         var file = path;
         var kind = type switch
         {
-            SceneElementType.Model3D => Localized.Strings.Fl(),
-            SceneElementType.Video => Localized.Strings.FK(),
-            SceneElementType.Audio => Localized.Strings.Fk(),
-            _ => Localized.Strings.CG()
+            SceneElementType.Model3D => Localized.Strings.ModelKind(),
+            SceneElementType.Video => Localized.Strings.VideoKind(),
+            SceneElementType.Audio => Localized.Strings.AudioKind(),
+            _ => Localized.Strings.ImageKind()
         };
         File(file, kind);
     }
@@ -121,22 +121,22 @@ public static class MediaInput
         {
             if (target is PageElement page)
             {
-                if (field == Localized.Strings.fB()) PageSource(page, page.Source);
-                if (field == Localized.Strings.fb()) File(page.AudioSource, Localized.Strings.Fk());
-                if (field == Localized.Strings.fC()) foreach (var frame in page.Frames) File(frame, Localized.Strings.CG());
-                if (field == Localized.Strings.fc()) foreach (var item in page.GalleryItems) File(item.SourcePath, Localized.Strings.CG());
+                if (field == Localized.Strings.SourceProperty()) PageSource(page, page.Source);
+                if (field == Localized.Strings.AudioSourceProperty()) File(page.AudioSource, Localized.Strings.AudioKind());
+                if (field == Localized.Strings.FramesProperty()) foreach (var frame in page.Frames) File(frame, Localized.Strings.ImageKind());
+                if (field == Localized.Strings.GalleryItemsProperty()) foreach (var item in page.GalleryItems) File(item.SourcePath, Localized.Strings.ImageKind());
             }
             if (target is SceneElement scene)
             {
-                if (field == Localized.Strings.fD()) HotspotSource(scene.Type, scene.SourcePath);
-                if (field == Localized.Strings.fd()) foreach (var item in scene.Assets) File(item.SourcePath, Localized.Strings.CG());
+                if (field == Localized.Strings.SourcePathProperty()) HotspotSource(scene.Type, scene.SourcePath);
+                if (field == Localized.Strings.AssetsProperty()) foreach (var item in scene.Assets) File(item.SourcePath, Localized.Strings.ImageKind());
             }
-            if (target is SceneAudio audio && field == Localized.Strings.fD()) File(audio.SourcePath, Localized.Strings.Fk());
+            if (target is SceneAudio audio && field == Localized.Strings.SourcePathProperty()) File(audio.SourcePath, Localized.Strings.AudioKind());
             // These fields are read by reflection as image paths; a missing or non-string property
             // becomes the empty string, which File accepts.
-            if (field == Localized.Strings.fE() || field == Localized.Strings.fe() || field == Localized.Strings.fF() || field == Localized.Strings.ff() || field == Localized.Strings.fG())
-                File(target.GetType().GetProperty(field)?.GetValue(target) as string ?? Localized.Strings.P(), Localized.Strings.CG());
-            if (target is TourProject p && field == Localized.Strings.fg()) foreach (var path in p.UserHotspotIcons) File(path, Localized.Strings.CG());
+            if (field == Localized.Strings.IconPathProperty() || field == Localized.Strings.VideoPosterProperty() || field == Localized.Strings.CoverImagePathProperty() || field == Localized.Strings.ImagePathProperty() || field == Localized.Strings.PanoramaPathProperty())
+                File(target.GetType().GetProperty(field)?.GetValue(target) as string ?? Localized.Strings.Empty(), Localized.Strings.ImageKind());
+            if (target is TourProject p && field == Localized.Strings.UserHotspotIconsProperty()) foreach (var path in p.UserHotspotIcons) File(path, Localized.Strings.ImageKind());
         }
     }
 
@@ -145,9 +145,9 @@ public static class MediaInput
         // Patterns come from the second `|` segment of the filter; if there is none, there are no
         // patterns and every path is rejected.
         var patterns = filter.Split('|').ElementAtOrDefault(1)?.Split(';') ?? [];
-        if (!patterns.Any(p => p == Localized.Strings.kB() || path.EndsWith(p.TrimStart('*'), StringComparison.OrdinalIgnoreCase))) throw new InvalidDataException(Localized.Strings.fH());
+        if (!patterns.Any(p => p == Localized.Strings.AllFilesFilterPattern() || path.EndsWith(p.TrimStart('*'), StringComparison.OrdinalIgnoreCase))) throw new InvalidDataException(Localized.Strings.FileDoesNotMatchFilter());
         var extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
         // A path with none of the known extensions passes once it matches the filter.
-        if (ImageExtensions.Contains(extension)) File(path, Localized.Strings.CG()); else if (VideoExtensions.Contains(extension)) File(path, Localized.Strings.FK()); else if (AudioExtensions.Contains(extension)) File(path, Localized.Strings.Fk()); else if (extension == Localized.Strings.O()) File(path, Localized.Strings.Fl());
+        if (ImageExtensions.Contains(extension)) File(path, Localized.Strings.ImageKind()); else if (VideoExtensions.Contains(extension)) File(path, Localized.Strings.VideoKind()); else if (AudioExtensions.Contains(extension)) File(path, Localized.Strings.AudioKind()); else if (extension == Localized.Strings.GlbExtension()) File(path, Localized.Strings.ModelKind());
     }
 }

@@ -235,7 +235,7 @@ public static class PresentationValidation
         // Only sources not already in the gallery go through MediaInput.File, so items kept from
         // before are not checked again.
         foreach (var item in gallery.Where(item => !page.GalleryItems.Any(existing => existing.SourcePath == item.SourcePath)))
-            MediaInput.File(item.SourcePath, Localized.Strings.CG());
+            MediaInput.File(item.SourcePath, Localized.Strings.ImageKind());
         // Assignment happens only after every check above, so a rejected call leaves the page
         // unchanged.
         page.DisplayTitle = title;

@@ -32,15 +32,15 @@ public static class SphericalVideoMetadata
             // tree is broken.
             if (num3 < num4 || num2 + num3 > stream.Length)
             {
-                throw new InvalidDataException(Localized.Strings.Ji());
+                throw new InvalidDataException(Localized.Strings.Mp4BoxStructureIsCorrupt());
             }
-            if (Encoding.ASCII.GetString(array, 4, 4) == Localized.Strings.FW())
+            if (Encoding.ASCII.GetString(array, 4, 4) == Localized.Strings.MoovBox())
             {
                 // The rewrite grows this box, so it must be the last box in the file, use a 32-bit
                 // size and stay under 64 MiB to be buffered.
                 if (num4 != 8 || num2 + num3 != stream.Length || num3 > 67108864L)
                 {
-                    throw new InvalidDataException(Localized.Strings.JJ());
+                    throw new InvalidDataException(Localized.Strings.MoovMustBeLastBox());
                 }
                 num = num2;
                 moov = new byte[(int)num3];
@@ -53,32 +53,32 @@ public static class SphericalVideoMetadata
         }
         if (moov == null)
         {
-            throw new InvalidDataException(Localized.Strings.Jj());
+            throw new InvalidDataException(Localized.Strings.Mp4HasNoMoovBox());
         }
-        byte[] b = Encoding.UTF8.GetBytes(Localized.Strings.JK());
-        byte[] array3 = Convert.FromHexString(Localized.Strings.Jk());
+        byte[] b = Encoding.UTF8.GetBytes(Localized.Strings.SphericalVideoXml());
+        byte[] array3 = Convert.FromHexString(Localized.Strings.SphericalVideoUuid());
         // The new box is a 4-byte size, a 4-byte type, 16 fixed bytes from the hex string, then
         // the UTF-8 payload; a 10-byte payload gives 34.
         byte[] array4 = new byte[24 + b.Length];
         BinaryPrimitives.WriteUInt32BigEndian(array4.AsSpan(), (uint)array4.Length);
-        Encoding.ASCII.GetBytes(Localized.Strings.JL()).CopyTo(array4, 4);
+        Encoding.ASCII.GetBytes(Localized.Strings.UuidBox()).CopyTo(array4, 4);
         array3.CopyTo(array4, 8);
         b.CopyTo(array4, 24);
         foreach (var item in EnumerateTopLevelBoxes(moov, 8, moov.Length))
         {
             (int, int) tuple = item;
-            if (Encoding.ASCII.GetString(moov, tuple.Item1 + 4, 4) != Localized.Strings.Jl())
+            if (Encoding.ASCII.GetString(moov, tuple.Item1 + 4, 4) != Localized.Strings.TrakBox())
             {
                 continue;
             }
             // Only a track with a child box whose handler field, at offset 16, names the wanted
             // kind is changed.
             if (EnumerateTopLevelBoxes(moov, tuple.Item1 + 8, tuple.Item1 + tuple.Item2)
-                .Where(box => Encoding.ASCII.GetString(moov, box.Offset + 4, 4) == Localized.Strings.lF())
+                .Where(box => Encoding.ASCII.GetString(moov, box.Offset + 4, 4) == Localized.Strings.MdiaBox())
                 .Any(box => EnumerateTopLevelBoxes(moov, box.Offset + 8, box.Offset + box.Size)
-                    .Any(child => Encoding.ASCII.GetString(moov, child.Offset + 4, 4) == Localized.Strings.lf()
+                    .Any(child => Encoding.ASCII.GetString(moov, child.Offset + 4, 4) == Localized.Strings.HdlrBox()
                         && child.Size >= 20
-                        && Encoding.ASCII.GetString(moov, child.Offset + 16, 4) == Localized.Strings.lG())))
+                        && Encoding.ASCII.GetString(moov, child.Offset + 16, 4) == Localized.Strings.VideoHandlerType())))
             {
                 // Both the track size and the outer box size grow by the inserted length, or
                 // readers would cut the box short.
@@ -93,7 +93,7 @@ public static class SphericalVideoMetadata
                 return;
             }
         }
-        throw new InvalidDataException(Localized.Strings.JM());
+        throw new InvalidDataException(Localized.Strings.Mp4HasNoVideoTrack());
     }
 
     private static IEnumerable<(int Offset, int Size)> EnumerateTopLevelBoxes(byte[] data, int start, int end)
@@ -103,14 +103,14 @@ public static class SphericalVideoMetadata
         {
             if (end - offset < 8)
             {
-                throw new InvalidDataException(Localized.Strings.lg());
+                throw new InvalidDataException(Localized.Strings.Mp4BoxHeaderIsIncomplete());
             }
             int num = (int)BinaryPrimitives.ReadUInt32BigEndian(data.AsSpan(offset));
             // Every child must fit inside its parent's range; a size below 8 would loop forever or
             // overflow.
             if (num < 8 || num > end - offset)
             {
-                throw new InvalidDataException(Localized.Strings.lH());
+                throw new InvalidDataException(Localized.Strings.Mp4BoxSizeIsInvalid());
             }
             yield return (offset, num);
             offset += num;

@@ -17,7 +17,7 @@ public static class VideoExporter
     /// <summary>
     /// Formats with invariant culture, so filter values always use '.' as the decimal separator.
     /// </summary>
-    private static string F(double value) => value.ToString(Strings.JI(), System.Globalization.CultureInfo.InvariantCulture);
+    private static string F(double value) => value.ToString(Strings.FilterNumberFormat(), System.Globalization.CultureInfo.InvariantCulture);
     /// <summary>
     /// Page elements come first, then hotspots. Web pages, input prompts and models are never
     /// supported; a hotspot is supported only with no polygon and HasIcon false.
@@ -79,7 +79,7 @@ public static class VideoExporter
                     if (!File.Exists(ffprobe)) throw new IOException("缺少 ffprobe，无法检测视频或数字人时长。"); if (!File.Exists(element.Source)) throw new IOException("源文件不存在。");
                     if (!ffprobeCache.TryGetValue(element.Source, out var elementDuration))
                     {
-                        using var probe = JsonDocument.Parse(await RunAsync(ffprobe, new[] { "-v", Strings.kR(), "-print_format", "json", "-show_format", "-show_streams", element.Source }, token));
+                        using var probe = JsonDocument.Parse(await RunAsync(ffprobe, new[] { "-v", Strings.ErrorLogLevel(), "-print_format", "json", "-show_format", "-show_streams", element.Source }, token));
                         // Takes the longest video stream. The container duration is used only when
                         // no video stream reports a positive length.
                         elementDuration = probe.RootElement.GetProperty("streams").EnumerateArray()
@@ -92,10 +92,10 @@ public static class VideoExporter
                     }
                     sceneDuration = Math.Max(sceneDuration, elementDuration);
                 }
-                catch (Exception ex) when (ex is IOException or InvalidOperationException or JsonException or System.ComponentModel.Win32Exception) { warnings.Add($"{scene.Name}{Strings.JR()}{element.Name}：{ex.Message}"); }
+                catch (Exception ex) when (ex is IOException or InvalidOperationException or JsonException or System.ComponentModel.Win32Exception) { warnings.Add($"{scene.Name}{Strings.SceneElementSeparator()}{element.Name}：{ex.Message}"); }
             }
             if (sceneDuration > 0) anyRuntime = true;
-            if (sceneDuration > 3600) warnings.Add(scene.Name + Strings.nA());
+            if (sceneDuration > 3600) warnings.Add(scene.Name + Strings.DurationCappedAt3600Seconds());
             // Rounds up to whole milliseconds and clamps to the range Validate accepts: 12.3451
             // becomes 12.346, and 5000 becomes 3600 with a warning. A scene with no readable video
             // or GIF defaults to 10 s.
@@ -108,7 +108,7 @@ public static class VideoExporter
         var name = OperatingSystem.IsWindows() ? "ffmpeg.exe" : "ffmpeg";
         // Tried in this order, then each PATH entry with surrounding quotes removed. The first
         // candidate passing IsReady wins; the result is empty if none does.
-        return new[] { FfmpegInstaller.InstallDirectory, Path.Combine(AppContext.BaseDirectory, "video"), Path.Combine(AppContext.BaseDirectory, "Resources", "video"), Strings.Ju(), Strings.JV() }
+        return new[] { FfmpegInstaller.InstallDirectory, Path.Combine(AppContext.BaseDirectory, "video"), Path.Combine(AppContext.BaseDirectory, "Resources", "video"), Strings.HomebrewBinFolder(), Strings.LocalBinFolder() }
             .Concat((Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
             .Where(path => !string.IsNullOrWhiteSpace(path)).Select(path => Path.Combine(path.Trim('"'), name)).FirstOrDefault(FfmpegInstaller.IsReady) ?? "";
     }
@@ -123,7 +123,7 @@ public static class VideoExporter
         if (settings.Scenes.Count != project.Scenes.Count || settings.Scenes.Select(item => item.SceneId).Distinct().Count() != project.Scenes.Count) throw new ArgumentException("视频导出场景设置与当前项目不一致，请重新生成默认设置。");
         foreach (var scene in project.Scenes)
         {
-            var sceneSettings = settings.Scenes.SingleOrDefault(item => item.SceneId == scene.Id) ?? throw new ArgumentException(Strings.JY());
+            var sceneSettings = settings.Scenes.SingleOrDefault(item => item.SceneId == scene.Id) ?? throw new ArgumentException(Strings.SettingsMissingScene());
             var duration = settings.UniformDuration ? settings.Duration : sceneSettings.Duration;
             // Rejects NaN and infinities as well as values outside 0.1–3600 s.
             if (double.IsFinite(duration) is false || duration < .1 || duration > 3600) throw new ArgumentException("每个场景的视频时长必须在 0.1-3600 秒之间。");
@@ -131,7 +131,7 @@ public static class VideoExporter
             // An ID passes if Choices marks it supported, or if it is a hotspot for which HasIcon
             // holds. Those hotspots are later skipped with a notice.
             bool unsupported(string id) => !choices.Any(item => item.Id == id && item.Supported) && !scene.Elements.Any(item => item.Id == id && HasIcon(item));
-            if (sceneSettings.ElementIds.Any(unsupported)) throw new ArgumentException(Strings.JZ());
+            if (sceneSettings.ElementIds.Any(unsupported)) throw new ArgumentException(Strings.ElementNotSupportedInVideo());
         }
     }
     public static async Task ExportAsync(TourProject project, string destination, VideoExportSettings settings, ExportPermit? permit = null, IProgress<string>? progress = null, CancellationToken token = default, bool overwrite = false, IProgress<VideoExportProgress>? detailedProgress = null)
@@ -170,7 +170,7 @@ public static class VideoExporter
         var destinationDirectory = Path.GetDirectoryName(destination)!; Directory.CreateDirectory(destinationDirectory);
         // Created beside the destination, so the final File.Move stays on the same volume. The
         // finally block removes it and ignores delete failures.
-        var temporary = Path.Combine(destinationDirectory, ".dorralor-export-" + Guid.NewGuid().ToString(Strings.Q()));
+        var temporary = Path.Combine(destinationDirectory, ".dorralor-export-" + Guid.NewGuid().ToString(Strings.CompactGuidFormat()));
         Directory.CreateDirectory(temporary);
         try
         {
@@ -182,7 +182,7 @@ public static class VideoExporter
             {
                 token.ThrowIfCancellationRequested();
                 var scene = project.Scenes[sceneIndex];
-                progress?.Report($"{Strings.Nm()}{sceneIndex + 1}/{project.Scenes.Count}：{scene.Name}");
+                progress?.Report($"{Strings.RenderingScene()}{sceneIndex + 1}/{project.Scenes.Count}：{scene.Name}");
                 detailedProgress?.Report(new VideoExportProgress($"正在渲染场景 {sceneIndex + 1}/{project.Scenes.Count}：{scene.Name}", 5 + 90 * completedOutput / totalOutput, "复制素材并混音"));
                 var sceneSettings = settings.Scenes.Single(item => item.SceneId == scene.Id);
                 var sceneDuration = settings.UniformDuration ? settings.Duration : sceneSettings.Duration;
@@ -198,7 +198,7 @@ public static class VideoExporter
             }
             // One line per scene index, in scene order, matching the segment names written by
             // ExportSceneAsync.
-            var list = Path.Combine(temporary, "concat.txt"); await File.WriteAllLinesAsync(list, Enumerable.Range(0, project.Scenes.Count).Select(index => $"{Strings.lm()}{index}{Strings.lN()}"), token);
+            var list = Path.Combine(temporary, "concat.txt"); await File.WriteAllLinesAsync(list, Enumerable.Range(0, project.Scenes.Count).Select(index => $"{Strings.ConcatLinePrefix()}{index}{Strings.ConcatLineSuffix()}"), token);
             var output = Path.Combine(temporary, "final.mp4");
             progress?.Report("正在拼接 MP4…"); detailedProgress?.Report(new VideoExportProgress("正在从临时目录输出最终 MP4", 97, "整文件拷贝"));
             await InjectSphericalMetadataAsync(ffmpeg, list, output, token);
@@ -212,7 +212,7 @@ public static class VideoExporter
     }
     internal static async Task InjectSphericalMetadataAsync(string encoderPath, string inputPath, string outputPath, CancellationToken token)
     {
-        await RunAsync(encoderPath, new[] { Strings.lV(), "-v", Strings.kR(), Strings.Nr(), Strings.NS(), Strings.Ns(), Strings.cR(), "-i", inputPath, Strings.NA(), Strings.NT(), Strings.NA(), Strings.Nt(), Strings.NU(), Strings.Nu(), Strings.MI(), outputPath }, token);
+        await RunAsync(encoderPath, new[] { Strings.NoStdinOption(), "-v", Strings.ErrorLogLevel(), Strings.FormatOption(), Strings.ConcatFormat(), Strings.SafeOption(), Strings.One(), "-i", inputPath, Strings.MapOption(), Strings.FirstVideoStream(), Strings.MapOption(), Strings.FirstAudioStream(), Strings.CodecOption(), Strings.CopyCodec(), Strings.OverwriteOption(), outputPath }, token);
         // Rewrites the joined file in the temporary folder, before it is moved.
         SphericalVideoMetadata.Inject(outputPath);
     }
@@ -221,56 +221,56 @@ public static class VideoExporter
         if (!File.Exists(scene.PanoramaPath)) throw new FileNotFoundException($"全景源文件丢失：{scene.Name}", scene.PanoramaPath);
         var panorama = (await ProbeStreamsAsync(ffprobe, scene.PanoramaPath, token)).FirstOrDefault(item => item.Type == "video");
         // Requires an exact 2:1 panorama, such as 8000×4000.
-        if (panorama is null || panorama.Width != panorama.Height * 2) throw new InvalidOperationException(Strings.lU() + scene.Name);
+        if (panorama is null || panorama.Width != panorama.Height * 2) throw new InvalidOperationException(Strings.PanoramaMustBeEquirectangular() + scene.Name);
         var panoramaSource = scene.PanoramaPath;
         // Unpaid exports use a watermarked copy in the temporary folder; the source panorama is
         // not modified.
         if (!purchased)
         {
-            panoramaSource = Path.Combine(temporary, $"{Strings.lu()}{index}{Strings.fh()}");
+            panoramaSource = Path.Combine(temporary, $"{Strings.PanoramaFilePrefix()}{index}{Strings.JpgExtension()}");
             AppHost.WatermarkExporter.WatermarkImage(scene.PanoramaPath, panoramaSource);
         }
         // The panorama is always input 0, which is why inputIndex starts at 1.
-        var inputs = new List<string> { Strings.lV(), "-v", Strings.kR(), Strings.lW(), Strings.cR(), Strings.lO(), Strings.cR(), "-framerate", settings.FrameRate.ToString(), "-i", panoramaSource };
-        var filter = new List<string> { $"{Strings.lw()}{settings.Width}{Strings.lE()}{settings.Width / 2}{Strings.lX()}" };
+        var inputs = new List<string> { Strings.NoStdinOption(), "-v", Strings.ErrorLogLevel(), Strings.StatsPeriodOption(), Strings.One(), Strings.LoopOption(), Strings.One(), "-framerate", settings.FrameRate.ToString(), "-i", panoramaSource };
+        var filter = new List<string> { $"{Strings.PanoramaScaleFilter()}{settings.Width}{Strings.OptionSeparator()}{settings.Width / 2}{Strings.PanoramaStillLoop()}" };
         var picture = scene.Picture;
         if (picture is not null && (picture.Exposure != 0 || picture.Highlights != 0 || picture.Shadows != 0 || picture.Sharpen != 0))
         {
             PresentationValidation.Validate(picture);
             // Exposure is in stops: 1 doubles brightness and −1 halves it. Shadows and highlights
             // are scaled by 0.25.
-            var tone = $"{Strings.lx()}{F(Math.Pow(2, picture.Exposure))}{Strings.lY()}{F(picture.Shadows * .25)}{Strings.ly()}{F(picture.Highlights * .25)}{Strings.lZ()}";
+            var tone = $"{Strings.ToneCurveExposure()}{F(Math.Pow(2, picture.Exposure))}{Strings.ToneCurveShadows()}{F(picture.Shadows * .25)}{Strings.ToneCurveHighlights()}{F(picture.Highlights * .25)}{Strings.ToneCurveEnd()}";
             // The weights sum to 1 (1 + 4s − 4s), so flat areas stay unchanged. With s = 0.5 the
             // centre is 3 and each of the four neighbours is −0.5.
-            var sharpen = picture.Sharpen; var kernel = $"{Strings.lz()}{F(-sharpen)}{Strings.MA()}{F(-sharpen)}{Strings.da()}{F(1 + 4 * sharpen)}{Strings.da()}{F(-sharpen)}{Strings.MA()}{F(-sharpen)}{Strings.Ma()}";
-            filter[0] = $"{Strings.lw()}{settings.Width}{Strings.lE()}{settings.Width / 2}{Strings.MB()}{tone}{Strings.Mb()}{tone}{Strings.MC()}{tone}{Strings.Mc()}{kernel}{Strings.MD()}{kernel}{Strings.Md()}{kernel}{Strings.ME()}";
+            var sharpen = picture.Sharpen; var kernel = $"{Strings.SharpenKernelStart()}{F(-sharpen)}{Strings.SharpenVerticalTerm()}{F(-sharpen)}{Strings.SharpenCentreTerm()}{F(1 + 4 * sharpen)}{Strings.SharpenCentreTerm()}{F(-sharpen)}{Strings.SharpenVerticalTerm()}{F(-sharpen)}{Strings.SharpenHorizontalTermEnd()}";
+            filter[0] = $"{Strings.PanoramaScaleFilter()}{settings.Width}{Strings.OptionSeparator()}{settings.Width / 2}{Strings.ToneCurveFilter()}{tone}{Strings.GreenChannel()}{tone}{Strings.BlueChannel()}{tone}{Strings.SharpenFilter()}{kernel}{Strings.GreenChannel()}{kernel}{Strings.BlueChannel()}{kernel}{Strings.AdjustedPanoramaStillLoop()}";
         }
         var inputIndex = 1; var elementIndex = 0; var audioInputs = new List<string>(); var maxAudioDuration = 0d;
         // Returns this input's encoder index. Call order therefore fixes the numbers used in
         // filter labels. Throws if the file is missing.
         int addInput(string path, bool loop = false, bool still = false)
         {
-            if (!File.Exists(path)) throw new FileNotFoundException(Strings.ln() + path);
+            if (!File.Exists(path)) throw new FileNotFoundException(Strings.AssetFileNotFound() + path);
             // The GIF reader takes neither -loop nor -framerate, so a GIF still plays once.
-            var gif = Path.GetExtension(path).Equals(Strings.o(), StringComparison.OrdinalIgnoreCase);
-            if (still && !gif) inputs.AddRange(new[] { Strings.lO(), Strings.cR(), "-framerate", settings.FrameRate.ToString() });
-            else if (loop) inputs.AddRange(new[] { Strings.lP(), Strings.lp() });
-            if (gif) inputs.AddRange(new[] { Strings.lQ(), Strings.cR() });
+            var gif = Path.GetExtension(path).Equals(Strings.GifExtension(), StringComparison.OrdinalIgnoreCase);
+            if (still && !gif) inputs.AddRange(new[] { Strings.LoopOption(), Strings.One(), "-framerate", settings.FrameRate.ToString() });
+            else if (loop) inputs.AddRange(new[] { Strings.StreamLoopOption(), Strings.LoopForever() });
+            if (gif) inputs.AddRange(new[] { Strings.IgnoreLoopOption(), Strings.One() });
             inputs.AddRange(new[] { "-i", path });
             return inputIndex++;
         }
         async Task addAudioAsync(string source, bool loop, double volume, string label)
         {
             var streams = await ProbeStreamsAsync(ffprobe, source, token);
-            if (!streams.Any(item => item.Type == "audio")) throw new InvalidOperationException(Strings.nb() + source);
+            if (!streams.Any(item => item.Type == "audio")) throw new InvalidOperationException(Strings.AudioFileHasNoTrack() + source);
             var audioInput = addInput(source, loop, false);
             // Tracks the longest non-background audio, with looped audio counted as the full
             // scene. Background music reads this value, so it must be added after voice and
             // element audio.
             if (label != "background" && volume > 0) maxAudioDuration = Math.Max(maxAudioDuration, loop ? seconds : streams.Where(item => item.Type == "audio").Select(item => item.Duration).DefaultIfEmpty(seconds).Max());
-            var tail = label == "background" && maxAudioDuration > 0 ? Strings.nC() + F(maxAudioDuration) + Strings.nc() : "";
-            filter.Add($"{Strings.kC()}{audioInput}{Strings.nD()}{F(Math.Clamp(volume, 0, 1))}{tail}{Strings.nd()}{F(seconds)}{Strings.kC()}{label}{Strings.Mt()}");
-            audioInputs.Add(Strings.kC() + label + Strings.Mt());
+            var tail = label == "background" && maxAudioDuration > 0 ? Strings.BackgroundDuckingStart() + F(maxAudioDuration) + Strings.BackgroundDuckingEnd() : "";
+            filter.Add($"{Strings.LabelOpen()}{audioInput}{Strings.AudioVolumeFilter()}{F(Math.Clamp(volume, 0, 1))}{tail}{Strings.PadAndTrimAudio()}{F(seconds)}{Strings.LabelOpen()}{label}{Strings.LabelClose()}");
+            audioInputs.Add(Strings.LabelOpen() + label + Strings.LabelClose());
         }
         void reportProgress(string output)
         {
@@ -279,7 +279,7 @@ public static class VideoExporter
                 // out_time_us is in microseconds, so this equals elapsed seconds / scene seconds ×
                 // 100. For a 10 s scene, 5,000,000 gives 50.
                 var percent = Math.Clamp(value / (seconds * 10000), 0, 100);
-                progress?.Report($"{Strings.lr()}{index + 1}：{scene.Name}{Strings.lS()}{percent.ToString(Strings.bs())}{Strings.cD()}");
+                progress?.Report($"{Strings.ScenePrefix()}{index + 1}：{scene.Name}{Strings.CompletedPrefix()}{percent.ToString(Strings.PercentFormat())}{Strings.PercentSign()}");
                 frameProgress(percent);
             }
         }
@@ -306,8 +306,8 @@ public static class VideoExporter
             var animation = HotspotAnimation.Resolve(element);
             if (animation is not null)
             {
-                icon = Path.Combine(temporary, $"{index}{Strings.Mf()}{iconIndex++}{Strings.aH()}");
-                await RunAsync(ffmpeg, new[] { "-v", Strings.kR(), "-i", element.IconPath!, Strings.MG(), $"{Strings.Mg()}{animation.FrameWidth}{Strings.lE()}{animation.FrameHeight}{Strings.MH()}", Strings.Mh(), Strings.cR(), Strings.MI(), icon }, token);
+                icon = Path.Combine(temporary, $"{index}{Strings.IconFileInfix()}{iconIndex++}{Strings.PngExtension()}");
+                await RunAsync(ffmpeg, new[] { "-v", Strings.ErrorLogLevel(), "-i", element.IconPath!, Strings.VideoFilterOption(), $"{Strings.CropFilter()}{animation.FrameWidth}{Strings.OptionSeparator()}{animation.FrameHeight}{Strings.CropAtOrigin()}", Strings.VideoFramesOption(), Strings.One(), Strings.OverwriteOption(), icon }, token);
             }
             // Half-size in degrees, clamped to 1–20. An icon width of 100 gives 5, a box spanning
             // 10° each way around Ath/Atv.
@@ -318,14 +318,14 @@ public static class VideoExporter
         }
         foreach (var element in elements)
         {
-            token.ThrowIfCancellationRequested(); progress?.Report($"{Strings.lr()}{index + 1}{Strings.MJ()}{element.Name}");
+            token.ThrowIfCancellationRequested(); progress?.Report($"{Strings.ScenePrefix()}{index + 1}{Strings.PreparingElement()}{element.Name}");
             // Videos and digital humans always play and loop, whatever their own flags say.
             var piece = $"{index}-{elementIndex}"; var source = element.Source; var imageLike = element.Kind is PageElementKind.Image or PageElementKind.Text or PageElementKind.Movable; var isVideo = element.Kind is PageElementKind.Video or PageElementKind.DigitalHuman; var play = isVideo || (element.Kind == PageElementKind.Frames ? element.FrameAutoPlay : element.AutoPlay); var loop = isVideo || element.Loop;
             if (element.Kind == PageElementKind.Text || (element.Kind == PageElementKind.Image && (element.RichText is not null || !string.IsNullOrWhiteSpace(element.ImageText))))
             { source = Path.Combine(temporary, piece + ".jpg"); AppHost.RichTextImage.Render(element, source); }
             if (element.Kind == PageElementKind.Frames)
             {
-                if (element.Frames.Count == 0) throw new InvalidOperationException(Strings.MK() + element.Name);
+                if (element.Frames.Count == 0) throw new InvalidOperationException(Strings.FrameSequenceIsEmpty() + element.Name);
                 // Also rejects NaN and +∞; the allowed range is above 0 and at most 120 fps.
                 if (element.FrameRate is <= 0 or > 120 or double.NaN or double.PositiveInfinity) throw new InvalidOperationException("图片序列帧率必须在 0.1-120 fps 之间。");
                 // Frames are renumbered from FrameStart and wrap around. With 5 frames and start
@@ -335,9 +335,9 @@ public static class VideoExporter
                 else
                 {
                     var animation = Path.Combine(temporary, piece + "-frames"); Directory.CreateDirectory(animation);
-                    for (var offset = 0; offset < element.Frames.Count; offset++) { token.ThrowIfCancellationRequested(); AppHost.RichTextImage.CopyFrame(element.Frames[(start + offset) % element.Frames.Count], Path.Combine(animation, $"{Strings.Ml()}{offset.ToString(Strings.MM())}{Strings.aH()}")); }
+                    for (var offset = 0; offset < element.Frames.Count; offset++) { token.ThrowIfCancellationRequested(); AppHost.RichTextImage.CopyFrame(element.Frames[(start + offset) % element.Frames.Count], Path.Combine(animation, $"{Strings.SequenceFramePrefix()}{offset.ToString(Strings.SequenceFrameNumberFormat())}{Strings.PngExtension()}")); }
                     source = Path.Combine(temporary, piece + ".apng");
-                    await RunAsync(ffmpeg, new[] { "-v", Strings.kR(), "-framerate", F(element.FrameRate), "-i", Path.Combine(animation, Strings.MN()), Strings.MG(), Strings.Mn(), Strings.Mh(), element.Frames.Count.ToString(), Strings.MO(), Strings.Mo(), Strings.MI(), source }, token);
+                    await RunAsync(ffmpeg, new[] { "-v", Strings.ErrorLogLevel(), "-framerate", F(element.FrameRate), "-i", Path.Combine(animation, Strings.SequenceFramePattern()), Strings.VideoFilterOption(), Strings.RgbaFormatFilter(), Strings.VideoFramesOption(), element.Frames.Count.ToString(), Strings.VideoCodecOption(), Strings.ApngCodec(), Strings.OverwriteOption(), source }, token);
                 }
             }
             // Images are fed as stills; other media loop only when they both play and loop.
@@ -348,7 +348,7 @@ public static class VideoExporter
             ImageCaptionLayout.Box? captionBox = element.Kind == PageElementKind.Image && (element.RichText is not null || !string.IsNullOrWhiteSpace(element.ImageText)) ? ImageCaptionLayout.Page(element).Item3 : null;
             VideoProjection.WriteMaps(clipCorners, settings.Width, mapPath, cropPath, token, captionBox);
             var mapInput = addInput(mapPath, false, true); var cropInput = addInput(cropPath, false, true);
-            var timing = imageLike ? "" : !play ? Strings.Mq() + F(seconds) + Strings.Dm() : Strings.MQ() + F(seconds) + Strings.Dm();
+            var timing = imageLike ? "" : !play ? Strings.HoldFirstFrameFor() + F(seconds) + Strings.FilterSeparator() : Strings.TrimToDuration() + F(seconds) + Strings.FilterSeparator();
             var chroma = "";
             if (element.ChromaEnabled)
             {
@@ -357,25 +357,25 @@ public static class VideoExporter
                 // Tolerance 0.5 becomes about 0.2887. The lower bound keeps it above zero.
                 var tolerance = F(Math.Clamp(element.ChromaTolerance / Math.Sqrt(3), .00001, 1));
                 var blend = F(Math.Clamp(element.ChromaSoftness / Math.Sqrt(3), 0, 1));
-                chroma = $"{Strings.Mr()}{element.ChromaColor[1..]}{Strings.lE()}{tolerance}{Strings.lE()}{blend}{Strings.Dm()}";
+                chroma = $"{Strings.ColorKeyFilter()}{element.ChromaColor[1..]}{Strings.OptionSeparator()}{tolerance}{Strings.OptionSeparator()}{blend}{Strings.FilterSeparator()}";
             }
-            filter.Add($"{Strings.kC()}{input}{Strings.MS()}{timing}{Strings.Ms()}{settings.FrameRate}{Strings.MT()}{elementIndex}{Strings.Mt()}");
+            filter.Add($"{Strings.LabelOpen()}{input}{Strings.VideoStreamLabelClose()}{timing}{Strings.FpsFilter()}{settings.FrameRate}{Strings.ElementLabelOpen()}{elementIndex}{Strings.LabelClose()}");
             if (element.ChromaEnabled)
             {
-                filter.Add($"{Strings.MT()}{elementIndex}{Strings.MU()}{elementIndex}{Strings.Mu()}{elementIndex}{Strings.Mt()}");
-                filter.Add($"{Strings.MV()}{elementIndex}{Strings.Mt()}{chroma}{Strings.Mv()}{elementIndex}{Strings.Mt()}");
-                filter.Add($"{Strings.MW()}{elementIndex}{Strings.Mw()}{elementIndex}{Strings.MX()}{elementIndex}{Strings.Mt()}");
-                filter.Add($"{Strings.Mx()}{elementIndex}{Strings.MY()}{elementIndex}{Strings.Mt()}");
-                filter.Add($"{Strings.My()}{elementIndex}{Strings.MZ()}{elementIndex}{Strings.Mz()}{elementIndex}{Strings.Mt()}");
-                filter.Add($"{Strings.mA()}{elementIndex}{Strings.ma()}{elementIndex}{Strings.mB()}{elementIndex}{Strings.Mt()}");
+                filter.Add($"{Strings.ElementLabelOpen()}{elementIndex}{Strings.SplitToKeyedLabel()}{elementIndex}{Strings.ThenOriginalLabel()}{elementIndex}{Strings.LabelClose()}");
+                filter.Add($"{Strings.KeyedLabelOpen()}{elementIndex}{Strings.LabelClose()}{chroma}{Strings.ExtractKeyAlphaLabel()}{elementIndex}{Strings.LabelClose()}");
+                filter.Add($"{Strings.OriginalLabelOpen()}{elementIndex}{Strings.SplitToColourLabel()}{elementIndex}{Strings.ThenAlphaCopyLabel()}{elementIndex}{Strings.LabelClose()}");
+                filter.Add($"{Strings.AlphaCopyLabelOpen()}{elementIndex}{Strings.ExtractOriginalAlphaLabel()}{elementIndex}{Strings.LabelClose()}");
+                filter.Add($"{Strings.KeyAlphaLabelOpen()}{elementIndex}{Strings.ThenOriginalAlphaLabel()}{elementIndex}{Strings.MultiplyAlphaLabel()}{elementIndex}{Strings.LabelClose()}");
+                filter.Add($"{Strings.ColourLabelOpen()}{elementIndex}{Strings.ThenMultipliedAlphaLabel()}{elementIndex}{Strings.MergeAlphaToTexture()}{elementIndex}{Strings.LabelClose()}");
             }
-            else filter.Add($"{Strings.MT()}{elementIndex}{Strings.mb()}{elementIndex}{Strings.Mt()}");
-            var label = $"{Strings.mC()}{elementIndex}";
+            else filter.Add($"{Strings.ElementLabelOpen()}{elementIndex}{Strings.ScaleToTexture()}{elementIndex}{Strings.LabelClose()}");
+            var label = $"{Strings.TextureLabel()}{elementIndex}";
             if (element.Subtitles.Count > 0 && !imageLike)
             {
                 var duration = (await ProbeStreamsAsync(ffprobe, element.Source, token)).FirstOrDefault(item => item.Type == "video")?.Duration ?? 0;
                 // Without a positive clip length, the looping loop below would never advance.
-                if (loop && duration <= 0) throw new InvalidOperationException(Strings.mc() + element.Name);
+                if (loop && duration <= 0) throw new InvalidOperationException(Strings.VideoDurationUnknown() + element.Name);
                 // Repeats cues every clip period until the scene ends, clipping each cue to the
                 // clip length and the scene end; empty cues are dropped. With a 4 s clip, a 10 s
                 // scene and a cue at 1–3, the output is 1–3, 5–7 and 9–10. Without looping there
@@ -385,35 +385,35 @@ public static class VideoExporter
                 await File.WriteAllTextAsync(Path.Combine(temporary, subtitlePath), subtitle.ToString(), new System.Text.UTF8Encoding(false), token);
                 // The relative file name resolves because the scene encode runs with the temporary
                 // folder as its working directory.
-                if (lineNumber > 0) { filter.Add($"{Strings.kC()}{label}{Strings.mE()}{subtitlePath}{Strings.me()}{elementIndex}{Strings.Mt()}"); label = $"{Strings.mF()}{elementIndex}"; }
+                if (lineNumber > 0) { filter.Add($"{Strings.LabelOpen()}{label}{Strings.SubtitlesFilter()}{subtitlePath}{Strings.SubtitledLabelOpen()}{elementIndex}{Strings.LabelClose()}"); label = $"{Strings.SubtitledLabel()}{elementIndex}"; }
             }
             var presentation = element.Presentation;
             if (presentation is not null && presentation.Entrance != EntranceEffect.None)
             {
                 // The 0.001 floor keeps the effect length above zero.
                 var delay = F(presentation.DelaySeconds); var duration = F(Math.Max(.001, presentation.DurationSeconds));
-                filter.Add($"{Strings.kC()}{label}{Strings.mf()}{delay}{Strings.mG()}{duration}{Strings.mg()}{elementIndex}{Strings.Mt()}");
-                label = $"{Strings.mH()}{elementIndex}";
+                filter.Add($"{Strings.LabelOpen()}{label}{Strings.FadeInFilter()}{delay}{Strings.DurationParameter()}{duration}{Strings.FadeAlphaToFadedLabel()}{elementIndex}{Strings.LabelClose()}");
+                label = $"{Strings.FadedLabel()}{elementIndex}";
                 if (presentation.Entrance is EntranceEffect.Scale or EntranceEffect.Slide)
                 {
-                    var ease = $"{Strings.mh()}{delay}{Strings.mI()}{duration}{Strings.mi()}";
-                    var scale = presentation.Entrance == EntranceEffect.Scale ? $"{Strings.mj()}{ease}{Strings.mK()}{ease}{Strings.mk()}" : Strings.mJ();
-                    filter.Add($"{Strings.kC()}{label}{Strings.Mt()}{scale}{Strings.mL()}{elementIndex}{Strings.Mt()}");
-                    filter.Add($"{Strings.ml()}{settings.FrameRate}{Strings.mG()}{F(seconds)}{Strings.mM()}{elementIndex}{Strings.Mt()}");
-                    var slide = presentation.Entrance == EntranceEffect.Slide ? $"{Strings.mN()}{delay}{Strings.mI()}{duration}{Strings.mi()}" : Strings.mm();
-                    filter.Add($"{Strings.mn()}{elementIndex}{Strings.mO()}{elementIndex}{Strings.mo()}{slide}{Strings.mP()}{elementIndex}{Strings.Mt()}");
-                    label = $"{Strings.mp()}{elementIndex}";
+                    var ease = $"{Strings.EaseStart()}{delay}{Strings.EaseDivide()}{duration}{Strings.EaseEnd()}";
+                    var scale = presentation.Entrance == EntranceEffect.Scale ? $"{Strings.ScaleWidthStart()}{ease}{Strings.ScaleHeightStart()}{ease}{Strings.ScaleEvaluatePerFrame()}" : Strings.NullFilter();
+                    filter.Add($"{Strings.LabelOpen()}{label}{Strings.LabelClose()}{scale}{Strings.ScaledLabelOpen()}{elementIndex}{Strings.LabelClose()}");
+                    filter.Add($"{Strings.TransparentCanvas()}{settings.FrameRate}{Strings.DurationParameter()}{F(seconds)}{Strings.CanvasFormatToCanvasLabel()}{elementIndex}{Strings.LabelClose()}");
+                    var slide = presentation.Entrance == EntranceEffect.Slide ? $"{Strings.SlideOffsetStart()}{delay}{Strings.EaseDivide()}{duration}{Strings.EaseEnd()}" : Strings.Empty();
+                    filter.Add($"{Strings.CanvasLabelOpen()}{elementIndex}{Strings.ThenScaledLabel()}{elementIndex}{Strings.CentredOverlay()}{slide}{Strings.OverlayFormatToSlidLabel()}{elementIndex}{Strings.LabelClose()}");
+                    label = $"{Strings.SlidLabel()}{elementIndex}";
                 }
             }
-            filter.Add($"{Strings.kC()}{label}{Strings.mQ()}{mapInput}{Strings.mq()}{cropInput}{Strings.mR()}{elementIndex}{Strings.Mt()}");
-            filter.Add($"{Strings.mr()}{elementIndex}{Strings.mS()}{elementIndex}{Strings.ms()}{elementIndex + 1}{Strings.Mt()}");
+            filter.Add($"{Strings.LabelOpen()}{label}{Strings.LabelJoin()}{mapInput}{Strings.VideoStreamThenLabel()}{cropInput}{Strings.RemapToProjectedLabel()}{elementIndex}{Strings.LabelClose()}");
+            filter.Add($"{Strings.VideoLabelOpen()}{elementIndex}{Strings.ThenProjectedLabel()}{elementIndex}{Strings.OverlayToVideoLabel()}{elementIndex + 1}{Strings.LabelClose()}");
             if (settings.IncludeAudio && element.PlaySound && play && !imageLike)
             {
-                if (!string.IsNullOrWhiteSpace(element.AudioSource)) await addAudioAsync(element.AudioSource, loop, 1, Strings.mT() + elementIndex.ToString());
+                if (!string.IsNullOrWhiteSpace(element.AudioSource)) await addAudioAsync(element.AudioSource, loop, 1, Strings.ElementAudioLabel() + elementIndex.ToString());
                 else if ((await ProbeStreamsAsync(ffprobe, source, token)).Any(item => item.Type == "audio"))
                 {
-                    filter.Add($"{Strings.kC()}{input}{Strings.mt()}{F(seconds)}{Strings.mU()}{elementIndex}{Strings.Mt()}");
-                    audioInputs.Add($"{Strings.mU()}{elementIndex}{Strings.Mt()}");
+                    filter.Add($"{Strings.LabelOpen()}{input}{Strings.AudioStreamPadAndTrim()}{F(seconds)}{Strings.TrackLabelOpen()}{elementIndex}{Strings.LabelClose()}");
+                    audioInputs.Add($"{Strings.TrackLabelOpen()}{elementIndex}{Strings.LabelClose()}");
                     // An element's own audio track counts as lasting the whole scene.
                     maxAudioDuration = seconds;
                 }
@@ -427,30 +427,30 @@ public static class VideoExporter
         }
         // When no audio was collected, a different audio expression built from the scene length is
         // used instead.
-        if (audioInputs.Count == 0) filter.Add(Strings.mv() + F(seconds) + Strings.mW());
-        else filter.Add(string.Concat(audioInputs) + $"{Strings.mw()}{audioInputs.Count}{Strings.mX()}");
-        filter.Add($"{Strings.mr()}{elementIndex}{Strings.mx()}");
-        var filterPath = Path.Combine(temporary, $"{Strings.mY()}{index}{Strings.my()}"); await File.WriteAllTextAsync(filterPath, string.Join(Strings.mZ(), filter), token);
-        inputs.AddRange(new[] { Strings.mz(), filterPath, Strings.NA(), Strings.Na(), Strings.NA(), Strings.mW(), Strings.NB(), F(seconds), Strings.Nb(), settings.FrameRate.ToString(), Strings.MO(), Strings.NC(), Strings.Nc(), Strings.ND(), Strings.Nd(), Strings.NE(), Strings.Ne(), Strings.NF(), Strings.Nf(), Strings.NG(), Strings.Ng(), Strings.NH(), Strings.Nh(), Strings.MI(), Path.Combine(temporary, $"{Strings.NI()}{index}.mp4") });
+        if (audioInputs.Count == 0) filter.Add(Strings.SilentAudio() + F(seconds) + Strings.AudioOutputLabel());
+        else filter.Add(string.Concat(audioInputs) + $"{Strings.AudioMixFilter()}{audioInputs.Count}{Strings.AudioMixOptions()}");
+        filter.Add($"{Strings.VideoLabelOpen()}{elementIndex}{Strings.FinalVideoFormat()}");
+        var filterPath = Path.Combine(temporary, $"{Strings.FilterFilePrefix()}{index}{Strings.TxtExtension()}"); await File.WriteAllTextAsync(filterPath, string.Join(Strings.FilterChainSeparator(), filter), token);
+        inputs.AddRange(new[] { Strings.FilterScriptOption(), filterPath, Strings.MapOption(), Strings.VideoOutputLabel(), Strings.MapOption(), Strings.AudioOutputLabel(), Strings.DurationOption(), F(seconds), Strings.FrameRateOption(), settings.FrameRate.ToString(), Strings.VideoCodecOption(), Strings.H264Codec(), Strings.PixelFormatOption(), Strings.Yuv420pFormat(), Strings.PresetOption(), Strings.VeryFastPreset(), Strings.AudioCodecOption(), Strings.AacCodec(), Strings.AudioBitrateOption(), Strings.AudioBitrate(), Strings.ProgressOption(), Strings.StandardOutputPipe(), Strings.NoStatsOption(), Strings.OverwriteOption(), Path.Combine(temporary, $"{Strings.SegmentFilePrefix()}{index}.mp4") });
         // The working directory is the temporary folder so relative names in the filter file
         // resolve.
         await RunAsync(ffmpeg, inputs, token, reportProgress, temporary);
     }
     private static async Task<ProbedStream[]> ProbeStreamsAsync(string ffprobe, string filePath, CancellationToken token)
     {
-        if (!File.Exists(filePath)) throw new FileNotFoundException(Strings.NV() + filePath);
-        using var document = JsonDocument.Parse(await RunAsync(ffprobe, new[] { "-v", Strings.kR(), "-print_format", "json", "-show_format", "-show_streams", filePath }, token));
+        if (!File.Exists(filePath)) throw new FileNotFoundException(Strings.MediaFileNotFound() + filePath);
+        using var document = JsonDocument.Parse(await RunAsync(ffprobe, new[] { "-v", Strings.ErrorLogLevel(), "-print_format", "json", "-show_format", "-show_streams", filePath }, token));
         // Used for streams that report no positive duration of their own.
         var probedDuration = document.RootElement.TryGetProperty("format", out var format) && format.TryGetProperty("duration", out var formatDuration) && double.TryParse(formatDuration.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var parsed) && double.IsFinite(parsed) ? parsed : 0d;
         return document.RootElement.GetProperty("streams").EnumerateArray().Select(stream => new ProbedStream(
             stream.GetProperty("codec_type").GetString()!,
-            stream.TryGetProperty(Strings.cn(), out var width) ? width.GetInt32() : 0,
-            stream.TryGetProperty(Strings.co(), out var height) ? height.GetInt32() : 0,
+            stream.TryGetProperty(Strings.WidthProperty(), out var width) ? width.GetInt32() : 0,
+            stream.TryGetProperty(Strings.HeightProperty(), out var height) ? height.GetInt32() : 0,
             stream.TryGetProperty("duration", out var item) && double.TryParse(item.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var streamDuration) && double.IsFinite(streamDuration) && streamDuration > 0 ? streamDuration : probedDuration)).ToArray();
     }
     internal static double ReadDurationProperty(JsonElement element)
         => element.TryGetProperty("duration", out var item) && double.TryParse(item.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var duration) && double.IsFinite(duration) && duration > 0 ? duration : 0d;
-    internal static string FormatTimestamp(double seconds) => TimeSpan.FromSeconds(seconds).ToString(Strings.jA(), System.Globalization.CultureInfo.InvariantCulture);
+    internal static string FormatTimestamp(double seconds) => TimeSpan.FromSeconds(seconds).ToString(Strings.SubtitleTimestampFormat(), System.Globalization.CultureInfo.InvariantCulture);
     private static async Task<string> RunAsync(string encoder, IEnumerable<string> arguments, CancellationToken token, Action<string>? onOutput = null, string? workingDirectory = null)
     {
         token.ThrowIfCancellationRequested();
