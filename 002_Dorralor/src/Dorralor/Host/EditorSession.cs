@@ -259,13 +259,13 @@ public sealed partial class EditorSession : IAsyncDisposable
     {
         // Initialisation runs once per session. Every later method requires it to have succeeded.
         if (initialized) throw new InvalidOperationException(ResourceStrings.LoadString402());
-        var root = Path.GetFullPath(Str(p, ResourceStrings.LoadString403()));
-        var resources = Path.GetFullPath(Str(p, ResourceStrings.LoadString404()));
+        var resourcesRoot = Path.GetFullPath(Str(p, ResourceStrings.LoadString403()));
+        var dataRoot = Path.GetFullPath(Str(p, ResourceStrings.LoadString404()));
         var nonce = Str(p, ResourceStrings.LoadString405());
         // The nonce must match the pattern before it is handed to PlatformRuntime. A rejected
         // nonce leaves the session uninitialised.
         if (!Regex.IsMatch(nonce, ResourceStrings.LoadString406())) throw new ArgumentException(ResourceStrings.LoadString407());
-        PlatformRuntime.Configure(root, resources,
+        PlatformRuntime.Configure(resourcesRoot, dataRoot,
             key =>
             {
                 // The runtime expects a synchronous lookup, so this blocks on the platform RPC. A
@@ -275,8 +275,8 @@ public sealed partial class EditorSession : IAsyncDisposable
             },
             (key, language) => rpc.PlatformAsync(ResourceStrings.LoadString293(), new { key, language }).GetAwaiter().GetResult(),
             () => nonce);
-        Directory.CreateDirectory(resources);
-        rpc.ConfigurePayloadRoot(resources);
+        Directory.CreateDirectory(dataRoot);
+        rpc.ConfigurePayloadRoot(dataRoot);
         // This check runs before `initialized` is set. If it throws, no later call gets past the
         // initialisation guard.
         ReleaseIntegrity.RequireValid();

@@ -78,8 +78,7 @@ public static class ModelContract
             // Id is the mutation address and stays read-only.
             if (property == null || property.Name == nameof(SceneElement.Id))
                 throw new ArgumentException("Unknown or read-only model field " + item.Name);
-            var raw = item.Value;
-            var value = JsonSerializer.Deserialize(raw.GetRawText(), property.PropertyType, RpcServer.Json);
+            var value = JsonSerializer.Deserialize(item.Value.GetRawText(), property.PropertyType, RpcServer.Json);
             if (value == null && !AllowsNull(property))
                 throw new ArgumentException("Required model field is missing " + item.Name);
             Validate(property.Name, value, target.GetType().Name);
@@ -249,8 +248,7 @@ public static class ModelContract
         if (Is(ResourceStrings.LoadString263())) return (0.01, 5);
         if (Is(ResourceStrings.LoadString256(), ResourceStrings.LoadString257(), ResourceStrings.LoadString258(),
                ResourceStrings.LoadString261(), ResourceStrings.LoadString264(), ResourceStrings.LoadString265())) return (1, 10000);
-        // The upper bound equals int.MaxValue.
-        if (Is(ResourceStrings.LoadString240())) return (0, 2147483647);
+        if (Is(ResourceStrings.LoadString240())) return (0, int.MaxValue);
         return null;
     }
 }

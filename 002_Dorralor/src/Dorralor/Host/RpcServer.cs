@@ -1,12 +1,9 @@
-using System.Buffers;
-using System.Buffers.Binary;
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using System.Text.RegularExpressions;
 using App.Resources;
 
 namespace Dorralor.Host;
@@ -163,8 +160,7 @@ public sealed class RpcServer(Stream input, Stream output) : IAsyncDisposable
         var bytes = JsonSerializer.SerializeToUtf8Bytes(value, Json);
         // Bodies over 1 MiB (1048576 bytes) are moved to a file only once a payload folder is
         // configured.
-        var largeRequest = payloadRoot != null && bytes.Length > 1048576;
-        using JsonDocument? document = largeRequest ? JsonDocument.Parse(bytes) : null;
+        using JsonDocument? document = payloadRoot != null && bytes.Length > 1048576 ? JsonDocument.Parse(bytes) : null;
         if (document != null)
         {
             var source = document.RootElement;
@@ -173,15 +169,15 @@ public sealed class RpcServer(Stream input, Stream output) : IAsyncDisposable
             if (!source.TryGetProperty(ResourceStrings.LoadString452(), out var method) || !method.GetString()!.StartsWith(ResourceStrings.LoadString448(), StringComparison.Ordinal))
             {
                 // A response offloads its result field; anything else offloads its params field.
-                var inputField = source.TryGetProperty(ResourceStrings.LoadString455(), out var _) ? ResourceStrings.LoadString455() : ResourceStrings.LoadString458();
-                if (source.TryGetProperty(inputField, out var input))
+                var offloadedField = source.TryGetProperty(ResourceStrings.LoadString455(), out _) ? ResourceStrings.LoadString455() : ResourceStrings.LoadString458();
+                if (source.TryGetProperty(offloadedField, out var offloaded))
                 {
-                    var content = JsonSerializer.SerializeToUtf8Bytes(input, Json);
+                    var content = JsonSerializer.SerializeToUtf8Bytes(offloaded, Json);
                     if (content.Length > 268435456) throw new InvalidDataException(ResourceStrings.LoadString459());
                     var path = Path.Combine(payloadRoot!, Guid.NewGuid().ToString(ResourceStrings.LoadString41()) + ResourceStrings.LoadString460());
                     await File.WriteAllBytesAsync(path, content);
                     var replacement = source.EnumerateObject().ToDictionary(x => x.Name, x => (object?)x.Value.Clone());
-                    replacement[inputField] = new Dictionary<string, object?> { [ResourceStrings.LoadString269()] = path, [ResourceStrings.LoadString274()] = Convert.ToHexString(SHA256.HashData(content)), [ResourceStrings.LoadString272()] = content.Length };
+                    replacement[offloadedField] = new Dictionary<string, object?> { [ResourceStrings.LoadString269()] = path, [ResourceStrings.LoadString274()] = Convert.ToHexString(SHA256.HashData(content)), [ResourceStrings.LoadString272()] = content.Length };
                     bytes = JsonSerializer.SerializeToUtf8Bytes(replacement, Json);
                 }
             }
