@@ -60,7 +60,7 @@ public class VideoTests
         return (project, media);
     }
 
-    private static Dictionary<string, object?> Export(TourProject project, string output, double duration) => new()
+    private static Dictionary<string, object?> ExportArgs(TourProject project, string output, double duration) => new()
     {
         [ResourceStrings.LoadString289()] = output,
         [ResourceStrings.LoadString379()] = true,
@@ -96,11 +96,11 @@ public class VideoTests
         await using var host = await HostHarness.StartAsync();
         var (project, media) = await OpenAsync(host);
         var output = Path.Combine(host.Root, "out", "tour.mp4");
-        var arguments = Export(project, output, 1);
+        var arguments = ExportArgs(project, output, 1);
         arguments.Remove(ResourceStrings.LoadString379());
         await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString430(), arguments));
 
-        var result = await host.CallAsync(ResourceStrings.LoadString430(), Export(project, output, 1));
+        var result = await host.CallAsync(ResourceStrings.LoadString430(), ExportArgs(project, output, 1));
         Assert.False(result.GetProperty("licensed").GetBoolean());
         using var probe = JsonDocument.Parse(Run($"-show_streams -show_format -of json {output}", "ffprobe"));
         var streams = probe.RootElement.GetProperty("streams");
@@ -117,7 +117,7 @@ public class VideoTests
 
         await host.CallAsync(ResourceStrings.LoadString420());
         var (two, _) = await OpenAsync(host, 2);
-        await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString430(), Export(two, Path.Combine(host.Root, "two.mp4"), 1)));
+        await Assert.ThrowsAsync<HostError>(() => host.CallAsync(ResourceStrings.LoadString430(), ExportArgs(two, Path.Combine(host.Root, "two.mp4"), 1)));
         Assert.False(File.Exists(Path.Combine(host.Root, "two.mp4")));
     }
 
@@ -127,7 +127,7 @@ public class VideoTests
         await using var host = await HostHarness.StartAsync();
         var (project, _) = await OpenAsync(host);
         var folder = Path.Combine(host.Root, "out");
-        var export = host.CallAsync(ResourceStrings.LoadString430(), Export(project, Path.Combine(folder, "long.mp4"), 600));
+        var export = host.CallAsync(ResourceStrings.LoadString430(), ExportArgs(project, Path.Combine(folder, "long.mp4"), 600));
         // Waits for ffmpeg to report encoding progress past the start of the scene.
         for (var deadline = DateTime.UtcNow.AddMinutes(1); !host.Notifications.Any(item => item.Params.TryGetProperty("percent", out var percent) && percent.ValueKind == JsonValueKind.Number && percent.GetDouble() > 5); await Task.Delay(100))
             Assert.True(DateTime.UtcNow < deadline && !export.IsCompleted);
@@ -152,7 +152,7 @@ public class VideoTests
         var hash = new string('a', 64);
         using var client = new HttpClient(new ChecksumHandler(hash + "  ffmpeg.zip\n"));
         using var response = await client.GetAsync("https://downloads.invalid/ffmpeg.zip");
-        Assert.Equal(hash, await FfmpegInstaller.ResolveDownloadLinkAsync(client, response));
+        Assert.Equal(hash, await FfmpegInstaller.ReadExpectedHashAsync(client, response));
     }
 
     private sealed class ChecksumHandler(string body) : HttpMessageHandler

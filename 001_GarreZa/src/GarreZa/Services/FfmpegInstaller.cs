@@ -67,7 +67,7 @@ public static class FfmpegInstaller
         for (var index = 0; index < urls.Length; index++)
         {
             using var response = await http.GetAsync(urls[index], HttpCompletionOption.ResponseHeadersRead, token);
-            var expectedHash = await ResolveDownloadLinkAsync(http, response, token);
+            var expectedHash = await ReadExpectedHashAsync(http, response, token);
             var package = Path.Combine(staging, $"package-{index}.zip");
             var total = response.Content.Headers.ContentLength;
             long read = 0;
@@ -139,12 +139,12 @@ public static class FfmpegInstaller
         finally { if (Directory.Exists(staging)) try { Directory.Delete(staging, true); } catch (IOException) { } }
     }
 
-    internal static async Task<string> ResolveDownloadLinkAsync(HttpClient client, HttpResponseMessage response, CancellationToken token = default)
+    internal static async Task<string> ReadExpectedHashAsync(HttpClient client, HttpResponseMessage response, CancellationToken token = default)
     {
         if (!response.IsSuccessStatusCode) throw new IOException($"Release BtbN inaccessible (HTTP {(int)response.StatusCode}).");
-        var request = response.RequestMessage?.RequestUri;
-        if (request?.Scheme != Uri.UriSchemeHttps) throw new IOException("URL FFmpeg non HTTPS.");
-        var verification = new UriBuilder(request!) { Path = request!.AbsolutePath + ".sha256", Query = "", Fragment = "" }.Uri;
+        var requestUri = response.RequestMessage?.RequestUri;
+        if (requestUri?.Scheme != Uri.UriSchemeHttps) throw new IOException("URL FFmpeg non HTTPS.");
+        var verification = new UriBuilder(requestUri!) { Path = requestUri!.AbsolutePath + ".sha256", Query = "", Fragment = "" }.Uri;
         using var hashResponse = await client.GetAsync(verification, token);
         if (!hashResponse.IsSuccessStatusCode) throw new IOException($"Hash FFmpeg inaccessible (HTTP {(int)hashResponse.StatusCode}).");
         if (hashResponse.RequestMessage?.RequestUri?.Scheme != Uri.UriSchemeHttps) throw new IOException("URL hash FFmpeg non HTTPS.");

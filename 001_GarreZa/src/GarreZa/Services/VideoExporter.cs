@@ -20,14 +20,14 @@ public static class VideoExporter
     private static string F(double value) => value.ToString(Strings.FilterNumberFormat(), System.Globalization.CultureInfo.InvariantCulture);
     /// <summary>
     /// Page elements come first, then hotspots. Web pages, input prompts and models are never
-    /// supported; a hotspot is supported only with no polygon and HasIcon false.
+    /// supported; a hotspot is supported only with no polygon and IsIconMissing false.
     /// </summary>
     public static VideoElementChoice[] Choices(TourScene scene) =>
         scene.PageElements.Select(element => new VideoElementChoice(element.Id, element.Name,
             element.Kind is not (PageElementKind.Web or PageElementKind.InteractiveInput) && !element.IsModel,
             element.Kind == PageElementKind.InteractiveInput ? "输入提示" : element.Kind == PageElementKind.Web || element.IsModel ? "网页/模型" : "")).Concat(
-        scene.Elements.Select(element => new VideoElementChoice(element.Id, element.Name + "（热点）", element.Polygon.Count == 0 && !VideoExporter.HasIcon(element),
-            element.Polygon.Count > 0 ? "无图标" : VideoExporter.HasIcon(element) ? "图标缺失" : "并入图标"))).ToArray();
+        scene.Elements.Select(element => new VideoElementChoice(element.Id, element.Name + "（热点）", element.Polygon.Count == 0 && !IsIconMissing(element),
+            element.Polygon.Count > 0 ? "无图标" : IsIconMissing(element) ? "图标缺失" : "并入图标"))).ToArray();
     /// <summary>
     /// The default language comes first; Distinct keeps first-seen order.
     /// </summary>
@@ -38,7 +38,7 @@ public static class VideoExporter
     /// <summary>
     /// True when an icon path is set but no file exists at it.
     /// </summary>
-    private static bool HasIcon(SceneElement element) => !string.IsNullOrWhiteSpace(element.IconPath) && !File.Exists(element.IconPath);
+    private static bool IsIconMissing(SceneElement element) => !string.IsNullOrWhiteSpace(element.IconPath) && !File.Exists(element.IconPath);
     /// <summary>
     /// One warning per kind of content that the video cannot show, in scene order, each named once.
     /// </summary>
@@ -46,7 +46,7 @@ public static class VideoExporter
     {
         scene.Elements.Count > 0 || scene.PageElements.Any(element => element.Interactions.Count > 0) ? "视频中不能点击热点、数字人或网页，热点仅显示图标。" : null,
         scene.Elements.Any(element => element.Polygon.Count > 0) ? "多边形热点没有图标，不会合成到视频。" : null,
-        scene.Elements.Any(HasIcon) ? "图标缺失的热点将被跳过。" : null,
+        scene.Elements.Any(IsIconMissing) ? "图标缺失的热点将被跳过。" : null,
         scene.PageElements.Any(element => element.Kind == PageElementKind.Web || element.IsModel) ? "网页和 3D 模型暂不合成。" : null,
         scene.PageElements.Any(element => element.Kind == PageElementKind.InteractiveInput) ? "输入提示不会合成到视频。" : null,
         scene.PageElements.Any(element => element.IsVideo || element.IsGif) ? "视频和数字人从头自动循环播放，场景结束即截断。" : null,
@@ -59,12 +59,12 @@ public static class VideoExporter
     }).OfType<string>().Distinct().ToArray();
     public static async Task<VideoDurationDefaults> ReadDefaultDurationsAsync(TourProject project, string? encoderPath = null, CancellationToken token = default)
     {
-        var encoder = string.IsNullOrWhiteSpace(encoderPath) ? FindEncoder() : encoderPath!;
+        var encoder = string.IsNullOrWhiteSpace(encoderPath) ? FindEncoder() : encoderPath;
         // ffprobe is expected in the same folder as the encoder.
         var ffprobe = Path.Combine(Path.GetDirectoryName(encoder) ?? "", OperatingSystem.IsWindows() ? "ffprobe.exe" : "ffprobe");
         var durations = new Dictionary<string, double>();
         var warnings = new List<string>();
-        var anyRuntime = false;
+        var hasMediaDuration = false;
         // Keyed by source path, so a file used by several elements is probed only once per call.
         var ffprobeCache = new Dictionary<string, double>();
         foreach (var scene in project.Scenes)
@@ -94,14 +94,14 @@ public static class VideoExporter
                 }
                 catch (Exception ex) when (ex is IOException or InvalidOperationException or JsonException or System.ComponentModel.Win32Exception) { warnings.Add($"{scene.Name}{Strings.SceneElementSeparator()}{element.Name}：{ex.Message}"); }
             }
-            if (sceneDuration > 0) anyRuntime = true;
+            if (sceneDuration > 0) hasMediaDuration = true;
             if (sceneDuration > 3600) warnings.Add(scene.Name + Strings.DurationCappedAt3600Seconds());
             // Rounds up to whole milliseconds and clamps to the range Validate accepts: 12.3451
             // becomes 12.346, and 5000 becomes 3600 with a warning. A scene with no readable video
             // or GIF defaults to 10 s.
             durations[scene.Id] = sceneDuration > 0 ? Math.Clamp(Math.Ceiling(sceneDuration * 1000) / 1000, .1, 3600) : 10;
         }
-        return new VideoDurationDefaults(durations, anyRuntime, warnings.ToArray());
+        return new VideoDurationDefaults(durations, hasMediaDuration, warnings.ToArray());
     }
     public static string FindEncoder()
     {
@@ -128,9 +128,9 @@ public static class VideoExporter
             // Rejects NaN and infinities as well as values outside 0.1–3600 s.
             if (double.IsFinite(duration) is false || duration < .1 || duration > 3600) throw new ArgumentException("每个场景的视频时长必须在 0.1-3600 秒之间。");
             var choices = Choices(scene);
-            // An ID passes if Choices marks it supported, or if it is a hotspot for which HasIcon
+            // An ID passes if Choices marks it supported, or if it is a hotspot for which IsIconMissing
             // holds. Those hotspots are later skipped with a notice.
-            bool unsupported(string id) => !choices.Any(item => item.Id == id && item.Supported) && !scene.Elements.Any(item => item.Id == id && HasIcon(item));
+            bool unsupported(string id) => !choices.Any(item => item.Id == id && item.Supported) && !scene.Elements.Any(item => item.Id == id && IsIconMissing(item));
             if (sceneSettings.ElementIds.Any(unsupported)) throw new ArgumentException(Strings.ElementNotSupportedInVideo());
         }
     }
@@ -160,10 +160,9 @@ public static class VideoExporter
         // All checks that can reject the job run before TryRedeem, so a rejected job does not
         // redeem the permit.
         if (File.Exists(destination) && !overwrite) throw new IOException("视频 MP4 已存在；请重新选择视频文件名，或确认原视频可以被替换。");
-        var encoder = string.IsNullOrWhiteSpace(settings.EncoderPath) ? FindEncoder() : settings.EncoderPath;
-        if (!File.Exists(encoder)) throw new FileNotFoundException("当前操作系统没有可用的 ffmpeg 视频编码器，无法把工程转换为 H.264/AAC MP4；请重新运行应用自带的 ffmpeg 安装步骤。");
-        var ffmpeg = encoder;
-        var ffprobe = Path.Combine(Path.GetDirectoryName(encoder)!, OperatingSystem.IsWindows() ? "ffprobe.exe" : "ffprobe");
+        var ffmpeg = string.IsNullOrWhiteSpace(settings.EncoderPath) ? FindEncoder() : settings.EncoderPath;
+        if (!File.Exists(ffmpeg)) throw new FileNotFoundException("当前操作系统没有可用的 ffmpeg 视频编码器，无法把工程转换为 H.264/AAC MP4；请重新运行应用自带的 ffmpeg 安装步骤。");
+        var ffprobe = Path.Combine(Path.GetDirectoryName(ffmpeg)!, OperatingSystem.IsWindows() ? "ffprobe.exe" : "ffprobe");
         if (!File.Exists(ffprobe)) throw new FileNotFoundException("缺少 ffprobe，无法检测 Live 照片视频尺寸，也无法检测背景音乐或视频/数字人音轨。请重新安装带 ffprobe 的应用视频模块。");
         var purchased = permit != null;
         if (purchased && !permit!.TryRedeem(project, destination)) throw new InvalidOperationException("你的购买记录与当前视频作业不匹配，请返回购买页面重新支付后继续导出。");
@@ -285,7 +284,7 @@ public static class VideoExporter
         }
         // Round-trips through a snapshot so that text resolution and card assignment below change
         // a copy, not the project.
-        var sceneCopy = ProjectStore.Restore(ProjectStore.Snapshot(new TourProject { Scenes = new List<TourScene>(1) { scene } })).Scenes[0];
+        var sceneCopy = ProjectStore.Restore(ProjectStore.Snapshot(new TourProject { Scenes = [scene] })).Scenes[0];
         // A missing Presentation counts as visible with ZIndex 0. OrderBy is stable, so equal Z
         // values keep their stored order.
         var elements = sceneCopy.PageElements.Where(item => sceneSettings.ElementIds.Contains(item.Id) && (item.Presentation?.Visible ?? true)).OrderBy(item => item.Presentation?.ZIndex ?? 0).ToList();
@@ -301,7 +300,7 @@ public static class VideoExporter
         // chain.
         foreach (var element in scene.Elements.Where(item => sceneSettings.ElementIds.Contains(item.Id) && (item.Presentation?.Visible ?? true)))
         {
-            if (HasIcon(element)) { progress?.Report($"已跳过暂不支持合成的点位图标：“{element.Name}”。"); continue; }
+            if (IsIconMissing(element)) { progress?.Report($"已跳过暂不支持合成的点位图标：“{element.Name}”。"); continue; }
             var icon = element.IconPath!;
             var animation = HotspotAnimation.Resolve(element);
             if (animation is not null)
@@ -334,20 +333,20 @@ public static class VideoExporter
                 if (!play) { source = element.Frames[start]; imageLike = true; }
                 else
                 {
-                    var animation = Path.Combine(temporary, piece + "-frames"); Directory.CreateDirectory(animation);
-                    for (var offset = 0; offset < element.Frames.Count; offset++) { token.ThrowIfCancellationRequested(); AppHost.RichTextImage.CopyFrame(element.Frames[(start + offset) % element.Frames.Count], Path.Combine(animation, $"{Strings.SequenceFramePrefix()}{offset.ToString(Strings.SequenceFrameNumberFormat())}{Strings.PngExtension()}")); }
+                    var framesDirectory = Path.Combine(temporary, piece + "-frames"); Directory.CreateDirectory(framesDirectory);
+                    for (var offset = 0; offset < element.Frames.Count; offset++) { token.ThrowIfCancellationRequested(); AppHost.RichTextImage.CopyFrame(element.Frames[(start + offset) % element.Frames.Count], Path.Combine(framesDirectory, $"{Strings.SequenceFramePrefix()}{offset.ToString(Strings.SequenceFrameNumberFormat())}{Strings.PngExtension()}")); }
                     source = Path.Combine(temporary, piece + ".apng");
-                    await RunAsync(ffmpeg, new[] { "-v", Strings.ErrorLogLevel(), "-framerate", F(element.FrameRate), "-i", Path.Combine(animation, Strings.SequenceFramePattern()), Strings.VideoFilterOption(), Strings.RgbaFormatFilter(), Strings.VideoFramesOption(), element.Frames.Count.ToString(), Strings.VideoCodecOption(), Strings.ApngCodec(), Strings.OverwriteOption(), source }, token);
+                    await RunAsync(ffmpeg, new[] { "-v", Strings.ErrorLogLevel(), "-framerate", F(element.FrameRate), "-i", Path.Combine(framesDirectory, Strings.SequenceFramePattern()), Strings.VideoFilterOption(), Strings.RgbaFormatFilter(), Strings.VideoFramesOption(), element.Frames.Count.ToString(), Strings.VideoCodecOption(), Strings.ApngCodec(), Strings.OverwriteOption(), source }, token);
                 }
             }
             // Images are fed as stills; other media loop only when they both play and loop.
             var input = addInput(source, !imageLike && play && loop, imageLike);
-            var mapPath = Path.Combine(temporary, piece + "-map.pgm"); var cropPath = Path.Combine(temporary, piece + "-crop.pgm");
+            var xMapPath = Path.Combine(temporary, piece + "-map.pgm"); var yMapPath = Path.Combine(temporary, piece + "-crop.pgm");
             // Screen-fixed elements are placed on the sphere from the scene's initial view.
             var clipCorners = element.IsScreenFixed ? VideoProjection.ScreenCorners(element, scene.InitialView) : element.Corners;
-            ImageCaptionLayout.Box? captionBox = element.Kind == PageElementKind.Image && (element.RichText is not null || !string.IsNullOrWhiteSpace(element.ImageText)) ? ImageCaptionLayout.Page(element).Item3 : null;
-            VideoProjection.WriteMaps(clipCorners, settings.Width, mapPath, cropPath, token, captionBox);
-            var mapInput = addInput(mapPath, false, true); var cropInput = addInput(cropPath, false, true);
+            ImageCaptionLayout.Box? captionBox = element.Kind == PageElementKind.Image && (element.RichText is not null || !string.IsNullOrWhiteSpace(element.ImageText)) ? ImageCaptionLayout.Page(element).Bounds : null;
+            VideoProjection.WriteMaps(clipCorners, settings.Width, xMapPath, yMapPath, token, captionBox);
+            var xMapInput = addInput(xMapPath, false, true); var yMapInput = addInput(yMapPath, false, true);
             var timing = imageLike ? "" : !play ? Strings.HoldFirstFrameFor() + F(seconds) + Strings.FilterSeparator() : Strings.TrimToDuration() + F(seconds) + Strings.FilterSeparator();
             var chroma = "";
             if (element.ChromaEnabled)
@@ -405,7 +404,7 @@ public static class VideoExporter
                     label = $"{Strings.SlidLabel()}{elementIndex}";
                 }
             }
-            filter.Add($"{Strings.LabelOpen()}{label}{Strings.LabelJoin()}{mapInput}{Strings.VideoStreamThenLabel()}{cropInput}{Strings.RemapToProjectedLabel()}{elementIndex}{Strings.LabelClose()}");
+            filter.Add($"{Strings.LabelOpen()}{label}{Strings.LabelJoin()}{xMapInput}{Strings.VideoStreamThenLabel()}{yMapInput}{Strings.RemapToProjectedLabel()}{elementIndex}{Strings.LabelClose()}");
             filter.Add($"{Strings.VideoLabelOpen()}{elementIndex}{Strings.ThenProjectedLabel()}{elementIndex}{Strings.OverlayToVideoLabel()}{elementIndex + 1}{Strings.LabelClose()}");
             if (settings.IncludeAudio && element.PlaySound && play && !imageLike)
             {
@@ -451,11 +450,11 @@ public static class VideoExporter
     internal static double ReadDurationProperty(JsonElement element)
         => element.TryGetProperty("duration", out var item) && double.TryParse(item.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var duration) && double.IsFinite(duration) && duration > 0 ? duration : 0d;
     internal static string FormatTimestamp(double seconds) => TimeSpan.FromSeconds(seconds).ToString(Strings.SubtitleTimestampFormat(), System.Globalization.CultureInfo.InvariantCulture);
-    private static async Task<string> RunAsync(string encoder, IEnumerable<string> arguments, CancellationToken token, Action<string>? onOutput = null, string? workingDirectory = null)
+    private static async Task<string> RunAsync(string executable, IEnumerable<string> arguments, CancellationToken token, Action<string>? onOutput = null, string? workingDirectory = null)
     {
         token.ThrowIfCancellationRequested();
         // ArgumentList passes each argument as-is, so paths with spaces need no quoting.
-        var startInfo = new ProcessStartInfo(encoder) { UseShellExecute = false, CreateNoWindow = true, RedirectStandardError = true, RedirectStandardOutput = true }; if (workingDirectory is not null) startInfo.WorkingDirectory = workingDirectory;
+        var startInfo = new ProcessStartInfo(executable) { UseShellExecute = false, CreateNoWindow = true, RedirectStandardError = true, RedirectStandardOutput = true }; if (workingDirectory is not null) startInfo.WorkingDirectory = workingDirectory;
         foreach (var item in arguments) startInfo.ArgumentList.Add(item);
         using var process = Process.Start(startInfo) ?? throw new IOException("无法启动视频编码器。");
         await using var cancellation = token.Register(() => { try { if (!process.HasExited) process.Kill(true); } catch (InvalidOperationException) { } });
@@ -471,9 +470,9 @@ public static class VideoExporter
         var outputTask = readOutput(); var errorTask = process.StandardError.ReadToEndAsync();
         // Waits without the token so a killed process is fully reaped before cancellation is
         // reported.
-        await process.WaitForExitAsync(CancellationToken.None); var failure = await errorTask; var output = await outputTask; token.ThrowIfCancellationRequested();
+        await process.WaitForExitAsync(CancellationToken.None); var errorOutput = await errorTask; var output = await outputTask; token.ThrowIfCancellationRequested();
         // Error text is cut to 3000 characters.
-        if (process.ExitCode != 0) throw new InvalidOperationException("视频编码失败：" + failure[..Math.Min(failure.Length, 3000)]);
+        if (process.ExitCode != 0) throw new InvalidOperationException("视频编码失败：" + errorOutput[..Math.Min(errorOutput.Length, 3000)]);
         return output;
     }
 }
