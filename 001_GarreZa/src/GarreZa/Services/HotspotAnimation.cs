@@ -11,7 +11,7 @@ namespace GarreZa.Services;
 /// <summary>Derives viewer-independent sprite metadata when an icon has no stored sequence geometry.</summary>
 public static class HotspotAnimation
 {
-    private static readonly HashSet<string> WholeImageSizes = new(StringComparer.OrdinalIgnoreCase)
+    private static readonly HashSet<string> IconFrameSizes = new(StringComparer.OrdinalIgnoreCase)
     {
         "128x128", "16x16", "20x20", "24x24", "256x256", "32x32", "40x40", "48x48", "512x512", "64x64", "96x96",
     };
@@ -50,14 +50,14 @@ public static class HotspotAnimation
                 return stored;
             // A file name carrying the frame marker is treated as a strip in either layout,
             // whatever its hash.
-            bool namedStacked = Path.GetFileNameWithoutExtension(item.IconPath).Contains(Localized.Strings.IndicatorFrameBase(), StringComparison.OrdinalIgnoreCase);
+            bool namedStrip = Path.GetFileNameWithoutExtension(item.IconPath).Contains(Localized.Strings.IndicatorFrameBase(), StringComparison.OrdinalIgnoreCase);
             // A vertical strip needs a height that is an exact multiple of the width; 64x640 gives
             // ten 64x64 frames.
-            if ((StackedSizes.Contains($"{width}x{height}") || namedStacked) && width > 0 && height > width && height % width == 0)
+            if ((StackedSizes.Contains($"{width}x{height}") || namedStrip) && width > 0 && height > width && height % width == 0)
                 return new HotspotIconAnimation(hash, width, width, height / width) { Vertical = true };
             // A horizontal strip needs a width that is an exact multiple of the height and, without
             // the frame marker, frames of a listed icon size; 640x64 gives ten 64x64 frames.
-            if ((WholeImageSizes.Contains($"{height}x{height}") || namedStacked) && height > 0 && width > height && width % height == 0)
+            if ((IconFrameSizes.Contains($"{height}x{height}") || namedStrip) && height > 0 && width > height && width % height == 0)
                 return new HotspotIconAnimation(hash, height, height, width / height);
             return null;
         }

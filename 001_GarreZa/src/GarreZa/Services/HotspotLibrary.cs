@@ -40,7 +40,7 @@ public static class HotspotLibrary
     {
         // Defaults depend on the kind: media kinds fit on load and lock aspect, and web pages open
         // in a modal.
-        var d = new PageElement { Kind = kind, ModelTransparent = kind == PageElementKind.Movable,
+        var defaults = new PageElement { Kind = kind, ModelTransparent = kind == PageElementKind.Movable,
             FitMediaOnLoad = kind is PageElementKind.Video or PageElementKind.Model3D,
             LockAspect = kind is PageElementKind.Video or PageElementKind.Model3D,
             WebOpenMode = kind == PageElementKind.Web ? WebOpenMode.Dialog : WebOpenMode.LegacyInline };
@@ -62,7 +62,7 @@ public static class HotspotLibrary
         // four corners, and that placement becomes its new original.
         if (kind == PageElementKind.InteractiveInput)
         {
-            d.FontSize = 24; d.TextColor = "#111"; d.BackgroundColor = "#FFFFFF"; d.BackgroundOpacity = 1; d.InputPlaceholder = Localized.Strings.EnterThreeDigitNumber();
+            defaults.FontSize = 24; defaults.TextColor = "#111"; defaults.BackgroundColor = "#FFFFFF"; defaults.BackgroundOpacity = 1; defaults.InputPlaceholder = Localized.Strings.EnterThreeDigitNumber();
             double direction = page.Corners.Count == 4 ? page.Corners.Average(c => c.Ath) : 0;
             double level = page.Corners.Count == 4 ? Math.Clamp(page.Corners.Average(c => c.Atv), -85, 85) : 0;
             page.Corners =
@@ -74,13 +74,13 @@ public static class HotspotLibrary
         }
         // Screen placement is set from the defaults here because the reflective copy below skips
         // these properties.
-        page.ScreenCorners = d.ScreenCorners;
-        page.ScreenAspectRatio = d.ScreenAspectRatio;
+        page.ScreenCorners = defaults.ScreenCorners;
+        page.ScreenAspectRatio = defaults.ScreenAspectRatio;
         // Every other writable property is copied from the defaults; a new writable property on
         // PageElement will therefore be reset unless it is excluded here.
         foreach (var property in typeof(PageElement).GetProperties().Where(p => p.CanWrite && p.Name is not nameof(PageElement.Id) and not nameof(PageElement.Name) and not nameof(PageElement.Corners) and not nameof(PageElement.OriginalCorners) and not nameof(PageElement.ScreenCorners) and not nameof(PageElement.ScreenAspectRatio)
             && p.Name != Localized.Strings.PresentationProperty() && p.Name != Localized.Strings.InteractionsProperty() && p.Name != Localized.Strings.HotspotOwnerIdProperty()))
-            property.SetValue(page, property.GetValue(d));
+            property.SetValue(page, property.GetValue(defaults));
     }
 
     /// <summary>Orders file names numerically while retaining a stable deterministic fallback.</summary>

@@ -38,7 +38,7 @@ public static class MediaInput
     {
         // An empty or blank path means there is no file set, and it is accepted.
         if (string.IsNullOrWhiteSpace(path)) return;
-        var extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
+        var extension = Path.GetExtension(path).ToLowerInvariant();
         // Kinds compare by value through guards; an unknown kind throws, so nothing passes
         // unchecked.
         string[] allowed = kind switch
@@ -89,7 +89,6 @@ public static class MediaInput
     {
         // Remote web pages and text elements have no local file to check.
         if (page.Kind == PageElementKind.Web && page.WebSourceKind != WebSourceKind.Local || page.Kind == PageElementKind.Text) return;
-        var file = path;
         var type = page.Kind switch
         {
             PageElementKind.Video => Localized.Strings.VideoKind(),
@@ -99,12 +98,11 @@ public static class MediaInput
             PageElementKind.Web => Localized.Strings.WebKind(),
             _ => Localized.Strings.ImageKind()
         };
-        File(file, type);
+        File(path, type);
     }
 
     public static void HotspotSource(SceneElementType type, string path)
     {
-        var file = path;
         var kind = type switch
         {
             SceneElementType.Model3D => Localized.Strings.ModelKind(),
@@ -112,7 +110,7 @@ public static class MediaInput
             SceneElementType.Audio => Localized.Strings.AudioKind(),
             _ => Localized.Strings.ImageKind()
         };
-        File(file, kind);
+        File(path, kind);
     }
 
     public static void Changes(object target, System.Collections.Generic.IEnumerable<string> fields)
@@ -126,17 +124,17 @@ public static class MediaInput
                 if (field == Localized.Strings.FramesProperty()) foreach (var frame in page.Frames) File(frame, Localized.Strings.ImageKind());
                 if (field == Localized.Strings.GalleryItemsProperty()) foreach (var item in page.GalleryItems) File(item.SourcePath, Localized.Strings.ImageKind());
             }
-            if (target is SceneElement scene)
+            if (target is SceneElement element)
             {
-                if (field == Localized.Strings.SourcePathProperty()) HotspotSource(scene.Type, scene.SourcePath);
-                if (field == Localized.Strings.AssetsProperty()) foreach (var item in scene.Assets) File(item.SourcePath, Localized.Strings.ImageKind());
+                if (field == Localized.Strings.SourcePathProperty()) HotspotSource(element.Type, element.SourcePath);
+                if (field == Localized.Strings.AssetsProperty()) foreach (var item in element.Assets) File(item.SourcePath, Localized.Strings.ImageKind());
             }
             if (target is SceneAudio audio && field == Localized.Strings.SourcePathProperty()) File(audio.SourcePath, Localized.Strings.AudioKind());
             // These fields are read by reflection as image paths; a missing or non-string property
             // becomes the empty string, which File accepts.
             if (field == Localized.Strings.IconPathProperty() || field == Localized.Strings.VideoPosterProperty() || field == Localized.Strings.CoverImagePathProperty() || field == Localized.Strings.ImagePathProperty() || field == Localized.Strings.PanoramaPathProperty())
                 File(target.GetType().GetProperty(field)?.GetValue(target) as string ?? Localized.Strings.Empty(), Localized.Strings.ImageKind());
-            if (target is TourProject p && field == Localized.Strings.UserHotspotIconsProperty()) foreach (var path in p.UserHotspotIcons) File(path, Localized.Strings.ImageKind());
+            if (target is TourProject project && field == Localized.Strings.UserHotspotIconsProperty()) foreach (var path in project.UserHotspotIcons) File(path, Localized.Strings.ImageKind());
         }
     }
 
@@ -146,7 +144,7 @@ public static class MediaInput
         // patterns and every path is rejected.
         var patterns = filter.Split('|').ElementAtOrDefault(1)?.Split(';') ?? [];
         if (!patterns.Any(p => p == Localized.Strings.AllFilesFilterPattern() || path.EndsWith(p.TrimStart('*'), StringComparison.OrdinalIgnoreCase))) throw new InvalidDataException(Localized.Strings.FileDoesNotMatchFilter());
-        var extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
+        var extension = Path.GetExtension(path).ToLowerInvariant();
         // A path with none of the known extensions passes once it matches the filter.
         if (ImageExtensions.Contains(extension)) File(path, Localized.Strings.ImageKind()); else if (VideoExtensions.Contains(extension)) File(path, Localized.Strings.VideoKind()); else if (AudioExtensions.Contains(extension)) File(path, Localized.Strings.AudioKind()); else if (extension == Localized.Strings.GlbExtension()) File(path, Localized.Strings.ModelKind());
     }

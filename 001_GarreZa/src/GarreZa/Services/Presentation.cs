@@ -52,15 +52,15 @@ public static class SubtitleParser
             if (lines[0].StartsWith("WEBVTT") || lines[0].StartsWith("NOTE") || lines[0] == "STYLE" || lines[0] == "REGION") continue;
             // The timing line is found by its arrow rather than by position, so an optional cue
             // identifier line above it is allowed; only lines after it become cue text.
-            var time = Array.FindIndex(lines, l => l.Contains("-->"));
-            if (time < 0) throw new ArgumentException("Each subtitle cue requires a timing line.");
-            var match = Regex.Match(lines[time], @"((?:[0-9]+:)?[0-5][0-9]:[0-5][0-9][,.][0-9]{3})\s*-->\s*((?:[0-9]+:)?[0-5][0-9]:[0-5][0-9][,.][0-9]{3})");
-            if (!match.Success) throw new ArgumentException("Invalid SRT/WEBVTT timing in: " + lines[time]);
+            var timingLine = Array.FindIndex(lines, l => l.Contains("-->"));
+            if (timingLine < 0) throw new ArgumentException("Each subtitle cue requires a timing line.");
+            var match = Regex.Match(lines[timingLine], @"((?:[0-9]+:)?[0-5][0-9]:[0-5][0-9][,.][0-9]{3})\s*-->\s*((?:[0-9]+:)?[0-5][0-9]:[0-5][0-9][,.][0-9]{3})");
+            if (!match.Success) throw new ArgumentException("Invalid SRT/WEBVTT timing in: " + lines[timingLine]);
             var cue = new SubtitleCue
             {
                 StartSeconds = Timestamp(match.Groups[1].Value),
                 EndSeconds = Timestamp(match.Groups[2].Value),
-                Text = string.Join("\n", lines.Skip(time + 1))
+                Text = string.Join("\n", lines.Skip(timingLine + 1))
             };
             PresentationValidation.Validate(cue);
             cues.Add(cue);

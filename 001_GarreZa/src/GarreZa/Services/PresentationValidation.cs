@@ -33,8 +33,8 @@ public static class PresentationValidation
                 // Reference-type nullability comes from the nullable annotations, so a property
                 // declared as string? may be null while one declared as string must be set; a
                 // fresh context is built per null property.
-                var context = new NullabilityInfoContext().Create(property);
-                if (nullableType is null && context.ReadState != NullabilityState.Nullable)
+                var nullability = new NullabilityInfoContext().Create(property);
+                if (nullableType is null && nullability.ReadState != NullabilityState.Nullable)
                     throw new ArgumentException("Required property is null: " + property.Name);
                 continue;
             }

@@ -14,12 +14,12 @@ public static class SceneReplacement
 		{
 			string full = Path.GetFullPath(source);
 			bool model = Scene3DAssets.IsModel(full);
-			string cache;
+			string tileFolder;
 			// 3D models skip tiling, and the tile folder is cleared for them.
 			if (model)
 			{
 				Scene3DAssets.Validate(full);
-				cache = "";
+				tileFolder = "";
 			}
 			else
 			{
@@ -27,11 +27,11 @@ public static class SceneReplacement
 				PanoToolResult result = await build(full, scene.Id);
 				if (!result.Success)
 					throw new InvalidOperationException("Не удалось обработать панораму: " + result.Message);
-				cache = result.OutputFolder;
+				tileFolder = result.OutputFolder;
 			}
 			(scene.World3D ??= new()).SourcePath = model ? full : "";
 			scene.PanoramaPath = model ? "" : full;
-			scene.PanoramaTileFolder = cache;
+			scene.PanoramaTileFolder = tileFolder;
 		}
 	}
 }

@@ -38,13 +38,13 @@ public static class SceneTileRecovery
 					return false;
 				// The first value of tiles_size is the tile edge and the rest are level sizes. A
 				// non-numeric entry throws FormatException and ends in false.
-				int[]? size = (string?)level.Attribute("tiles_size") is { } value
+				int[]? tilesSize = (string?)level.Attribute("tiles_size") is { } value
 					? value.Split(',').Select(int.Parse).ToArray()
 					: null;
-				int tile = size?[0] ?? (int?)cube.Attribute("tile_size") ?? 512;
+				int tile = tilesSize?[0] ?? (int?)cube.Attribute("tile_size") ?? 512;
 				if (tile <= 0)
 					return false;
-				int[] sizes = size?.Skip(1).ToArray() ?? new[] { (int?)level.Parent?.Attribute("size") ?? tile };
+				int[] sizes = tilesSize?.Skip(1).ToArray() ?? new[] { (int?)level.Parent?.Attribute("size") ?? tile };
 				if (sizes.Length == 0)
 					return false;
 				for (int i = 0; i < sizes.Length; i++)
