@@ -87,7 +87,7 @@ public sealed partial class EditorSession
             var page = new PageElement
             {
                 Name = "Element " + (Scene.PageElements.Count + 1).ToString(),
-                Corners = SquareCorners(Num(p, ResourceStrings.LoadString136(), Scene.InitialView.HlookAt),
+                Corners = DefaultCorners(Num(p, ResourceStrings.LoadString136(), Scene.InitialView.HlookAt),
                     Num(p, ResourceStrings.LoadString137(), Scene.InitialView.VlookAt))
             };
             HotspotLibrary.ResetContent(page, EnumValue(p, "kind", PageElementKind.Text));
@@ -111,7 +111,7 @@ public sealed partial class EditorSession
         else if (action == "resetPage")
             HotspotLibrary.ResetContent(Page, EnumValue(p, "kind", Page.Kind));
         else if (action == "centrePage")
-            CentreNewElement(Num(p, ResourceStrings.LoadString136(), Scene.InitialView.HlookAt),
+            CentrePage(Num(p, ResourceStrings.LoadString136(), Scene.InitialView.HlookAt),
                 Num(p, ResourceStrings.LoadString137(), Scene.InitialView.VlookAt));
         else if (action == "sandSpot")
             EditSandSpot(p);

@@ -368,8 +368,7 @@ public sealed partial class EditorSession : IAsyncDisposable
 
     private async Task ForwardStateAsync(Task<object> state)
     {
-        var server = rpc;
-        await server.NotifyAsync(ResourceStrings.LoadString277(), await state);
+        await rpc.NotifyAsync(ResourceStrings.LoadString277(), await state);
     }
 
     private async Task<object> LicenseStatusAsync(bool includeCode = false)
@@ -610,24 +609,24 @@ public sealed partial class EditorSession : IAsyncDisposable
         throw new ArgumentException(ResourceStrings.LoadString97());
     }
 
-    private void CentreNewElement(double ath, double atv)
+    private void CentrePage(double ath, double atv)
     {
-        PageElement preview = new();
+        PageElement defaults = new();
         // With exactly four saved original corners, those are restored. Otherwise a default quad
         // is placed around the given view point, and display settings return to a new
         // PageElement's defaults.
-        Page.Corners = Page.OriginalCorners.Count == 4 ? Clone(Page.OriginalCorners) : SquareCorners(ath, atv);
-        Page.ScreenCorners = preview.ScreenCorners;
+        Page.Corners = Page.OriginalCorners.Count == 4 ? Clone(Page.OriginalCorners) : DefaultCorners(ath, atv);
+        Page.ScreenCorners = defaults.ScreenCorners;
         Page.LockAspect = false;
-        Page.FontFamily = preview.FontFamily;
-        Page.FontSize = preview.FontSize;
-        Page.TextColor = preview.TextColor;
-        Page.BackgroundColor = preview.BackgroundColor;
-        Page.BackgroundOpacity = preview.BackgroundOpacity;
+        Page.FontFamily = defaults.FontFamily;
+        Page.FontSize = defaults.FontSize;
+        Page.TextColor = defaults.TextColor;
+        Page.BackgroundColor = defaults.BackgroundColor;
+        Page.BackgroundOpacity = defaults.BackgroundOpacity;
         Page.ChromaEnabled = false;
-        Page.ChromaColor = preview.ChromaColor;
-        Page.ChromaTolerance = preview.ChromaTolerance;
-        Page.ChromaSoftness = preview.ChromaSoftness;
+        Page.ChromaColor = defaults.ChromaColor;
+        Page.ChromaTolerance = defaults.ChromaTolerance;
+        Page.ChromaSoftness = defaults.ChromaSoftness;
     }
 
     private void UpdatePage(JsonElement p)
@@ -729,10 +728,10 @@ public sealed partial class EditorSession : IAsyncDisposable
                          Scene.Elements.FirstOrDefault(item => item.Id == objectId);
             if (target is not null)
                 ModelContract.Patch(target, JsonSerializer.SerializeToElement(new { Text = p.GetProperty(ResourceStrings.LoadString120()) }));
-            if (target is PageElement textImage && p.TryGetProperty(ResourceStrings.LoadString121(), out var geometry))
-                PresentationValidation.ApplyDisplay(textImage, geometry);
-            if (target is PageElement textWeb && p.TryGetProperty(ResourceStrings.LoadString122(), out var textGeometry))
-                ModelContract.Patch(textWeb, JsonSerializer.SerializeToElement(new { Corners = textGeometry }));
+            if (target is PageElement displayPage && p.TryGetProperty(ResourceStrings.LoadString121(), out var display))
+                PresentationValidation.ApplyDisplay(displayPage, display);
+            if (target is PageElement cornersPage && p.TryGetProperty(ResourceStrings.LoadString122(), out var corners))
+                ModelContract.Patch(cornersPage, JsonSerializer.SerializeToElement(new { Corners = corners }));
             previewReady = false;
             return;
         }
@@ -774,13 +773,13 @@ public sealed partial class EditorSession : IAsyncDisposable
                     ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { ScreenCorners = screenCorners }));
             }
             if ((action == ResourceStrings.LoadString127() || action == ResourceStrings.LoadString128()) &&
-                p.TryGetProperty(ResourceStrings.LoadString132(), out var crop))
-                ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { ScreenAspectRatio = crop }));
+                p.TryGetProperty(ResourceStrings.LoadString132(), out var aspectRatio))
+                ModelContract.Patch(overlay, JsonSerializer.SerializeToElement(new { ScreenAspectRatio = aspectRatio }));
             if (action == ResourceStrings.LoadString128())
             {
                 overlay.FitMediaOnLoad = false;
                 // Committing a placement stores a copy of the corners as the originals.
-                // CentreNewElement later restores from that copy.
+                // CentrePage later restores from that copy.
                 overlay.OriginalCorners = overlay.Corners.Select(corner =>
                     new PagePoint { Ath = corner.Ath, Atv = corner.Atv }).ToList();
             }
@@ -824,8 +823,8 @@ public sealed partial class EditorSession : IAsyncDisposable
             element.IconWidth = Math.Clamp(Num(p, ResourceStrings.LoadString139(), 0d), 8d, 3840d);
             element.IconHeight = Math.Clamp(Num(p, ResourceStrings.LoadString140(), 0d), 8d, 3840d);
         }
-        else if (action == ResourceStrings.LoadString141() && p.TryGetProperty(ResourceStrings.LoadString130(), out var style))
-            ModelContract.Patch(element, JsonSerializer.SerializeToElement(new { ContentCorners = style }));
+        else if (action == ResourceStrings.LoadString141() && p.TryGetProperty(ResourceStrings.LoadString130(), out var contentCorners))
+            ModelContract.Patch(element, JsonSerializer.SerializeToElement(new { ContentCorners = contentCorners }));
         else if (action == ResourceStrings.LoadString142())
         {
             var targetSceneId = Str(p, ResourceStrings.LoadString90(), ResourceStrings.LoadString42());
@@ -1190,11 +1189,11 @@ public sealed partial class EditorSession : IAsyncDisposable
             throw new InvalidDataException(ResourceStrings.LoadString160());
         var sceneIds = new HashSet<string>();
         foreach (var group in tour.Groups)
-            ValidateName(group.Id);
+            ValidateId(group.Id);
         foreach (var scene in tour.Scenes)
         {
-            ValidateName(scene.Id);
-            ValidateName(scene.GroupId, true);
+            ValidateId(scene.Id);
+            ValidateId(scene.GroupId, true);
             // Scene ids must be present and unique within the project.
             if (string.IsNullOrEmpty(scene.Id) || !sceneIds.Add(scene.Id))
                 throw new InvalidDataException(ResourceStrings.LoadString161());
@@ -1203,15 +1202,15 @@ public sealed partial class EditorSession : IAsyncDisposable
             var elementIds = new HashSet<string>();
             foreach (var element in scene.Elements)
             {
-                ValidateName(element.Id);
-                ValidateName(element.TargetSceneId, true);
+                ValidateId(element.Id);
+                ValidateId(element.TargetSceneId, true);
                 if (!elementIds.Add(element.Id))
                     throw new InvalidDataException(ResourceStrings.LoadString163());
             }
             foreach (var page in scene.PageElements)
             {
-                ValidateName(page.Id);
-                ValidateName(page.HotspotOwnerId, true);
+                ValidateId(page.Id);
+                ValidateId(page.HotspotOwnerId, true);
                 // Page ids share the element id set, so an id must be unique across both lists in
                 // a scene.
                 if (!elementIds.Add(page.Id))
@@ -1229,7 +1228,7 @@ public sealed partial class EditorSession : IAsyncDisposable
     /// This is a quad 24 degrees wide and 14 tall around the point, with each vertical edge kept
     /// within ±85. For example, atv 80 gives edges at 73 and 85.
     /// </summary>
-    private static List<PagePoint> SquareCorners(double ath, double atv) =>
+    private static List<PagePoint> DefaultCorners(double ath, double atv) =>
     [
         new PagePoint { Ath = ath - 12, Atv = Math.Clamp(atv - 7, -85d, 85d) },
         new PagePoint { Ath = ath + 12, Atv = Math.Clamp(atv - 7, -85d, 85d) },
@@ -1328,14 +1327,14 @@ public sealed partial class EditorSession : IAsyncDisposable
         };
     }
 
-    internal static void ValidateName(string name, bool allowEmpty = false)
+    internal static void ValidateId(string id, bool allowEmpty = false)
     {
-        if (allowEmpty && name.Length == 0)
+        if (allowEmpty && id.Length == 0)
             return;
-        // Names are 1 to 128 characters of ASCII letters, digits, underscore or hyphen. An empty
-        // name passes only with allowEmpty.
-        if (name.Length is < 1 or > 128 ||
-            name.Any(character => !char.IsAsciiLetterOrDigit(character) && character != '_' && character != '-'))
+        // Ids are 1 to 128 characters of ASCII letters, digits, underscore or hyphen. An empty
+        // id passes only with allowEmpty.
+        if (id.Length is < 1 or > 128 ||
+            id.Any(character => !char.IsAsciiLetterOrDigit(character) && character != '_' && character != '-'))
             throw new InvalidDataException(ResourceStrings.LoadString170());
     }
 }
